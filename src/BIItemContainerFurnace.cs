@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Контейнер для печки.
+/// </summary>
+public class BIItemContainerFurnace : BITemContainer 
+{
+} 

@@ -1,0 +1,71 @@
+[System.Serializable]
+public enum EBIItemType
+{
+    Any,
+    Resource,
+    Food,
+    Weapon,
+    Building,
+    Recipe,
+    AutoRecipe,
+    ExceptAutoRecipe,
+    Quest,
+    ForcedAny,
+}
+
+[System.Serializable]
+public enum EDamageType {
+    normal, shock, plasma, fire
+}
+
+/// <summary>
+/// AnimateAttack casts this to int for the AttackType animator parameter, so the order must match
+/// the animator's values.
+/// </summary>
+[System.Serializable]
+public enum EBIItemAttackAnimationType {
+    HighRightHandSwing, LowRightHandSwing, RightHandPuncture, TwoHandsHighSwing
+}
+
+[System.Serializable]
+public enum EBIItemGatheringGroup {
+    Any,
+    Pickaxe,
+    Axe,
+    Shovel,
+    none
+}
+
+[System.Serializable]
+public enum EBIItemTechType
+{
+    none,
+    workbench,
+    sciencemachine
+}
+
+[System.Serializable]
+public enum EInventoryItemGatheringType {
+    Any,
+    AnyTool,
+    Pickaxe,
+    Axe,
+    Shovel
+}
+
+[System.Serializable]
+public enum EInventoryItemType
+{
+    Weapon,
+    Food,
+    Resource
+}
+
+[System.Serializable]
+public enum ELoadStatsOnButtonType
+{
+    health,
+    food,
+    water,
+    clock
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Fields of this type store an index, so append new kinds.
+/// </summary>
+[System.Serializable]
+public enum ESelectionInfoType {
+    simple,recipe,shortrecipe
+}
