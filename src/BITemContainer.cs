@@ -241,7 +241,7 @@ public class BITemContainer : MonoBehaviour
         return temp;
     }
 
-    public bool TakeItem(BIItem item, int fromId)
+    public bool TakeItem(BIItem item, int fromId = 0)
     {
         int count = item.count;
 

@@ -6,15 +6,6 @@ using UnityEngine.AI;
 
 
 
-public enum EAIActions
-{
-	idle,
-	walk,
-	death,
-	attack,
-	stagger
-}
-
 public class CAISimple : CAIBase
 {
 	[Header("Связь параметров в объекте синхронизации CWorldObjectBaseParameters и параметров CAISimple")]

@@ -43,6 +43,7 @@ public class CMainMenu : MonoBehaviour
         }
         else
         {
+            Instance = this;
             DontDestroyOnLoad(transform.gameObject);
 			// Volume defaults to 100 and graphics level to 2 when nothing is stored yet.
 			sliderVolume.value = (float)PlayerPrefs.GetInt ("Volume", 100);

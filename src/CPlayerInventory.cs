@@ -588,7 +588,7 @@ public void OpenInventoryContainer()
                 if (item.handsRepresentationPrefab != null)
                 {
                     GameObject newHand = Instantiate(item.handsRepresentationPrefab, RHand.transform);
-                    gameManager.playerInteraction.currentWeaponType = item.weaponType;
+                    gameManager.playerInteraction.currentWeaponType = item.playerWeaponType;
                     gameManager.playerInteraction.attackLock = false;
                 }
                 else
@@ -685,9 +685,9 @@ public void OpenInventoryContainer()
 
         bool canCraft = true;
 
-        // Recipes that are not CommonObj need the player standing within reach of the matching
+        // Recipes whose techType is not none need the player standing within reach of the matching
         // tech level.
-        if (selectedRecipe.techType != CTechType.CommonObj && selectedRecipe.techType != gameManager.playerInteraction.techLevelAround)
+        if (selectedRecipe.techType != EBIItemTechType.none && selectedRecipe.techType != gameManager.playerInteraction.techLevelAround)
         {
             canCraft = false;
         }
@@ -742,7 +742,7 @@ public void OpenInventoryContainer()
 
         if (canCraft)
         {
-            if (selectedRecipe.techType != CTechType.CommonObj && selectedRecipe.techType != gameManager.playerInteraction.techLevelAround)
+            if (selectedRecipe.techType != EBIItemTechType.none && selectedRecipe.techType != gameManager.playerInteraction.techLevelAround)
             {
                 canCraft = false;
             }

@@ -442,7 +442,7 @@ public class CPlayerMovement : MonoBehaviour
             }
         }
 
-        if (curItem.itemAttackAnimation == EBIItemAttackAnimationType.RightHandSwing)
+        if (curItem.itemAttackAnimation == EBIItemAttackAnimationType.HighRightHandSwing)
         {
             animController.SetTrigger("Attack");
             animController.SetInteger("AttackType", 1);

@@ -319,8 +319,8 @@ public class CQuestDialogueDataBase : MonoBehaviour
     }
 
     /// <summary>
-    /// Replaces the dialogue data but keeps curentStoryIndex, so the next opening shows that id
-    /// from the new data.
+    /// Loads the dialogue data (a later file is merged in by story id) but keeps curentStoryIndex,
+    /// so the next opening shows that id from the new data.
     /// </summary>
     public void LoadQuestDialogue(string jsonFile)
     {

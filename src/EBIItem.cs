@@ -27,6 +27,14 @@ public enum EBIItemAttackAnimationType {
     HighRightHandSwing, LowRightHandSwing, RightHandPuncture, TwoHandsHighSwing
 }
 
+/// <summary>
+/// How an item is held, apart from ZPlayerWeaponType. none is 0, so an empty hand is not OneHanded.
+/// </summary>
+[System.Serializable]
+public enum EBIWeaponType {
+    none, OneHanded
+}
+
 [System.Serializable]
 public enum EBIItemGatheringGroup {
     Any,

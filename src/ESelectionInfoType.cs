@@ -3,5 +3,5 @@
 /// </summary>
 [System.Serializable]
 public enum ESelectionInfoType {
-    simple,recipe,shortrecipe
+    selectionBox,recipe,shortrecipe
 }

@@ -3,5 +3,5 @@
 /// </summary>
 public enum ZPlayerWeaponType
 {
-    melee, swordfast, swordlong, gunsimple, gunauto
+    melee, swordfast, swordlong, gunsimple, gunauto, none
 }

@@ -1,0 +1,26 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Puts a map marker on its object. The marker type's prefab needs a Text (on it or a child) for
+/// SetMarkerText.
+/// </summary>
+public class CSimpleMarkerPlacer : MonoBehaviour
+{
+    [Header("Marker type id in CMapDrawer.markerTypes:")]
+    public int markerId;
+
+    private Text markerText;
+
+    void Start()
+    {
+        CGameManager gameManager = GameObject.Find("GAMEMANAGER").GetComponent<CGameManager>();
+        GameObject marker = gameManager.mapDrawer.AddMarker(markerId, gameObject);
+        markerText = marker.GetComponentInChildren<Text>();
+    }
+
+    public void SetMarkerText(string text)
+    {
+        markerText.text = text;
+    }
+}

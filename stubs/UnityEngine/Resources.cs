@@ -1,0 +1,274 @@
+// Stand-in for Unity's TextAsset, Resources and PlayerPrefs: data files, registered assets, saved settings.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        [SerializeField]
+        string textValue = "";
+
+        public TextAsset(string text)
+        {
+            textValue = text ?? "";
+        }
+
+        public string text
+        {
+            get { return textValue; }
+        }
+
+        // Unity's TextAsset gives its text here, and the game reads it so.
+        public override string ToString()
+        {
+            return textValue;
+        }
+    }
+
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
+        static readonly Dictionary<string, Sprite> blankSprites = new Dictionary<string, Sprite>();
+
+        // The data files: src/Resources, copied beside the running program.
+        static string DataFolder
+        {
+            get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
+        }
+
+        // A data file (path.json, then path.txt), else what the start registered, else null.
+        public static Object Load(string path)
+        {
+            return Load(path, typeof(Object));
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return Load(path, typeof(T)) as T;
+        }
+
+        // As Load, keeping only an asset of the given type; a Sprite asked for by a name
+        // with nothing behind it is a blank one of that name (the art is not here).
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return null;
+            }
+            Type type = systemTypeInstance ?? typeof(Object);
+            if (type.IsAssignableFrom(typeof(TextAsset)))
+            {
+                TextAsset file = LoadFile(path);
+                if (file != null)
+                {
+                    return file;
+                }
+            }
+            if (registered.TryGetValue(path, out Object asset) && asset && type.IsInstanceOfType(asset))
+            {
+                return asset;
+            }
+            if (type == typeof(Sprite))
+            {
+                if (!blankSprites.TryGetValue(path, out Sprite sprite))
+                {
+                    sprite = new Sprite();
+                    sprite.name = LastSegment(path);
+                    blankSprites[path] = sprite;
+                }
+                return sprite;
+            }
+            return null;
+        }
+
+        // For the start: prefabs and other assets the game loads by name.
+        public static void Register(string path, Object asset)
+        {
+            registered[path] = asset;
+        }
+
+        internal static void Reset()
+        {
+            registered.Clear();
+            blankSprites.Clear();
+        }
+
+        static TextAsset LoadFile(string path)
+        {
+            foreach (string extension in new[] { ".json", ".txt" })
+            {
+                string file = Path.Combine(DataFolder, path + extension);
+                if (File.Exists(file))
+                {
+                    TextAsset asset = new TextAsset(File.ReadAllText(file));
+                    asset.name = LastSegment(path);
+                    return asset;
+                }
+            }
+            return null;
+        }
+
+        static string LastSegment(string path)
+        {
+            int slash = path.LastIndexOf('/');
+            return slash >= 0 ? path.Substring(slash + 1) : path;
+        }
+    }
+
+    // Kept in prefs.json in the data folder, read on first use and written on every change.
+    public static class PlayerPrefs
+    {
+        sealed class Store
+        {
+            public Dictionary<string, int> ints = new Dictionary<string, int>();
+            public Dictionary<string, float> floats = new Dictionary<string, float>();
+            public Dictionary<string, string> strings = new Dictionary<string, string>();
+        }
+
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions
+        {
+            IncludeFields = true,
+            WriteIndented = true,
+            NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals
+        };
+
+        static Store store;
+
+        static string FilePath
+        {
+            get { return Path.Combine(Application.persistentDataPath, "prefs.json"); }
+        }
+
+        static Store Values
+        {
+            get
+            {
+                if (store == null)
+                {
+                    store = Read();
+                }
+                return store;
+            }
+        }
+
+        static Store Read()
+        {
+            string file = FilePath;
+            if (File.Exists(file))
+            {
+                try
+                {
+                    Store loaded = JsonSerializer.Deserialize<Store>(File.ReadAllText(file), options);
+                    if (loaded != null)
+                    {
+                        loaded.ints = loaded.ints ?? new Dictionary<string, int>();
+                        loaded.floats = loaded.floats ?? new Dictionary<string, float>();
+                        loaded.strings = loaded.strings ?? new Dictionary<string, string>();
+                        return loaded;
+                    }
+                }
+                catch (JsonException)
+                {
+                    // A damaged file reads as no prefs, as Unity would.
+                }
+            }
+            return new Store();
+        }
+
+        static void Write()
+        {
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Values, options));
+        }
+
+        // A key holds one type at a time.
+        static void Remove(string key)
+        {
+            Values.ints.Remove(key);
+            Values.floats.Remove(key);
+            Values.strings.Remove(key);
+        }
+
+        public static int GetInt(string key, int defaultValue)
+        {
+            return Values.ints.TryGetValue(key, out int value) ? value : defaultValue;
+        }
+
+        public static int GetInt(string key)
+        {
+            return GetInt(key, 0);
+        }
+
+        public static void SetInt(string key, int value)
+        {
+            Remove(key);
+            Values.ints[key] = value;
+            Write();
+        }
+
+        public static float GetFloat(string key, float defaultValue)
+        {
+            return Values.floats.TryGetValue(key, out float value) ? value : defaultValue;
+        }
+
+        public static float GetFloat(string key)
+        {
+            return GetFloat(key, 0f);
+        }
+
+        public static void SetFloat(string key, float value)
+        {
+            Remove(key);
+            Values.floats[key] = value;
+            Write();
+        }
+
+        public static string GetString(string key, string defaultValue)
+        {
+            return Values.strings.TryGetValue(key, out string value) ? value : defaultValue;
+        }
+
+        public static string GetString(string key)
+        {
+            return GetString(key, "");
+        }
+
+        public static void SetString(string key, string value)
+        {
+            Remove(key);
+            Values.strings[key] = value ?? "";
+            Write();
+        }
+
+        public static bool HasKey(string key)
+        {
+            return Values.ints.ContainsKey(key) || Values.floats.ContainsKey(key) || Values.strings.ContainsKey(key);
+        }
+
+        public static void DeleteKey(string key)
+        {
+            Remove(key);
+            Write();
+        }
+
+        public static void DeleteAll()
+        {
+            store = new Store();
+            Write();
+        }
+
+        public static void Save()
+        {
+            Write();
+        }
+
+        // Forgets what was read, so the next use reads the (maybe other) data folder again.
+        internal static void Reset()
+        {
+            store = null;
+        }
+    }
+}
