@@ -266,11 +266,9 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
+    // Spheres and capsules are both tested as a segment with a radius.
+    public abstract class RoundCollider : Collider
     {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f;
-
         internal override Bounds ComputeBounds()
         {
             Segment(out Vector3 a, out Vector3 b, out float r);
@@ -289,8 +287,16 @@ namespace UnityEngine
             return PhysicsWorld.RayCapsule(a, b, r, origin, dir, maxDistance, out distance, out normal);
         }
 
+        internal abstract void Segment(out Vector3 a, out Vector3 b, out float r);
+    }
+
+    public class SphereCollider : RoundCollider
+    {
+        public Vector3 center = Vector3.zero;
+        public float radius = 0.5f;
+
         // A sphere is a capsule of no length.
-        void Segment(out Vector3 a, out Vector3 b, out float r)
+        internal override void Segment(out Vector3 a, out Vector3 b, out float r)
         {
             Vector3 s = transform.lossyScale;
             r = Mathf.Abs(radius) * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
@@ -299,7 +305,7 @@ namespace UnityEngine
         }
     }
 
-    public class CapsuleCollider : Collider
+    public class CapsuleCollider : RoundCollider
     {
         public Vector3 center = Vector3.zero;
         public float radius = 0.5f;
@@ -307,26 +313,8 @@ namespace UnityEngine
         // 0 = X, 1 = Y, 2 = Z.
         public int direction = 1;
 
-        internal override Bounds ComputeBounds()
-        {
-            Segment(out Vector3 a, out Vector3 b, out float r);
-            return PhysicsWorld.SegmentBounds(a, b, r);
-        }
-
-        internal override bool OverlapsSphere(Vector3 point, float radius)
-        {
-            Segment(out Vector3 a, out Vector3 b, out float r);
-            return PhysicsWorld.SegmentOverlapsSphere(a, b, r, point, radius);
-        }
-
-        internal override bool RaycastShape(Vector3 origin, Vector3 dir, float maxDistance, out float distance, out Vector3 normal)
-        {
-            Segment(out Vector3 a, out Vector3 b, out float r);
-            return PhysicsWorld.RayCapsule(a, b, r, origin, dir, maxDistance, out distance, out normal);
-        }
-
         // The axis segment between the centres of the two end spheres.
-        void Segment(out Vector3 a, out Vector3 b, out float r)
+        internal override void Segment(out Vector3 a, out Vector3 b, out float r)
         {
             Vector3 s = transform.lossyScale;
             float sx = Mathf.Abs(s.x);
