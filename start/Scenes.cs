@@ -17,7 +17,7 @@ namespace Start
             CrossPlatformInputManager.ResetAll();
             EngineHost.RegisterScene(Menu, MenuScenes.BuildMenu);
             EngineHost.RegisterScene(Loading, MenuScenes.BuildLoading);
-            EngineHost.RegisterScene(Game, () => { });
+            EngineHost.RegisterScene(Game, GameScene.Build);
             EngineHost.BeforeUpdate += Pointer.SendMouseDown;
             EngineHost.LoadScene(Menu);
         }

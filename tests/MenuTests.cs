@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Start;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,6 +9,12 @@ namespace Tests
 {
     public class MenuTests : GameTest
     {
+        // The game scene switches the menu off once it has read it, so Find no longer sees it.
+        static CMainMenu Menu()
+        {
+            return EngineHost.SceneObjects().Single(g => g.name == "MAINMENU").GetComponent<CMainMenu>();
+        }
+
         [Fact]
         public void NewGameShowsTheLoadingSceneThenLoadsTheGame()
         {
@@ -15,7 +22,7 @@ namespace Tests
             Assert.Equal(Scenes.Loading, EngineHost.ActiveScene);
             Commands.Run("wait 1.1");
             Assert.Equal(Scenes.Game, EngineHost.ActiveScene);
-            Assert.False(GameObject.Find("MAINMENU").GetComponent<CMainMenu>().isLoadSaveNeeded);
+            Assert.False(Menu().isLoadSaveNeeded);
         }
 
         [Fact]
@@ -41,7 +48,7 @@ namespace Tests
             Assert.Equal(Scenes.Loading, EngineHost.ActiveScene);
             Commands.Run("wait 1.6");
             Assert.Equal(Scenes.Game, EngineHost.ActiveScene);
-            Assert.True(GameObject.Find("MAINMENU").GetComponent<CMainMenu>().isLoadSaveNeeded);
+            Assert.True(Menu().isLoadSaveNeeded);
         }
 
         [Fact]

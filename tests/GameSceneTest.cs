@@ -1,0 +1,43 @@
+using Start;
+using UnityEngine;
+
+namespace Tests
+{
+    // A test that plays in the game scene: new games from the menu, and the objects it holds.
+    public abstract class GameSceneTest : GameTest
+    {
+        protected static CGameManager Manager
+        {
+            get { return GameObject.Find("GAMEMANAGER").GetComponent<CGameManager>(); }
+        }
+
+        protected static CWorld World
+        {
+            get { return Manager.world; }
+        }
+
+        protected static Transform Player
+        {
+            get { return Manager.playerObject.transform; }
+        }
+
+        // New game from the menu: the scene loads after a second and the world is made a frame later.
+        protected static void NewGame()
+        {
+            Commands.Run("tap ButtonNewGame");
+            Commands.Run("wait 1.1");
+        }
+
+        // The player's controls appear a second after the world.
+        protected static void NewGameWithControls()
+        {
+            NewGame();
+            Commands.Run("wait 1.2");
+        }
+
+        protected static float SurfaceUnderPlayer()
+        {
+            return World.GetSurfaceColorAt(Player.position);
+        }
+    }
+}
