@@ -40,6 +40,21 @@ namespace Start
             gm.smoothCamera.target = player.transform;
             PlayerCanvas.Build(gm);
 
+            // Each job's own additions to the scene.
+            SceneMoving.Build(gm);
+            SceneGathering.Build(gm);
+            SceneInventory.Build(gm);
+            SceneCrafting.Build(gm);
+            SceneBuilding.Build(gm);
+            SceneChests.Build(gm);
+            SceneFighting.Build(gm);
+            SceneCreatures.Build(gm);
+            SceneDayNight.Build(gm);
+            SceneDialogues.Build(gm);
+            SceneRaft.Build(gm);
+            SceneZones.Build(gm);
+            SceneOlder.Build(gm);
+
             // Picks a new game or the save when it wakes, so it comes after everything it starts.
             CGameLevelBase level = new GameObject("LEVEL").AddComponent<CGameLevelBase>();
             level.objectsToActivate.Add(gm.uiPanelStats);
