@@ -8,7 +8,7 @@ namespace UnityStandardAssets.CrossPlatformInput
     public static class CrossPlatformInputManager
     {
         private static readonly Dictionary<string, VirtualAxis> axes = new Dictionary<string, VirtualAxis>();
-        private static readonly Dictionary<string, VirtualButton> buttons = new Dictionary<string, VirtualButton>();
+        private static readonly Dictionary<string, int> releasedFrames = new Dictionary<string, int>();
 
         /// <summary>
         /// A named axis whose value is whatever was last given to Update.
@@ -36,49 +36,6 @@ namespace UnityStandardAssets.CrossPlatformInput
         }
 
         /// <summary>
-        /// A named button: down and up each read true during the frame after they were set.
-        /// </summary>
-        private class VirtualButton
-        {
-            private const int Never = int.MinValue;
-
-            private bool pressed;
-            private int pressedFrame = Never;
-            private int releasedFrame = Never;
-
-            public void Pressed()
-            {
-                if (pressed)
-                {
-                    return;
-                }
-                pressed = true;
-                pressedFrame = Time.frameCount;
-            }
-
-            public void Released()
-            {
-                pressed = false;
-                releasedFrame = Time.frameCount;
-            }
-
-            public bool GetButton
-            {
-                get { return pressed; }
-            }
-
-            public bool GetButtonDown
-            {
-                get { return pressedFrame == Time.frameCount - 1; }
-            }
-
-            public bool GetButtonUp
-            {
-                get { return releasedFrame == Time.frameCount - 1; }
-            }
-        }
-
-        /// <summary>
         /// Registers the axis under its name, replacing any axis already there.
         /// </summary>
         public static void RegisterVirtualAxis(VirtualAxis axis)
@@ -99,52 +56,33 @@ namespace UnityStandardAssets.CrossPlatformInput
             axes.Remove(name);
         }
 
-        public static float GetAxis(string name)
-        {
-            return Axis(name).GetValue;
-        }
-
         public static float GetAxisRaw(string name)
         {
             return Axis(name).GetValue;
         }
 
-        public static bool GetButton(string name)
-        {
-            return Button(name).GetButton;
-        }
-
-        public static bool GetButtonDown(string name)
-        {
-            return Button(name).GetButtonDown;
-        }
-
+        // A button released in one frame reads as up during the next frame only.
         public static bool GetButtonUp(string name)
         {
-            return Button(name).GetButtonUp;
-        }
-
-        public static void SetButtonDown(string name)
-        {
-            Button(name).Pressed();
+            return releasedFrames.TryGetValue(name, out int frame) && frame == Time.frameCount - 1;
         }
 
         public static void SetButtonUp(string name)
         {
-            Button(name).Released();
+            releasedFrames[name] = Time.frameCount;
         }
 
         /// <summary>
-        /// Not part of Standard Assets: forgets every axis and button, for the engine's reset
+        /// Not part of Standard Assets: forgets every axis and button release, for the engine's reset
         /// between tests.
         /// </summary>
         public static void ResetAll()
         {
             axes.Clear();
-            buttons.Clear();
+            releasedFrames.Clear();
         }
 
-        // Unknown axes and buttons are created on first use, as the mobile input does.
+        // Unknown axes are created on first use, as the mobile input does.
         private static VirtualAxis Axis(string name)
         {
             if (!axes.TryGetValue(name, out VirtualAxis axis))
@@ -153,16 +91,6 @@ namespace UnityStandardAssets.CrossPlatformInput
                 axes.Add(name, axis);
             }
             return axis;
-        }
-
-        private static VirtualButton Button(string name)
-        {
-            if (!buttons.TryGetValue(name, out VirtualButton button))
-            {
-                button = new VirtualButton();
-                buttons.Add(name, button);
-            }
-            return button;
         }
     }
 }

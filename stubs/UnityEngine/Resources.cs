@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
-using System.Text.Json.Serialization;
 
 namespace UnityEngine
 {
@@ -120,155 +119,45 @@ namespace UnityEngine
     }
 
     // Kept in prefs.json in the data folder, read on first use and written on every change.
+    // The scripts store ints only.
     public static class PlayerPrefs
     {
-        sealed class Store
-        {
-            public Dictionary<string, int> ints = new Dictionary<string, int>();
-            public Dictionary<string, float> floats = new Dictionary<string, float>();
-            public Dictionary<string, string> strings = new Dictionary<string, string>();
-        }
-
-        static readonly JsonSerializerOptions options = new JsonSerializerOptions
-        {
-            IncludeFields = true,
-            WriteIndented = true,
-            NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals
-        };
-
-        static Store store;
+        static Dictionary<string, int> values;
 
         static string FilePath
         {
             get { return Path.Combine(Application.persistentDataPath, "prefs.json"); }
         }
 
-        static Store Values
+        static Dictionary<string, int> Values
         {
             get
             {
-                if (store == null)
+                if (values == null)
                 {
-                    store = Read();
+                    values = File.Exists(FilePath)
+                        ? JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(FilePath))
+                        : new Dictionary<string, int>();
                 }
-                return store;
+                return values;
             }
-        }
-
-        static Store Read()
-        {
-            string file = FilePath;
-            if (File.Exists(file))
-            {
-                try
-                {
-                    Store loaded = JsonSerializer.Deserialize<Store>(File.ReadAllText(file), options);
-                    if (loaded != null)
-                    {
-                        loaded.ints = loaded.ints ?? new Dictionary<string, int>();
-                        loaded.floats = loaded.floats ?? new Dictionary<string, float>();
-                        loaded.strings = loaded.strings ?? new Dictionary<string, string>();
-                        return loaded;
-                    }
-                }
-                catch (JsonException)
-                {
-                    // A damaged file reads as no prefs, as Unity would.
-                }
-            }
-            return new Store();
-        }
-
-        static void Write()
-        {
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(Values, options));
-        }
-
-        // A key holds one type at a time.
-        static void Remove(string key)
-        {
-            Values.ints.Remove(key);
-            Values.floats.Remove(key);
-            Values.strings.Remove(key);
         }
 
         public static int GetInt(string key, int defaultValue)
         {
-            return Values.ints.TryGetValue(key, out int value) ? value : defaultValue;
-        }
-
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
+            return Values.TryGetValue(key, out int value) ? value : defaultValue;
         }
 
         public static void SetInt(string key, int value)
         {
-            Remove(key);
-            Values.ints[key] = value;
-            Write();
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            return Values.floats.TryGetValue(key, out float value) ? value : defaultValue;
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Remove(key);
-            Values.floats[key] = value;
-            Write();
-        }
-
-        public static string GetString(string key, string defaultValue)
-        {
-            return Values.strings.TryGetValue(key, out string value) ? value : defaultValue;
-        }
-
-        public static string GetString(string key)
-        {
-            return GetString(key, "");
-        }
-
-        public static void SetString(string key, string value)
-        {
-            Remove(key);
-            Values.strings[key] = value ?? "";
-            Write();
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ints.ContainsKey(key) || Values.floats.ContainsKey(key) || Values.strings.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Remove(key);
-            Write();
-        }
-
-        public static void DeleteAll()
-        {
-            store = new Store();
-            Write();
-        }
-
-        public static void Save()
-        {
-            Write();
+            Values[key] = value;
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
         }
 
         // Forgets what was read, so the next use reads the (maybe other) data folder again.
         internal static void Reset()
         {
-            store = null;
+            values = null;
         }
     }
 }
