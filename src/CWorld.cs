@@ -586,8 +586,8 @@ public class CWorld : MonoBehaviour
     }
 
     /// <summary>
-    /// Writes the whole world, the player, quests, dialogues and the clock to quick.json, then
-    /// hides the saving message the day-night cycle showed.
+    /// Writes the whole world, the player, quests, dialogues and the clock to quick.json. The
+    /// saving message the day-night cycle showed hides itself (CAutoDeactivate).
     /// </summary>
     public void QuickSave()
     {
@@ -639,8 +639,6 @@ public class CWorld : MonoBehaviour
         save.weatherCurrent = gameManager.dayNightCycle.weatherCurrent;
 
         File.WriteAllText(SavePath, JsonUtility.ToJson(save));
-
-        gameManager.uiSavingMessage.SetActive(false);
     }
 
     /// <summary>

@@ -345,8 +345,8 @@ namespace Start
             gm.uiDeathScreen = Ui.Panel(root, "PanelDeath", false);
             Ui.Text(gm.uiDeathScreen.transform, "TextDeath", "You died.");
 
-            // CWorld hides the loading screen once the world is up; it hides the saving message
-            // when the save is written.
+            // CWorld hides the loading screen once the world is up; the dawn save shows the saving
+            // message.
             gm.uiLoadingScreen = Ui.Panel(root, "PanelLoading");
             Ui.Text(gm.uiLoadingScreen.transform, "TextLoading", "Loading...");
             gm.uiSavingMessage = Ui.Panel(root, "SavingMessage", false);
