@@ -504,7 +504,7 @@ public class CQuestDialogueDataBase : MonoBehaviour
         bool openTag = false;
         int openTagCount = 0;
 
-        while (symbols > 0)
+        while (symbols >= 0)
         {
             field.text = text.Substring(0, text.Length - symbols);
             symbols--;
