@@ -330,7 +330,7 @@ public class BITemContainer : MonoBehaviour
         {
             for (int i = 0, charactersLength = uiContainer.SelectionReportObjects.Length; i < charactersLength; i++)
             {
-                uiContainer.SelectionReportObjects[i].SendMessage("SelectionChanged", uiContainer);
+                uiContainer.SelectionReportObjects[i].SendMessage("SelectionChanged", uiContainer, SendMessageOptions.DontRequireReceiver);
             }
         }
 
@@ -444,7 +444,7 @@ public class BITemContainer : MonoBehaviour
         {
             for (int i = 0, charactersLength = uiContainer.SelectionReportObjects.Length; i < charactersLength; i++)
             {
-                uiContainer.SelectionReportObjects[i].SendMessage("SelectionChanged", uiContainer);
+                uiContainer.SelectionReportObjects[i].SendMessage("SelectionChanged", uiContainer, SendMessageOptions.DontRequireReceiver);
             }
         }
     }

@@ -284,6 +284,7 @@ public class CPlayerInventory : MonoBehaviour
     public void ShowBackpackItems()
     {
         biUIInventoryBackpack.itemContainer = inventoryBackpack;
+        biUIInventoryBackpack.itemTypeFilter = EBIItemType.ForcedAny;
         biUIInventoryBackpack.isDragAllowed = true;
         biUIInventoryBackpack.RecreateCells();
         biUIInventoryBackpack.LoadContainerContents();

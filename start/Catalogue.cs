@@ -87,7 +87,7 @@ namespace Start
             }
         }
 
-        static BIItem Item(int id, string name, string description, EBIItemType type, int stack, string prefab)
+        public static BIItem Item(int id, string name, string description, EBIItemType type, int stack, string prefab)
         {
             BIItem item = new BIItem();
             item.id = id;

@@ -53,8 +53,16 @@ namespace Start
             return float.Parse(s, CultureInfo.InvariantCulture);
         }
 
+        // NAME, or NAME/N for the Nth active child of NAME from 0 (a grid's cells share one name).
         static GameObject Find(string name)
         {
+            int slash = name.LastIndexOf('/');
+            if (slash > 0 && int.TryParse(name.Substring(slash + 1), out int index))
+            {
+                GameObject child = Find(name.Substring(0, slash)).transform.Cast<Transform>()
+                    .Select(t => t.gameObject).Where(g => g.activeInHierarchy).ElementAtOrDefault(index);
+                return child ? child : throw new ArgumentException("no active child " + name);
+            }
             GameObject go = GameObject.Find(name);
             if (!go)
             {

@@ -101,7 +101,7 @@ namespace Start
             return box;
         }
 
-        static void Pickup(string name, int itemId)
+        public static void Pickup(string name, int itemId)
         {
             GameObject root = new GameObject(name);
             root.tag = "PickableItem";
