@@ -253,6 +253,9 @@ namespace Tests
         public void ThePickButtonShowsWhileSomethingLiesInReach()
         {
             NewGameWithControls();
+            // Away from the sign by the start, with nothing else in reach.
+            Player.position += new Vector3(-1, 0, -3);
+            Commands.Run("wait 1");
             Assert.DoesNotContain("ButtonPick", Commands.Run("show PlayerControls"));
             Commands.Run("tap ButtonInventory");
             Commands.Run("tap GridBackpack/0");
