@@ -231,6 +231,14 @@ namespace Start
             {
                 Describe(root, 0, sb);
             }
+            // With no name, also the labels the scripts' OnGUI draws over the canvases.
+            if (name == null)
+            {
+                foreach (string label in EngineHost.GuiLabels)
+                {
+                    sb.Append("OnGUI \"").Append(label).Append("\"\n");
+                }
+            }
             return sb.ToString().TrimEnd('\n');
         }
 

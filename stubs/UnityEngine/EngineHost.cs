@@ -25,6 +25,11 @@ namespace UnityEngine
         // Called once a frame after the fixed step, before Start and Update (the start feeds input here).
         public static event Action BeforeUpdate;
         public static event Action AfterFrame;
+        // What the scripts' OnGUI labelled in the last frame.
+        public static IReadOnlyList<string> GuiLabels
+        {
+            get { return GUI.labels; }
+        }
 
         class Invocation
         {
@@ -110,6 +115,9 @@ namespace UnityEngine
             Lifecycle.CallAll("Update", false);
             Coroutines.ResumeDue(false);
             RunInvokes();
+            // OnGUI once a frame (no Update work: the flag only skips the engine's own updates).
+            GUI.labels.Clear();
+            Lifecycle.CallAll("OnGUI", true);
             Coroutines.ResumeDue(true);
             EndFrame();
             AfterFrame?.Invoke();
@@ -162,6 +170,7 @@ namespace UnityEngine
             pendingScene = null;
             buildDepth = 0;
             Errors.Clear();
+            GUI.labels.Clear();
             QuitRequested = false;
             ActiveScene = "";
             BeforeUpdate = null;

@@ -62,7 +62,7 @@ namespace UnityEngine
                 }
                 for (Transform t = transformValue; t != null; t = t.parentValue)
                 {
-                    if (!t.gameObject.activeSelfValue)
+                    if (!t.gameObject.activeSelfValue || t.gameObject.isAsset)
                     {
                         return false;
                     }

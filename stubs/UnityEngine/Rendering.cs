@@ -238,6 +238,11 @@ namespace UnityEngine
             offsets[name] = value;
             properties.Add(name);
         }
+
+        public Vector2 GetTextureOffset(string name)
+        {
+            return offsets.TryGetValue(name, out Vector2 value) ? value : Vector2.zero;
+        }
     }
 
     public class Mesh : Object
@@ -566,8 +571,12 @@ namespace UnityEngine
 
     public static class GUI
     {
+        // The labels OnGUI gave this frame (EngineHost.GuiLabels); nothing is drawn.
+        internal static readonly List<string> labels = new List<string>();
+
         public static void Label(Rect position, string text, GUIStyle style)
         {
+            labels.Add(text);
         }
     }
 
