@@ -18,10 +18,8 @@ namespace Start
             speech.untriggerTimer = 60;
             Zone("TerritoryShore", null, new Vector3(123, 1, 131), new Vector3(4, 2, 6)).AddComponent<CTerritoryTrigger>().territoryText = "Lake Shore";
 
-            // Nothing in the game hides these two popups (CWorld hides the saving message, and a
-            // note has its close button).
+            // Nothing in the game hides the territory banner.
             gm.territoryTextObject.AddComponent<CAutoDeactivate>().timer = 3;
-            gm.questInfoMessageObject.AddComponent<CAutoDeactivate>().timer = 3;
 
             Ruins();
 
