@@ -175,6 +175,8 @@ public class CGatherableObject : CWorldObjectBase
 
 					if(canRegrow)
 						StartCoroutine(Grow(0));
+					// Leftover damage has no chunk left to break.
+					break;
 				}
 			}
 		}
