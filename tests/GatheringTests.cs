@@ -104,6 +104,8 @@ namespace Tests
         {
             TakeTheAxeTo("1");
             InHand.durabilityCurrent = 10;
+            // The shore's speech zone on the way has had its say.
+            Commands.Run("wait 3");
             Attack();
             Assert.Equal(" ЧТО ТО СЛОМАЛОСЬ ", Find<Text>("SpeechText").text);
             Assert.Equal(0, InHand.id);
