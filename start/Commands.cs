@@ -79,7 +79,7 @@ namespace Start
             GameObject go = Find(name);
             if (!IsUi(go))
             {
-                return TapWorld(go);
+                return TapWorld(NearestToPlayer(go));
             }
             Selectable selectable = go.GetComponent<Selectable>();
             if (selectable && !selectable.interactable)
@@ -94,6 +94,21 @@ namespace Start
                 ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
             });
             return "tapped " + name;
+        }
+
+        // World objects share names (clones): the one of that name nearest the player.
+        static GameObject NearestToPlayer(GameObject go)
+        {
+            GameObject player = GameObject.FindWithTag("Player");
+            if (!player)
+            {
+                return go;
+            }
+            Vector3 at = player.transform.position;
+            return EngineHost.SceneObjects()
+                .Where(g => g.name == go.name && g.activeInHierarchy && !IsUi(g))
+                .OrderBy(g => Vector3.Distance(at, g.transform.position))
+                .First();
         }
 
         // A world tap: the mouse goes to the object's screen point, down one frame, up the next.
@@ -277,7 +292,7 @@ namespace Start
             }
         }
 
-        // The player's position, then each world object within the radius.
+        // The player's and the camera's positions, then each world object within the radius.
         public static string Near(float radius)
         {
             GameObject player = GameObject.FindWithTag("Player");
@@ -287,6 +302,10 @@ namespace Start
             }
             Vector3 at = player.transform.position;
             StringBuilder sb = new StringBuilder("player at " + at + "\n");
+            if (Camera.main)
+            {
+                sb.Append("camera at ").Append(Camera.main.transform.position).Append('\n');
+            }
             foreach (GameObject go in EngineHost.SceneObjects().ToList())
             {
                 if (!go.activeInHierarchy || IsUi(go) || go.transform.root == player.transform || !go.GetComponent<Collider>())
