@@ -53,9 +53,16 @@ namespace Start
             return float.Parse(s, CultureInfo.InvariantCulture);
         }
 
+        // NAME, or PARENT/CHILD for the first child of that name (cells of a grid share one name).
         static GameObject Find(string name)
         {
-            GameObject go = GameObject.Find(name);
+            string[] path = name.Split('/');
+            GameObject go = GameObject.Find(path[0]);
+            if (go && path.Length > 1)
+            {
+                Transform child = go.transform.Find(path[1]);
+                go = child && child.gameObject.activeInHierarchy ? child.gameObject : null;
+            }
             if (!go)
             {
                 throw new ArgumentException("no active object named " + name);
@@ -199,10 +206,11 @@ namespace Start
             }
             heldSticks.Remove(name);
             GameObject go = Find(name);
+            // As Unity's input module: the pointer goes up, then the drag ends.
             UiFrame(() =>
             {
-                ExecuteEvents.Execute(go, data, ExecuteEvents.endDragHandler);
                 ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
+                ExecuteEvents.Execute(go, data, ExecuteEvents.endDragHandler);
             });
             return "released " + name;
         }

@@ -1,4 +1,6 @@
-// The game scene's part for fighting (melee, guns, the player's health and death).
+// The game scene's part for fighting (melee, guns, the player's health and death): the weapon
+// button, the pistol's muzzle (CGun), the bullet, and by the player's start a zombie to hit and
+// a pistol and a round.
 using UnityEngine;
 
 namespace Start
@@ -7,6 +9,89 @@ namespace Start
     {
         public static void Build(CGameManager gm)
         {
+            ZPlayerInteraction interaction = gm.playerInteraction;
+            Ui.Button(gm.playerControlUI.transform, "ButtonWeapon", interaction.CycleWeaponType, "Weapon");
+            interaction.defaultProjectile = Bullet();
+            PistolMuzzle(Prefabs.Get("PistolHand"));
+
+            // The zombie to the player's left; the pistol and the round a step beyond the pick
+            // button's reach, by the shore.
+            GameObject[] placed = { Zombie(), Object.Instantiate(Prefabs.Get("Pistol")), Object.Instantiate(Prefabs.Get("Ammo")) };
+            Vector3[] offsets = { new Vector3(-2.5f, 0, -0.5f), new Vector3(2.9f, 0, -2.9f), new Vector3(3.1f, 0, -2.7f) };
+            foreach (GameObject go in placed)
+            {
+                go.SetActive(false);
+            }
+            // The world puts the player on land a frame after the scene loads; they wake there.
+            System.Action place = null;
+            place = () =>
+            {
+                if (gm.world.worldSize == 0)
+                {
+                    return;
+                }
+                EngineHost.AfterFrame -= place;
+                for (int i = 0; i < placed.Length; i++)
+                {
+                    placed[i].transform.position = gm.playerObject.transform.position + offsets[i];
+                    placed[i].SetActive(true);
+                }
+            };
+            EngineHost.AfterFrame += place;
+        }
+
+        // CProjectile moves itself and hits what its trigger meets on layers 11, 12 and 19.
+        static GameObject Bullet()
+        {
+            GameObject root = new GameObject("Bullet");
+            root.layer = LayerMask.NameToLayer("Ignore Raycast");
+            root.AddComponent<Rigidbody>().isKinematic = true;
+            SphereCollider ball = root.AddComponent<SphereCollider>();
+            ball.radius = 0.1f;
+            ball.isTrigger = true;
+            GameObject hit = new GameObject("BulletHit", typeof(ParticleSystem));
+            hit.transform.SetParent(root.transform, false);
+            root.AddComponent<CProjectile>().particles = hit.GetComponent<ParticleSystem>();
+            EngineHost.MakePrefab(root);
+            Resources.Register(root.name, root);
+            return root;
+        }
+
+        // The flash, its light and the bullet's start, ahead of the hand and clear of the player.
+        static void PistolMuzzle(GameObject hand)
+        {
+            CGun gun = hand.AddComponent<CGun>();
+            GameObject muzzle = new GameObject("PistolMuzzle", typeof(ParticleSystem));
+            muzzle.transform.SetParent(hand.transform, false);
+            muzzle.transform.localPosition = new Vector3(0, 0, 0.6f);
+            gun.shootEffect = muzzle.GetComponent<ParticleSystem>();
+            gun.bulletPosition = muzzle.transform;
+            gun.shootLight = new GameObject("PistolFlash", typeof(Light));
+            gun.shootLight.transform.SetParent(muzzle.transform, false);
+            gun.shootLight.SetActive(false);
+        }
+
+        // An enemy to hit; its own behaviour is the creatures' part.
+        static GameObject Zombie()
+        {
+            GameObject root = new GameObject("Zombie");
+            root.layer = LayerMask.NameToLayer("Attackable");
+            root.AddComponent<CapsuleCollider>().center = new Vector3(0, 1, 0);
+            root.AddComponent<UnityEngine.AI.NavMeshAgent>();
+            Animator animator = root.AddComponent<Animator>();
+            GameObject stun = new GameObject("ZombieStun");
+            stun.transform.SetParent(root.transform, false);
+            CAIZombie zombie = root.AddComponent<CAIZombie>();
+            zombie.enemyName = "Zombie";
+            zombie.parameters.health = 100;
+            zombie.animController = animator;
+            zombie.graphicModels = new[] { Prefabs.Model(root.transform, "ZombieModel") };
+            zombie.stunStatusObject = stun;
+            // Sideways from its line of sight, for the small and the wide view cone.
+            zombie.ViewConeSmall = new Vector3(3, 0, 0);
+            zombie.ViewConeWide = new Vector3(8, 0, 0);
+            zombie.floatingTextColorHealth = Color.red;
+            return root;
         }
     }
 }
