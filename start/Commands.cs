@@ -222,10 +222,11 @@ namespace Start
             }
             heldSticks.Remove(name);
             GameObject go = Find(name);
+            // As Unity's input module: the pointer goes up, then the drag ends.
             UiFrame(() =>
             {
-                ExecuteEvents.Execute(go, data, ExecuteEvents.endDragHandler);
                 ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
+                ExecuteEvents.Execute(go, data, ExecuteEvents.endDragHandler);
             });
             return "released " + name;
         }
