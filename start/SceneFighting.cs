@@ -1,6 +1,5 @@
 // The game scene's part for fighting (melee, guns, the player's health and death): the weapon
-// button, the pistol's muzzle (CGun), the bullet, and by the player's start a zombie to hit and
-// a pistol and a round.
+// button, the pistol's muzzle (CGun), the bullet, and a zombie to hit.
 using UnityEngine;
 
 namespace Start
@@ -14,30 +13,9 @@ namespace Start
             interaction.defaultProjectile = Bullet();
             PistolMuzzle(Prefabs.Get("PistolHand"));
 
-            // The zombie to the player's left; the pistol and the round a step beyond the pick
-            // button's reach, by the shore.
-            GameObject[] placed = { Zombie(), Object.Instantiate(Prefabs.Get("Pistol")), Object.Instantiate(Prefabs.Get("Ammo")) };
-            Vector3[] offsets = { new Vector3(-2.5f, 0, -0.5f), new Vector3(2.9f, 0, -2.9f), new Vector3(3.1f, 0, -2.7f) };
-            foreach (GameObject go in placed)
-            {
-                go.SetActive(false);
-            }
-            // The world puts the player on land a frame after the scene loads; they wake there.
-            System.Action place = null;
-            place = () =>
-            {
-                if (gm.world.worldSize == 0)
-                {
-                    return;
-                }
-                EngineHost.AfterFrame -= place;
-                for (int i = 0; i < placed.Length; i++)
-                {
-                    placed[i].transform.position = gm.playerObject.transform.position + offsets[i];
-                    placed[i].SetActive(true);
-                }
-            };
-            EngineHost.AfterFrame += place;
+            // An enemy to hit, as a prefab that the creatures and the tests bring into the world.
+            GameObject zombie = EngineHost.MakePrefab(Zombie());
+            Resources.Register(zombie.name, zombie);
         }
 
         // CProjectile moves itself and hits what its trigger meets on layers 11, 12 and 19.

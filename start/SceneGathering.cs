@@ -39,8 +39,8 @@ namespace Start
             zone.size = new Vector3(20, 2, 20);
             zone.isTrigger = true;
             shore.AddComponent<CTriggerObjectActivator>().objectsToActivate.Add(bush);
-            Place("Axe", "ShoreAxe", new Vector3(133, 0, 128.5f));
-            Place("Torch", "ShoreTorch", new Vector3(131, 0, 128));
+            Place("Axe", "ShoreAxe", new Vector3(132, 0, 137));
+            Place("Torch", "ShoreTorch", new Vector3(134, 0, 136));
 
             // Each fuel tick burns a piece of wood: every 10 s here, every 5 s in the pot and the furnace.
             GameObject fire = Place("Campfire", "ShoreCampfire", new Vector3(124, 0, 136));

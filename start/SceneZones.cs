@@ -89,10 +89,6 @@ namespace Start
             glow.graphicObject = pickable.graphicObject;
             glow.nearPlayerXRayColor = new Color(1f, 0.85f, 0.3f);
             glow.awayFromPlayerXRayColor = new Color(0.4f, 0.4f, 0.5f);
-            // CollectItem looks for it on the pickup's root; it turns and bobs the model.
-            ItemShowcaseRotation showcase = relic.AddComponent<ItemShowcaseRotation>();
-            showcase.objectForRotation = pickable.graphicObject;
-            showcase.pointB = new Vector3(0, 0.3f, 0);
 
             CTriggerObjectActivator steppedIn = Zone("RuinsZone", r, new Vector3(0, 1, 0), new Vector3(6, 2, 6)).AddComponent<CTriggerObjectActivator>();
             steppedIn.timer = 1;

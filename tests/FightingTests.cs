@@ -12,7 +12,20 @@ namespace Tests
     {
         static CAIZombie Zombie
         {
-            get { return Find<CAIZombie>("Zombie"); }
+            get { return Find<CAIZombie>("Zombie(Clone)"); }
+        }
+
+        // A new game with the zombie to the player's left, the pistol and a round a step beyond
+        // the pick button's reach.
+        static void NewGameBesideTheZombie()
+        {
+            NewGameWithControls();
+            string[] names = { "Zombie", "Pistol", "Ammo" };
+            Vector3[] offsets = { new Vector3(-2.5f, 0, -0.5f), new Vector3(2.9f, 0, -2.9f), new Vector3(3.1f, 0, -2.7f) };
+            for (int i = 0; i < names.Length; i++)
+            {
+                Object.Instantiate(Resources.Load<GameObject>(names[i])).transform.position = Player.position + offsets[i];
+            }
         }
 
         static CPlayerStats Stats
@@ -44,7 +57,7 @@ namespace Tests
         [Fact]
         public void AChargedHitDoesMoreThanATapOfTheAttackButton()
         {
-            NewGameWithControls();
+            NewGameBesideTheZombie();
             // Aimed at the zombie: bare hands fill the arrow at once, twice their 8.
             Commands.Run(AimWest);
             Commands.Run("wait 0.5");
@@ -64,7 +77,7 @@ namespace Tests
         [Fact]
         public void ACrouchedHitOnAnUnawareZombieDoesFourTimesTheDamage()
         {
-            NewGameWithControls();
+            NewGameBesideTheZombie();
             Commands.Run("tap ButtonWalk");
             Commands.Run("tap ButtonWalk");
             Assert.Equal("button_crouch", Find<Image>("ButtonWalk").sprite.name);
@@ -86,7 +99,7 @@ namespace Tests
         [Fact]
         public void APistolShotUsesARoundAndHurtsWhatItHitsThenItIsOutOfAmmo()
         {
-            NewGameWithControls();
+            NewGameBesideTheZombie();
             PickUpThePistol();
             Assert.True(GameObject.Find("PistolHand(Clone)"));
             BITemContainer backpack = Manager.playerInventory.inventoryBackpack;
@@ -111,7 +124,7 @@ namespace Tests
         [Fact]
         public void AShotThatMissesStillAlarmsTheZombie()
         {
-            NewGameWithControls();
+            NewGameBesideTheZombie();
             PickUpThePistol();
             // Aimed east, away from it: the shot comes 0.2 s after the release, the alarm with
             // the end of the flash.
@@ -130,7 +143,7 @@ namespace Tests
         [Fact]
         public void TheWeaponButtonCyclesMeleeAndTheGunTypes()
         {
-            NewGameWithControls();
+            NewGameBesideTheZombie();
             ZPlayerInteraction interaction = Manager.playerInteraction;
             Commands.Run("tap ButtonWeapon");
             Assert.Equal(ZPlayerWeaponType.gunsimple, interaction.currentWeaponType);
@@ -145,7 +158,7 @@ namespace Tests
         [Fact]
         public void AHitDrainsTheHealthBarOverTime()
         {
-            NewGameWithControls();
+            NewGameBesideTheZombie();
             Player.gameObject.SendMessage("TakeDamage", new CDamage(20, Zombie.gameObject));
             Commands.Run("wait 0.02");
             Assert.Equal("- 20 HP", Find<Text>("TextDamage").text);
@@ -163,7 +176,7 @@ namespace Tests
         [Fact]
         public void HungerCostsHealthAndThePlayerSaysSo()
         {
-            NewGameWithControls();
+            NewGameBesideTheZombie();
             // A second a tick: food 1, water 0.5.
             float food = Stats.parameters.foodCurrent;
             float water = Stats.parameters.waterCurrent;
@@ -183,7 +196,7 @@ namespace Tests
         [Fact]
         public void EatingAnAppleRestoresFoodAndWater()
         {
-            NewGameWithControls();
+            NewGameBesideTheZombie();
             Commands.Run("wait 20");
             float food = Stats.parameters.foodCurrent;
             float water = Stats.parameters.waterCurrent;
@@ -201,7 +214,7 @@ namespace Tests
         [Fact]
         public void AtNoHealthThePlayerIsLockedTheSaveGoesAndTheDeathScreenFollows()
         {
-            NewGameWithControls();
+            NewGameBesideTheZombie();
             World.QuickSave();
             Assert.True(File.Exists(SavePath));
             Stats.parameters.healthCurrent = 10;

@@ -254,7 +254,7 @@ namespace Tests
         {
             NewGameWithControls();
             // Away from the sign by the start, with nothing else in reach.
-            Player.position += new Vector3(1, 0, 5.5f);
+            Player.position += new Vector3(0, 0, -6);
             Commands.Run("wait 1");
             Assert.DoesNotContain("ButtonPick", Commands.Run("show PlayerControls"));
             Commands.Run("tap ButtonInventory");

@@ -116,6 +116,9 @@ namespace Tests
         public void ThePickButtonUsesABushInReachThenCollectsItsApples()
         {
             NewGameWithControls();
+            // Away from the sign by the start, with nothing else in reach.
+            Player.position += new Vector3(0, 0, -6);
+            Commands.Run("wait 1");
             Assert.DoesNotContain("ButtonPick", Commands.Run("show PlayerControls"));
             GameObject bush = PlaceBeside("Bush", -2, 0.5f);
             Commands.Run("wait 0.4");
