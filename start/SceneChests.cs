@@ -8,7 +8,7 @@ namespace Start
     public static class SceneChests
     {
         public static readonly Vector3 ShoreChest = new Vector3(125, 0, 127);
-        public static readonly Vector3 LockedChest = new Vector3(119, 0, 123);
+        public static readonly Vector3 LockedChest = new Vector3(113, 0, 122);
 
         public static void Build(CGameManager gm)
         {

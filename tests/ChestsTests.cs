@@ -83,9 +83,9 @@ namespace Tests
             Assert.Contains("openChest (125.00, 2.00, 127.00)", Commands.Run("near 4"));
 
             // On to the locked chest: its pick-lock button instead.
-            Walk("-0.84", "-0.54", 2);
+            Walk("-0.9", "-0.43", 3.15f);
             string near = Commands.Run("near 4");
-            Assert.Contains("picklockChest (119.00, 2.00, 123.00)", near);
+            Assert.Contains("picklockChest (113.00, 2.00, 122.00)", near);
             Assert.DoesNotContain("openChest", near);
 
             Walk("0", "1", 1.5f);
@@ -110,8 +110,8 @@ namespace Tests
             Commands.Run("tap ButtonCloseContainer");
 
             // Away and back, the chest holds what was left.
-            Walk("0", "1", 1);
-            Walk("0", "-1", 1);
+            Walk("1", "0", 1);
+            Walk("-1", "0", 1);
             Commands.Run("tap openChest");
             Assert.Contains("CellContents sprite=cell_empty", Commands.Run("show GridContainer/0"));
             Assert.Contains("CellContents sprite=item_lockpick\n  CellCounter \"3\"", Commands.Run("show GridContainer/2"));
@@ -168,7 +168,7 @@ namespace Tests
             Assert.DoesNotContain("PanelLockPick", Commands.Run("show"));
             Assert.Contains("ButtonWalk", Commands.Run("show PlayerControls"));
             string near = Commands.Run("near 4");
-            Assert.Contains("openChest (119.00, 2.00, 123.00)", near);
+            Assert.Contains("openChest (113.00, 2.00, 122.00)", near);
             Assert.DoesNotContain("picklockChest", near);
 
             Commands.Run("tap openChest");
