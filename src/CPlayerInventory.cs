@@ -831,9 +831,8 @@ public void OpenInventoryContainer()
             return;
         }
 
-        // Index 0 is excluded by the strict greater-than, so a building in the first backpack cell
-        // cannot be placed from here.
-        if (uiBuildingInventoryBackpackUI.currentSelectionAlt > 0 && inventoryBackpack.Content[uiBuildingInventoryBackpackUI.currentSelectionAlt].count > 0 && inventoryBackpack.Content[uiBuildingInventoryBackpackUI.currentSelectionAlt].itemType == EBIItemType.Building)
+        // Index 0 is the first backpack slot (-1 is no selection).
+        if (uiBuildingInventoryBackpackUI.currentSelectionAlt >= 0 && inventoryBackpack.Content[uiBuildingInventoryBackpackUI.currentSelectionAlt].count > 0 && inventoryBackpack.Content[uiBuildingInventoryBackpackUI.currentSelectionAlt].itemType == EBIItemType.Building)
         {
             int itemId = inventoryBackpack.Content[uiBuildingInventoryBackpackUI.currentSelectionAlt].id;
             // A copy is taken so setting count to 1 below removes one unit from the stack instead
@@ -884,8 +883,8 @@ public void OpenInventoryContainer()
             return;
         }
 
-        // As in the backpack path, selection 0 is skipped by the strict comparison.
-        if (uiPlacementRecepies.currentSelectionAlt > 0)
+        // As in the backpack path, selection 0 is the first slot.
+        if (uiPlacementRecepies.currentSelectionAlt >= 0)
         {
             if (
                 inventoryRecepies.Content[uiPlacementRecepies.currentSelectionAlt].itemType == EBIItemType.Building ||

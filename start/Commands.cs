@@ -26,7 +26,7 @@ namespace Start
             string result;
             switch (p[0])
             {
-                case "tap": result = Tap(p[1]); break;
+                case "tap": result = p.Length > 3 ? TapWorld(Find(p[1]), new Vector3(Number(p[2]), 0, Number(p[3]))) : Tap(p[1]); break;
                 case "set": result = Set(p[1], p[2]); break;
                 case "drag": result = Drag(p[1], p[2]); break;
                 case "stick": result = Stick(p[1], Number(p[2]), Number(p[3])); break;
@@ -76,9 +76,22 @@ namespace Start
             return go.transform is RectTransform;
         }
 
+        // A world object's point: its collider's centre, else its position.
+        static Vector3 WorldPoint(GameObject go)
+        {
+            Collider collider = go.GetComponentInChildren<Collider>();
+            return collider ? collider.bounds.center : go.transform.position;
+        }
+
+        // A UI object's own position; a world object's through the main camera.
+        static Vector2 ScreenPoint(GameObject go)
+        {
+            return IsUi(go) ? (Vector2)go.transform.position : (Vector2)Camera.main.WorldToScreenPoint(WorldPoint(go));
+        }
+
         static PointerEventData Pointer(GameObject go)
         {
-            Vector2 at = go.transform.position;
+            Vector2 at = ScreenPoint(go);
             return new PointerEventData(EventSystem.current) { position = at, pressPosition = at };
         }
 
@@ -104,17 +117,16 @@ namespace Start
             return "tapped " + name;
         }
 
-        // A world tap: the mouse goes to the object's screen point, down one frame, up the next.
-        static string TapWorld(GameObject go)
+        // A world tap: the mouse goes to the object's screen point (its point moved by x, z in the
+        // world, if given), down one frame, up the next.
+        static string TapWorld(GameObject go, Vector3 offset = default)
         {
             Camera cam = Camera.main;
             if (!cam)
             {
                 throw new ArgumentException("no main camera to tap " + go.name + " through");
             }
-            Collider collider = go.GetComponentInChildren<Collider>();
-            Vector3 at = collider ? collider.bounds.center : go.transform.position;
-            Input.SetMousePosition(cam.WorldToScreenPoint(at));
+            Input.SetMousePosition(cam.WorldToScreenPoint(WorldPoint(go) + offset));
             SetPointerOverUi(false);
             Input.PressMouseButtonNextFrame(0);
             EngineHost.Step();
@@ -167,7 +179,7 @@ namespace Start
             {
                 ExecuteEvents.Execute(source, data, ExecuteEvents.beginDragHandler);
                 data.dragging = true;
-                data.position = target.transform.position;
+                data.position = ScreenPoint(target);
                 Input.SetMousePosition(data.position);
                 ExecuteEvents.Execute(source, data, ExecuteEvents.dragHandler);
                 ExecuteEvents.Execute(target, data, ExecuteEvents.dropHandler);
@@ -324,12 +336,13 @@ namespace Start
             return sb.ToString().TrimEnd('\n');
         }
 
-        // A script's health field, or its parameters' health, where it has one.
+        // A script's parameters' health (a building's health field is its full health), or its
+        // health field, where it has one.
         static string Health(GameObject go)
         {
             foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
             {
-                object value = FieldValue(script, "health") ?? FieldValue(FieldValue(script, "parameters"), "health");
+                object value = FieldValue(FieldValue(script, "parameters"), "health") ?? FieldValue(script, "health");
                 if (value != null)
                 {
                     return Convert.ToString(value, CultureInfo.InvariantCulture);
