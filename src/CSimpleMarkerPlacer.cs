@@ -16,7 +16,7 @@ public class CSimpleMarkerPlacer : MonoBehaviour
     {
         CGameManager gameManager = GameObject.Find("GAMEMANAGER").GetComponent<CGameManager>();
         GameObject marker = gameManager.mapDrawer.AddMarker(markerId, gameObject);
-        markerText = marker.GetComponentInChildren<Text>();
+        markerText = marker.GetComponentInChildren<Text>(true);
     }
 
     public void SetMarkerText(string text)

@@ -61,7 +61,7 @@ namespace UnityEngine.AI
     }
 
     // Moves in a straight line at speed each frame, stops at the destination or stoppingDistance,
-    // and faces the way it moves (turning about y only).
+    // and faces the way it moves (turning about y only). The mesh is flat: it keeps its height.
     public class NavMeshAgent : Behaviour
     {
         public float speed = 3.5f;
@@ -117,7 +117,7 @@ namespace UnityEngine.AI
 
         public bool SetDestination(Vector3 target)
         {
-            this.target = target;
+            this.target = new Vector3(target.x, transform.position.y, target.z);
             pathSet = true;
             return true;
         }

@@ -90,12 +90,8 @@ namespace UnityEngine
     {
         static readonly object Skip = new object();
 
-        internal static Transform RootTransform(Object clone)
-        {
-            return clone is GameObject go ? go.transform : (clone as Component)?.transform;
-        }
-
-        internal static Object Instantiate(Object original, Transform parent)
+        // A position and rotation given are in place before the clone wakes, as in Unity.
+        internal static Object Instantiate(Object original, Transform parent, Vector3? position = null, Quaternion? rotation = null)
         {
             if (!original)
             {
@@ -134,8 +130,8 @@ namespace UnityEngine
             }
             else
             {
-                rt.localPosition = source.transform.position;
-                rt.localRotation = source.transform.rotation;
+                rt.localPosition = position ?? source.transform.position;
+                rt.localRotation = rotation ?? source.transform.rotation;
             }
             if (!EngineHost.Building && root.activeInHierarchy)
             {

@@ -76,14 +76,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            T clone = (T)Cloner.Instantiate(original, null);
-            Transform t = Cloner.RootTransform(clone);
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return clone;
+            return (T)Cloner.Instantiate(original, null, position, rotation);
         }
 
         public static void Destroy(Object obj)
