@@ -1,5 +1,5 @@
 // The game scene's part for fighting (melee, guns, the player's health and death): the weapon
-// button, the pistol's muzzle (CGun), the bullet, and a zombie to hit.
+// button, the pistol's muzzle (CGun) and the bullet.
 using UnityEngine;
 
 namespace Start
@@ -13,9 +13,6 @@ namespace Start
             interaction.defaultProjectile = Bullet();
             PistolMuzzle(Prefabs.Get("PistolHand"));
 
-            // An enemy to hit, as a prefab that the creatures and the tests bring into the world.
-            GameObject zombie = EngineHost.MakePrefab(Zombie());
-            Resources.Register(zombie.name, zombie);
         }
 
         // CProjectile moves itself and hits what its trigger meets on layers 11, 12 and 19.
@@ -47,29 +44,6 @@ namespace Start
             gun.shootLight = new GameObject("PistolFlash", typeof(Light));
             gun.shootLight.transform.SetParent(muzzle.transform, false);
             gun.shootLight.SetActive(false);
-        }
-
-        // An enemy to hit; its own behaviour is the creatures' part.
-        static GameObject Zombie()
-        {
-            GameObject root = new GameObject("Zombie");
-            root.layer = LayerMask.NameToLayer("Attackable");
-            root.AddComponent<CapsuleCollider>().center = new Vector3(0, 1, 0);
-            root.AddComponent<UnityEngine.AI.NavMeshAgent>();
-            Animator animator = root.AddComponent<Animator>();
-            GameObject stun = new GameObject("ZombieStun");
-            stun.transform.SetParent(root.transform, false);
-            CAIZombie zombie = root.AddComponent<CAIZombie>();
-            zombie.enemyName = "Zombie";
-            zombie.parameters.health = 100;
-            zombie.animController = animator;
-            zombie.graphicModels = new[] { Prefabs.Model(root.transform, "ZombieModel") };
-            zombie.stunStatusObject = stun;
-            // Sideways from its line of sight, for the small and the wide view cone.
-            zombie.ViewConeSmall = new Vector3(3, 0, 0);
-            zombie.ViewConeWide = new Vector3(8, 0, 0);
-            zombie.floatingTextColorHealth = Color.red;
-            return root;
         }
     }
 }

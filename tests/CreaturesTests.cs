@@ -15,8 +15,13 @@ namespace Tests
         }
 
         // A creature from its prefab, put beside the player facing them, as a spawn would.
+        const int Seed = 6;
+
         static T Bring<T>(string prefab, Vector3 offset) where T : Component
         {
+            // A creature draws its speed and its roams at random: the same draws whatever the
+            // scene drew before.
+            Random.InitState(Seed);
             GameObject go = Object.Instantiate(Prefabs.Get(prefab), Player.position + offset, Quaternion.LookRotation(-offset));
             return go.GetComponent<T>();
         }
@@ -24,6 +29,7 @@ namespace Tests
         // The player put on a creature's ground, as a loaded save would: it wakes at the next step.
         static Transform WakeAt(Vector3 playerAt, string creature)
         {
+            Random.InitState(Seed);
             Player.position = playerAt;
             Commands.Run("wait 0.1");
             return GameObject.Find(creature).transform;
@@ -133,6 +139,9 @@ namespace Tests
         public void AZombieAtThePlayersOldSpotHitsTheSpikeWallTheyWentPastAndIsHurtBack()
         {
             NewGameWithControls();
+            // On open grass, clear of the shore's buildings.
+            Player.position = new Vector3(114, 0, 128);
+            Commands.Run("wait 1");
             CBuildableItem wall = Object.Instantiate(Prefabs.Get("SpikeWall"), Player.position + new Vector3(0.4f, 0, 0), Quaternion.identity).GetComponent<CBuildableItem>();
             CAIZombie zombie = Bring<CAIZombie>("Zombie", new Vector3(-3, 0, 0));
             zombie.ForceTarget(Player.gameObject);
