@@ -71,11 +71,6 @@ namespace UnityEngine
             return owner.GetComponentsInChildren<T>(includeInactive);
         }
 
-        public bool CompareTag(string tagName)
-        {
-            return owner.tag == tagName;
-        }
-
         public void SendMessage(string methodName)
         {
             owner.SendMessage(methodName);
@@ -160,11 +155,6 @@ namespace UnityEngine
             EngineHost.ScheduleInvoke(this, methodName, time);
         }
 
-        public void CancelInvoke()
-        {
-            EngineHost.CancelInvokes(this);
-        }
-
         public static void print(object message)
         {
             Debug.Log(message);
@@ -191,10 +181,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 }

@@ -278,11 +278,6 @@ namespace UnityEngine
             invokes.Add(new Invocation { owner = owner, method = method, time = Time.time + time, frame = Time.frameCount });
         }
 
-        internal static void CancelInvokes(MonoBehaviour owner)
-        {
-            invokes.RemoveAll(i => ReferenceEquals(i.owner, owner));
-        }
-
         static void RunInvokes()
         {
             foreach (Invocation i in invokes.Where(i => i.frame < Time.frameCount && i.time <= Time.time + 0.0001f).ToList())

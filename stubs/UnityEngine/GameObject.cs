@@ -214,11 +214,6 @@ namespace UnityEngine
             Messages.Send(this, methodName, value, true, options == SendMessageOptions.RequireReceiver);
         }
 
-        public bool CompareTag(string tagName)
-        {
-            return tag == tagName;
-        }
-
         public static GameObject Find(string name)
         {
             foreach (GameObject go in EngineHost.SceneObjects())
