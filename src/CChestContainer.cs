@@ -57,6 +57,8 @@ public class CChestContainer : CWorldObjectBase {
 	{
 		// The saved armed flag stores the locked state.
 		locked = parameters.armed;
+		// Campfires and furnaces catch up on burns from here: the time the station came into the world.
+		parameters.time = Time.time;
 
 		if (!gameManager)
 		gameManager = GameObject.Find("GAMEMANAGER").GetComponent<CGameManager>();

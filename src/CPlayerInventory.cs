@@ -920,18 +920,8 @@ public void OpenInventoryContainer()
                     }
                 }
 
-                // Ingredients are taken before the surface and marker checks, so a failed
-                // placement still consumes them.
                 if (canCraft)
                 {
-                    for (int j = 0; j < selectedRecipeIngridients.Length; j++)
-                    {
-
-                        BIItem ingridient = collection.GetItemById(selectedRecipeIngridients[j].id);
-                        ingridient.count = selectedRecipeIngridients[j].count;
-                        inventoryBackpack.TakeItem(ingridient);
-                    }
-
                     BIItem itemToPlace = collection.GetItemById(selectedRecipe.idCraft);
                     itemToPlace.count = 1;
 
@@ -949,6 +939,14 @@ public void OpenInventoryContainer()
 
                     if (canBePlaced && !buildingMarker.isBlocked)
                     {
+                        for (int j = 0; j < selectedRecipeIngridients.Length; j++)
+                        {
+
+                            BIItem ingridient = collection.GetItemById(selectedRecipeIngridients[j].id);
+                            ingridient.count = selectedRecipeIngridients[j].count;
+                            inventoryBackpack.TakeItem(ingridient);
+                        }
+
                         // Objects flagged as not saved on the map are instantiated directly rather
                         // than registered with the world.
                         if (noNeedToSave)
@@ -1152,6 +1150,8 @@ public void OpenInventoryContainer()
 
     public void UseItemInBackpack(RectTransform re)
     {
+        // On the quest-items tab the grid shows inventoryQuest: its selection is no backpack item.
+        if (biUIInventoryBackpack.itemContainer != inventoryBackpack) return;
         BIItem itm = new BIItem();
         itm.CopyValuesFrom(inventoryBackpack.GetSelectedItem());
 
@@ -1285,6 +1285,8 @@ public void OpenInventoryContainer()
 
     public void DropItemFromBackpack()
     {
+        // On the quest-items tab the grid shows inventoryQuest: its selection is no backpack item.
+        if (biUIInventoryBackpack.itemContainer != inventoryBackpack) return;
         BIItem itm = new BIItem();
         itm.CopyValuesFrom(inventoryBackpack.GetSelectedItem());
 
@@ -1323,6 +1325,8 @@ public void OpenInventoryContainer()
 
     public void DestroyItemFromBackpack()
     {
+        // On the quest-items tab the grid shows inventoryQuest: its selection is no backpack item.
+        if (biUIInventoryBackpack.itemContainer != inventoryBackpack) return;
         BIItem itm = new BIItem();
         itm.CopyValuesFrom(inventoryBackpack.GetSelectedItem());
 

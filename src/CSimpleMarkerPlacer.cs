@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,9 +13,13 @@ public class CSimpleMarkerPlacer : MonoBehaviour
 
     private Text markerText;
 
-    void Start()
+    IEnumerator Start()
     {
         CGameManager gameManager = GameObject.Find("GAMEMANAGER").GetComponent<CGameManager>();
+        // The map's arrow takes markers[1] as the player's: CWorld adds it when the world starts
+        // and the loading screen goes, so this marker waits until then.
+        while (gameManager.uiLoadingScreen.activeSelf)
+            yield return null;
         GameObject marker = gameManager.mapDrawer.AddMarker(markerId, gameObject);
         markerText = marker.GetComponentInChildren<Text>(true);
     }

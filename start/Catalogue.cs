@@ -26,6 +26,7 @@ namespace Start
         public const int SpikeWall = 22;
         public const int Note = 30;
         public const int Amulet = 40;
+        public const int KnifeRecipe = 108;
 
         // The recipes a new game knows (the knife's, 108, is learned from a recipe item).
         public static readonly int[] StartRecipes = { 101, 102, 103, 104, 105, 106, 107 };
@@ -72,7 +73,7 @@ namespace Start
                 Recipe(105, Chest, "ChestPreview", EBIItemTechType.none, Ingredient(Wood, 6)),
                 Recipe(106, Workbench, "WorkbenchPreview", EBIItemTechType.none, Ingredient(Wood, 5), Ingredient(Stone, 2)),
                 Recipe(107, SpikeWall, "SpikeWallPreview", EBIItemTechType.workbench, Ingredient(Wood, 4)),
-                Recipe(108, Knife, null, EBIItemTechType.workbench, Ingredient(Stone, 2), Ingredient(Wood, 1))
+                Recipe(KnifeRecipe, Knife, null, EBIItemTechType.workbench, Ingredient(Stone, 2), Ingredient(Wood, 1))
             };
 
             collection.questItemsCollection = new[]
@@ -177,10 +178,11 @@ namespace Start
             return torch;
         }
 
-        // A building item: placed as craftRepresentationPrefab, previewed on the build marker.
+        // A building item: placed as craftRepresentationPrefab, previewed on the build marker, lying
+        // in the world as its pickup.
         static BIItem Structure(int id, string name, string description, string prefab)
         {
-            BIItem item = Item(id, name, description, EBIItemType.Building, 5, null);
+            BIItem item = Item(id, name, description, EBIItemType.Building, 5, prefab + "Item");
             item.craftRepresentationPrefab = Prefabs.Get(prefab);
             item.buildingRepresentationPrefab = Prefabs.Get(prefab + "Preview");
             return item;
@@ -193,7 +195,8 @@ namespace Start
             recipe.id = id;
             recipe.idCraft = makes;
             recipe.count = 1;
-            recipe.itemType = EBIItemType.Recipe;
+            // A recipe without a building to place is an auto recipe: crafted, not built.
+            recipe.itemType = preview != null ? EBIItemType.Recipe : EBIItemType.AutoRecipe;
             recipe.itemGatheringGroup = EBIItemGatheringGroup.none;
             recipe.techType = tech;
             recipe.craftingIngridients = ingredients;

@@ -231,7 +231,7 @@ namespace Start
 
             inventory.uiPlacing = Ui.Panel(p, "PanelPlacing", false);
             inventory.uiPlacementRecepies = Grid(inventory.uiPlacing.transform, "GridPlaceRecipes", inventory.inventoryRecepies, cell, drag, player);
-            inventory.uiPlacementRecepies.itemTypeFilter = EBIItemType.Any;
+            inventory.uiPlacementRecepies.itemTypeFilter = EBIItemType.ExceptAutoRecipe;
             inventory.uiPlacementRecepies.isDragAllowed = false;
             inventory.inventoryRecepies.uiContainerAlts = new[] { inventory.uiPlacementRecepies };
         }

@@ -30,6 +30,10 @@ namespace Start
             Pickup("Lockpick", Catalogue.Lockpick);
             Pickup("Note", Catalogue.Note);
             Pickup("Amulet", Catalogue.Amulet);
+            Pickup("CampfireItem", Catalogue.Campfire);
+            Pickup("ChestItem", Catalogue.Chest);
+            Pickup("WorkbenchItem", Catalogue.Workbench);
+            Pickup("SpikeWallItem", Catalogue.SpikeWall);
 
             // Models put into the right hand for the selected quickbar item.
             foreach (string hand in new[] { "AxeHand", "PickaxeHand", "KnifeHand", "PistolHand", "TorchHand" })

@@ -12,7 +12,7 @@ namespace Start
 
         public static void Build(CGameManager gm)
         {
-            Chest("ChestShore", ShoreChest, Catalogue.Wood, 5, Catalogue.Stone, 3, Catalogue.Lockpick, 3, Catalogue.Apple, 2);
+            Chest("ChestShore", ShoreChest, Catalogue.Wood, 5, Catalogue.Stone, 3, Catalogue.Lockpick, 3, Catalogue.Apple, 2, Catalogue.Note, 1, Catalogue.KnifeRecipe, 1);
             CChestContainer locked = Chest("ChestLocked", LockedChest, Catalogue.Knife, 1, Catalogue.Ammo, 12);
             // Awake takes the lock from the saved armed flag; its pins fall back at their own speeds.
             locked.parameters.armed = true;

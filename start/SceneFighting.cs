@@ -1,5 +1,6 @@
 // The game scene's part for fighting (melee, guns, the player's health and death): the weapon
-// button, the pistol's muzzle (CGun) and the bullet.
+// button, the pistol's muzzle (CGun) and the bullet, and a pistol with a round on the shore a step
+// south-east of the start, beyond the pick button's reach.
 using UnityEngine;
 
 namespace Start
@@ -12,7 +13,8 @@ namespace Start
             Ui.Button(gm.playerControlUI.transform, "ButtonWeapon", interaction.CycleWeaponType, "Weapon");
             interaction.defaultProjectile = Bullet();
             PistolMuzzle(Prefabs.Get("PistolHand"));
-
+            Object.Instantiate(Prefabs.Get("Pistol"), new Vector3(134.9f, 0, 129.1f), Quaternion.identity).name = "ShorePistol";
+            Object.Instantiate(Prefabs.Get("Ammo"), new Vector3(135.1f, 0, 129.3f), Quaternion.identity).name = "ShoreAmmo";
         }
 
         // CProjectile moves itself and hits what its trigger meets on layers 11, 12 and 19.

@@ -113,6 +113,10 @@ namespace Tests
             Commands.Run("tap ButtonBuild");
             Commands.Run("tap ButtonTabPlacing");
             Assert.Equal("CampfirePreview(Clone)", Inventory.buildingMarker.contentTransform.GetChild(0).name);
+            // It lists the four buildings' recipes, not the tools'.
+            string recipes = Commands.Run("show GridPlaceRecipes");
+            Assert.Equal(4, recipes.Split('\n').Count(line => line == "  Cell(Clone)"));
+            Assert.DoesNotContain("recipe_axe", recipes);
             Commands.Run("tap BuildGrid -2 -1");
             Commands.Run("tap ButtonBuildHere");
 
@@ -125,9 +129,10 @@ namespace Tests
             World.QuickSave();
             Assert.Contains("\"prefabName\":\"Campfire\"", File.ReadAllText(SavePath));
 
-            // The campfire now blocks the marker.
+            // The campfire now blocks the marker, and nothing is spent.
             Commands.Run("tap ButtonBuildHere");
             Assert.Single(Clones("Campfire"));
+            Assert.Equal(3, Count(Catalogue.Wood));
             Assert.Empty(EngineHost.Errors);
         }
 

@@ -30,13 +30,6 @@ namespace Tests
             Commands.Run("wait 0.5");
         }
 
-        // From the start to the open chest on the sand south-west of it.
-        static void WalkToShoreChest()
-        {
-            NewGameWithControls();
-            Walk("-0.8", "-0.6", 1.9f);
-        }
-
         // Beside the locked chest (once the camera has followed), its pick-lock open and its input
         // lock over.
         static void PickLockedChest()

@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
     // Melee, backstab, the pistol, the player's health, hunger, thirst and death, from a new game
-    // with a zombie to the player's left (west) and a pistol and a round a step south-east.
+    // with a zombie to the player's left (west) and the shore's pistol and round a step south-east.
     public class FightingTests : GameSceneTest
     {
         static CAIZombie Zombie
@@ -15,17 +15,11 @@ namespace Tests
             get { return Find<CAIZombie>("Zombie(Clone)"); }
         }
 
-        // A new game with the zombie to the player's left, the pistol and a round a step beyond
-        // the pick button's reach.
+        // A new game with the zombie to the player's left.
         static void NewGameBesideTheZombie()
         {
             NewGameWithControls();
-            string[] names = { "Zombie", "Pistol", "Ammo" };
-            Vector3[] offsets = { new Vector3(-2.5f, 0, -0.5f), new Vector3(2.9f, 0, -2.9f), new Vector3(3.1f, 0, -2.7f) };
-            for (int i = 0; i < names.Length; i++)
-            {
-                Object.Instantiate(Resources.Load<GameObject>(names[i])).transform.position = Player.position + offsets[i];
-            }
+            Object.Instantiate(Resources.Load<GameObject>("Zombie")).transform.position = Player.position + new Vector3(-2.5f, 0, -0.5f);
         }
 
         static CPlayerStats Stats

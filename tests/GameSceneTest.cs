@@ -35,6 +35,16 @@ namespace Tests
             Commands.Run("wait 1.2");
         }
 
+        // A new game, then from the start to the open chest on the sand south-west of it.
+        protected static void WalkToShoreChest()
+        {
+            NewGameWithControls();
+            Commands.Run("stick StickMove -0.8 -0.6");
+            Commands.Run("wait 1.9");
+            Commands.Run("release StickMove");
+            Commands.Run("wait 0.5");
+        }
+
         protected static float SurfaceUnderPlayer()
         {
             return World.GetSurfaceColorAt(Player.position);

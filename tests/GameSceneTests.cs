@@ -111,6 +111,13 @@ namespace Tests
             Commands.Run("tap MapImage");
             Assert.Equal(new Vector3(0, 0, GameScene.MapSize * GameScene.CellSize), map.mapCustomMarkerObject.transform.position);
             Assert.Contains("WaypointPointer", Commands.Run("show"));
+            // Aimed from the player's marker, whatever other markers there are, turned 45 degrees:
+            // west, at the screen's left edge.
+            Commands.Run("wait 0.1");
+            Vector3 aim = Quaternion.Euler(0, 0, 45) * Vector3.Normalize(Find<RectTransform>("MarkerWaypoint(Clone)").position - Find<RectTransform>("MarkerPlayer(Clone)").position);
+            Vector3 pointer = map.mapMarkerImage.rectTransform.position;
+            Assert.Equal(32, pointer.x);
+            Assert.Equal(aim.y * 1080 + 540, pointer.y, 1);
 
             Commands.Run("tap ButtonMap");
             Assert.DoesNotContain("PanelMap", Commands.Run("show"));

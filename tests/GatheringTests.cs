@@ -172,6 +172,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AWaitInTheMenuBurnsNothingBeforeTheGameAndKeepsTheIsland()
+        {
+            Commands.Run("wait 60");
+            NewGameWithControls();
+            Assert.Equal(new Vector3(132, 0, 132), Player.position);
+            Assert.Contains(Tree, Commands.Run("near 6"));
+            // One piece of wood burnt a second after the fire came into the world, one left.
+            BITemContainer fire = Find<BITemContainer>("ShoreCampfire");
+            Assert.Equal(1, fire.CountItems(new BIItem { id = Catalogue.Wood }));
+            Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
         public void ThePotCooksFishAndWaterIntoSoup()
         {
             Open("2", "0 -1", "0.5");

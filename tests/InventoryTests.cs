@@ -76,6 +76,14 @@ namespace Tests
             Commands.Run("tap ButtonTabQuestItems");
             Assert.Equal("Cell(Clone)\n  CellSelection sprite=cell\n  CellContents sprite=item_amulet\n  CellCounter \"\"", Commands.Run("show GridBackpack/0"));
             Assert.Single(Find<Transform>("GridBackpack").Cast<Transform>());
+            // The amulet selected, the item buttons leave the backpack's apples alone.
+            Commands.Run("tap GridBackpack/0");
+            foreach (string button in new[] { "ButtonUseItem", "ButtonDropItem", "ButtonDestroyItem" })
+            {
+                Commands.Run("tap " + button);
+            }
+            Assert.Equal(2, Backpack.Content[0].count);
+            Assert.DoesNotContain("Apple(Clone)", Commands.Run("near 1"));
 
             // Back on the backpack every slot shows again, empty ones too.
             Commands.Run("tap ButtonTabBackpack");
@@ -183,35 +191,38 @@ namespace Tests
         [Fact]
         public void UsingARecipeANoteAWeaponAndABuildingFromTheBackpack()
         {
-            NewGameWithControls();
-            foreach (int id in new[] { 108, Catalogue.Note, Catalogue.Axe, Catalogue.Campfire })
+            // The note and the knife's recipe come from the open chest by the start (slots 5 and 6).
+            WalkToShoreChest();
+            Commands.Run("tap openChest");
+            Commands.Run("tap ButtonTakeAll");
+            foreach (int id in new[] { Catalogue.Axe, Catalogue.Campfire })
             {
                 Put(Backpack, id);
             }
             Commands.Run("tap ButtonInventory");
 
             // The knife's recipe is learned.
-            Commands.Run("tap GridBackpack/2");
+            Commands.Run("tap GridBackpack/6");
             Commands.Run("tap ButtonUseItem");
-            Assert.Equal(1, Inventory.inventoryRecepies.CountItems(new BIItem { id = 108 }));
-            Assert.Equal(0, Backpack.Content[2].id);
+            Assert.Equal(1, Inventory.inventoryRecepies.CountItems(new BIItem { id = Catalogue.KnifeRecipe }));
+            Assert.Equal(0, Backpack.Content[6].id);
             Assert.Contains("+ Изучен рецепт Knife", Commands.Run("show"));
 
             // The note is read.
-            Commands.Run("tap GridBackpack/3");
+            Commands.Run("tap GridBackpack/5");
             Commands.Run("tap ButtonUseItem");
             Assert.Contains("TextNote \"Day 12. The guard keeps the camp on the hill.", Commands.Run("show PanelNote"));
             Commands.Run("tap ButtonCloseNote");
 
             // The axe goes to the quickbar and into the hand.
-            Commands.Run("tap GridBackpack/4");
+            Commands.Run("tap GridBackpack/7");
             Commands.Run("tap ButtonUseItem");
-            Assert.Equal(0, Backpack.Content[4].id);
+            Assert.Equal(0, Backpack.Content[7].id);
             Assert.Equal(Catalogue.Axe, Inventory.inventoryQuickbar.Content[0].id);
             Assert.Equal("AxeHand(Clone)", Inventory.RHand.transform.GetChild(0).name);
 
             // The campfire opens the placement menu.
-            Commands.Run("tap GridBackpack/5");
+            Commands.Run("tap GridBackpack/8");
             Commands.Run("tap ButtonUseItem");
             string hud = Commands.Run("show");
             Assert.Contains("PanelPlacement", hud);
@@ -246,6 +257,13 @@ namespace Tests
             Commands.Run("tap ButtonDestroyItem");
             Assert.Equal(0, Backpack.Content[0].id);
             Assert.Equal(0, Backpack.CountItems(new BIItem { id = Catalogue.Apple }));
+
+            // A building drops as its pickup.
+            Put(Backpack, Catalogue.Campfire);
+            Commands.Run("tap GridBackpack/0");
+            Commands.Run("tap ButtonDropItem");
+            Assert.Equal(0, Backpack.Content[0].id);
+            Assert.Contains("CampfireItem(Clone)", Commands.Run("near 0.5"));
             Assert.Empty(EngineHost.Errors);
         }
 
