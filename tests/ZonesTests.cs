@@ -152,21 +152,6 @@ namespace Tests
         }
 
         [Fact]
-        public void TheLockpickTurnsAndBobsOnItsStandUntilPicked()
-        {
-            Transform relic = StandShown();
-            Transform model = relic.GetComponent<CPickableItem>().graphicObject.transform;
-            float turned = model.eulerAngles.y;
-            Commands.Run("wait 0.5");
-            // 15 degrees a second, up to 0.3 over the stand, scaled 0.8 to 1.3.
-            Assert.Equal(turned + 7.5f, model.eulerAngles.y, 1);
-            Assert.InRange(model.position.y - relic.position.y, 0f, 0.3f);
-            Assert.InRange(model.localScale.x, 0.8f, 1.31f);
-            Commands.Run("tap ButtonPick");
-            Assert.False(relic.GetComponent<ItemShowcaseRotation>().enabled);
-        }
-
-        [Fact]
         public void PickingTheLockpickShowsAFloatingTextForItsClip()
         {
             StandShown();

@@ -27,8 +27,7 @@ namespace FMOD.Studio
         PLAYING,
         SUSTAINING,
         STOPPED,
-        STARTING,
-        STOPPING
+        STARTING
     }
 
     /// <summary>

@@ -65,11 +65,7 @@ namespace UnityEngine.AI
     public class NavMeshAgent : Behaviour
     {
         public float speed = 3.5f;
-        public float angularSpeed = 120f;
-        public float acceleration = 8f;
         public float stoppingDistance;
-        public float radius = 0.5f;
-        public float height = 2f;
 
         bool stopped;
         bool pathSet;
@@ -80,18 +76,6 @@ namespace UnityEngine.AI
         {
             get { return stopped; }
             set { stopped = value; }
-        }
-
-        // With no path, the agent's own position, as in Unity.
-        public Vector3 destination
-        {
-            get { return pathSet ? target : transform.position; }
-            set { SetDestination(value); }
-        }
-
-        public bool hasPath
-        {
-            get { return pathSet; }
         }
 
         public NavMeshPathStatus pathStatus
@@ -119,19 +103,6 @@ namespace UnityEngine.AI
         {
             this.target = new Vector3(target.x, transform.position.y, target.z);
             pathSet = true;
-            return true;
-        }
-
-        public void ResetPath()
-        {
-            pathSet = false;
-            lastMove = Vector3.zero;
-        }
-
-        public bool Warp(Vector3 newPosition)
-        {
-            transform.position = newPosition;
-            ResetPath();
             return true;
         }
 

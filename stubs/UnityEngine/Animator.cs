@@ -32,16 +32,6 @@ namespace UnityEngine
         {
             return tag == stateTag;
         }
-
-        public float length
-        {
-            get { return stateLength; }
-        }
-
-        public float normalizedTime
-        {
-            get { return stateTime; }
-        }
     }
 
     public struct AnimatorClipInfo
@@ -58,11 +48,6 @@ namespace UnityEngine
         public AnimationClip clip
         {
             get { return clipValue; }
-        }
-
-        public float weight
-        {
-            get { return weightValue; }
         }
     }
 
@@ -89,30 +74,15 @@ namespace UnityEngine
             floats[name] = value;
         }
 
-        public float GetFloat(string name)
-        {
-            return floats.TryGetValue(name, out float v) ? v : 0f;
-        }
-
         public void SetInteger(string name, int value)
         {
             ints[name] = value;
         }
 
-        public int GetInteger(string name)
-        {
-            return ints.TryGetValue(name, out int v) ? v : 0;
-        }
-
-        // Nothing consumes a trigger, so it stays set until ResetTrigger.
+        // Nothing consumes a trigger, so it stays set.
         public void SetTrigger(string name)
         {
             bools[name] = true;
-        }
-
-        public void ResetTrigger(string name)
-        {
-            bools[name] = false;
         }
 
         // Every layer sits in a state named "Idle", tagged "idle", 1 s long, at its start.

@@ -29,8 +29,6 @@ namespace UnityEngine
             get { return (float)(frames * (double)EngineHost.FixedStep); }
         }
 
-        public static float timeScale = 1f;
-
         internal static void BeginFrame()
         {
             frames++;
@@ -45,11 +43,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message)
-        {
-            EngineHost.Log(message?.ToString() ?? "Null");
-        }
-
-        public static void LogWarning(object message)
         {
             EngineHost.Log(message?.ToString() ?? "Null");
         }
@@ -69,10 +62,6 @@ namespace UnityEngine
         }
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
         {
         }
     }

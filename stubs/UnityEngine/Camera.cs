@@ -46,7 +46,6 @@ namespace UnityEngine
 
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
 
         internal override void AttachTo(GameObject go)
         {

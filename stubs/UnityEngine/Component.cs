@@ -51,29 +51,9 @@ namespace UnityEngine
             return owner.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return owner.GetComponents<T>();
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             return owner.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            return owner.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public void SendMessage(string methodName)
-        {
-            owner.SendMessage(methodName);
         }
 
         public void SendMessage(string methodName, object value)
@@ -132,14 +112,6 @@ namespace UnityEngine
             Coroutines.Stop(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                Coroutines.Stop(this, routine.routine);
-            }
-        }
-
         // Unity stops by name only what was started by name; the scripts never start one so.
         public void StopCoroutine(string methodName)
         {
@@ -153,11 +125,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time)
         {
             EngineHost.ScheduleInvoke(this, methodName, time);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 

@@ -20,8 +20,6 @@ namespace UnityEngine.EventSystems
         // Set by the start: true while it delivers a UI command, false for a tap on the world.
         public bool pointerOverUI;
 
-        GameObject m_CurrentSelected;
-
         // The last enabled EventSystem; if that one is gone, any active one.
         public static EventSystem current
         {
@@ -47,32 +45,9 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public GameObject currentSelectedGameObject
-        {
-            get { return m_CurrentSelected; }
-        }
-
         public bool IsPointerOverGameObject()
         {
             return pointerOverUI;
-        }
-
-        // Deselects the old object and selects the new one, sending OnDeselect / OnSelect.
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            SetSelectedGameObject(selected, new BaseEventData(this));
-        }
-
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
-        {
-            if (selected == m_CurrentSelected)
-            {
-                return;
-            }
-            GameObject old = m_CurrentSelected;
-            m_CurrentSelected = selected;
-            ExecuteEvents.Execute(old, pointer, ExecuteEvents.deselectHandler);
-            ExecuteEvents.Execute(selected, pointer, ExecuteEvents.selectHandler);
         }
 
         protected void OnEnable()
@@ -97,20 +72,13 @@ namespace UnityEngine.EventSystems
         {
             eventSystemValue = eventSystem;
         }
-
-        public GameObject selectedObject
-        {
-            get { return eventSystemValue ? eventSystemValue.currentSelectedGameObject : null; }
-        }
     }
 
     public class PointerEventData : BaseEventData
     {
         public enum InputButton
         {
-            Left = 0,
-            Right = 1,
-            Middle = 2
+            Left = 0
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
@@ -120,13 +88,10 @@ namespace UnityEngine.EventSystems
         // Screen pixels.
         public Vector2 position { get; set; }
         public Vector2 pressPosition { get; set; }
-        public Vector2 delta { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
         // Null: the canvases are screen-space overlay.
         public Camera pressEventCamera { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
     }
 
     public interface IEventSystemHandler
@@ -168,41 +133,21 @@ namespace UnityEngine.EventSystems
         void OnDrop(PointerEventData eventData);
     }
 
-    public interface ISelectHandler : IEventSystemHandler
-    {
-        void OnSelect(BaseEventData eventData);
-    }
-
-    public interface IDeselectHandler : IEventSystemHandler
-    {
-        void OnDeselect(BaseEventData eventData);
-    }
-
     // Unity's order.
     public enum EventTriggerType
     {
-        PointerEnter = 0,
-        PointerExit = 1,
         PointerDown = 2,
         PointerUp = 3,
         PointerClick = 4,
         Drag = 5,
         Drop = 6,
-        Scroll = 7,
-        UpdateSelected = 8,
-        Select = 9,
-        Deselect = 10,
-        Move = 11,
-        InitializePotentialDrag = 12,
         BeginDrag = 13,
-        EndDrag = 14,
-        Submit = 15,
-        Cancel = 16
+        EndDrag = 14
     }
 
     // Calls the entries whose event type matches the event it receives.
     public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler,
-        IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler, ISelectHandler, IDeselectHandler
+        IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData>
@@ -277,16 +222,6 @@ namespace UnityEngine.EventSystems
         {
             Execute(EventTriggerType.Drop, eventData);
         }
-
-        public virtual void OnSelect(BaseEventData eventData)
-        {
-            Execute(EventTriggerType.Select, eventData);
-        }
-
-        public virtual void OnDeselect(BaseEventData eventData)
-        {
-            Execute(EventTriggerType.Deselect, eventData);
-        }
     }
 
     // Delivers an event to the handler components of an object, as the input module does.
@@ -301,8 +236,6 @@ namespace UnityEngine.EventSystems
         static readonly EventFunction<IDragHandler> drag = (h, d) => h.OnDrag((PointerEventData)d);
         static readonly EventFunction<IEndDragHandler> endDrag = (h, d) => h.OnEndDrag((PointerEventData)d);
         static readonly EventFunction<IDropHandler> drop = (h, d) => h.OnDrop((PointerEventData)d);
-        static readonly EventFunction<ISelectHandler> select = (h, d) => h.OnSelect(d);
-        static readonly EventFunction<IDeselectHandler> deselect = (h, d) => h.OnDeselect(d);
 
         public static EventFunction<IPointerDownHandler> pointerDownHandler
         {
@@ -339,16 +272,6 @@ namespace UnityEngine.EventSystems
             get { return drop; }
         }
 
-        public static EventFunction<ISelectHandler> selectHandler
-        {
-            get { return select; }
-        }
-
-        public static EventFunction<IDeselectHandler> deselectHandler
-        {
-            get { return deselect; }
-        }
-
         // Calls functor on each active, enabled component of target implementing T; true if there was one.
         // As in Unity, an exception in a handler is logged and the others still run.
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
@@ -366,40 +289,6 @@ namespace UnityEngine.EventSystems
                 }
             }
             return handlers.Count > 0;
-        }
-
-        // Sends the event to the first object from root upward that handles it (a tap on a button's
-        // label reaches the button); returns that object, or null.
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            GameObject handler = GetEventHandler<T>(root);
-            if (handler != null)
-            {
-                Execute(handler, eventData, callbackFunction);
-            }
-            return handler;
-        }
-
-        // The first object from root upward with an active handler of T, or null.
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-        {
-            if (!root)
-            {
-                return null;
-            }
-            for (Transform t = root.transform; t != null; t = t.parent)
-            {
-                if (CanHandleEvent<T>(t.gameObject))
-                {
-                    return t.gameObject;
-                }
-            }
-            return null;
-        }
-
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
-        {
-            return Handlers<T>(go).Count > 0;
         }
 
         static List<T> Handlers<T>(GameObject go) where T : IEventSystemHandler

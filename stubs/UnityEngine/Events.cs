@@ -20,16 +20,6 @@ namespace UnityEngine.Events
             Calls().Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            Calls().Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Calls().Clear();
-        }
-
         public void Invoke()
         {
             // A copy, so a listener may add or remove listeners while the event runs.
@@ -60,30 +50,10 @@ namespace UnityEngine.Events
         [SerializeField]
         private List<Delegate> m_Calls = new List<Delegate>();
 
-        public void AddListener(UnityAction<T0> call)
-        {
-            Calls().Add(call);
-        }
-
         // Stands in for an inspector-wired method without parameters (as the scene wires BIUICell.BeginDrag).
         public void AddListener(UnityAction call)
         {
             Calls().Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Calls().Remove(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            Calls().Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Calls().Clear();
         }
 
         public void Invoke(T0 arg0)

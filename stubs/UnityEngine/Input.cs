@@ -32,41 +32,15 @@ namespace UnityEngine
             return mouseButtons.TryGetValue(button, out Press p) && p.up == Time.frameCount;
         }
 
-        // Held from the press frame until the release frame.
-        public static bool GetMouseButton(int button)
-        {
-            return mouseButtons.TryGetValue(button, out Press p) && Held(p);
-        }
-
         public static bool GetButtonDown(string buttonName)
         {
             return buttons.TryGetValue(buttonName, out Press p) && p.down == Time.frameCount;
-        }
-
-        public static bool GetButtonUp(string buttonName)
-        {
-            return buttons.TryGetValue(buttonName, out Press p) && p.up == Time.frameCount;
-        }
-
-        public static bool GetButton(string buttonName)
-        {
-            return buttons.TryGetValue(buttonName, out Press p) && Held(p);
         }
 
         // The value last set; 0 for an axis never set.
         public static float GetAxis(string axisName)
         {
             return axes.TryGetValue(axisName, out float v) ? v : 0f;
-        }
-
-        static bool Held(Press p)
-        {
-            int f = Time.frameCount;
-            if (p.down < 0 || f < p.down)
-            {
-                return false;
-            }
-            return p.up < p.down || f < p.up;
         }
 
         static Press Mouse(int button)
@@ -105,11 +79,6 @@ namespace UnityEngine
             p.down = Time.frameCount + 1;
             p.up = Time.frameCount + 2;
             buttons[name] = p;
-        }
-
-        public static void SetAxis(string name, float value)
-        {
-            axes[name] = value;
         }
 
         internal static void Reset()

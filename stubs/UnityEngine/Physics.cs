@@ -7,16 +7,14 @@ namespace UnityEngine
     public enum QueryTriggerInteraction
     {
         UseGlobal = 0,
-        Ignore = 1,
-        Collide = 2
+        Ignore = 1
     }
 
     public enum ForceMode
     {
         Force = 0,
         Impulse = 1,
-        VelocityChange = 2,
-        Acceleration = 5
+        VelocityChange = 2
     }
 
     public struct LayerMask
@@ -81,15 +79,6 @@ namespace UnityEngine
             return -1;
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= names.Length)
-            {
-                return "";
-            }
-            return names[layer] ?? "";
-        }
-
         // Unknown names add nothing.
         public static int GetMask(params string[] layerNames)
         {
@@ -135,27 +124,10 @@ namespace UnityEngine
             get { return hitCollider != null ? hitCollider.transform : null; }
         }
 
-        public Rigidbody rigidbody
-        {
-            get { return hitCollider != null ? hitCollider.attachedRigidbody : null; }
-        }
-
         public Vector3 point
         {
             get { return hitPoint; }
             set { hitPoint = value; }
-        }
-
-        public Vector3 normal
-        {
-            get { return hitNormal; }
-            set { hitNormal = value; }
-        }
-
-        public float distance
-        {
-            get { return hitDistance; }
-            set { hitDistance = value; }
         }
     }
 
@@ -449,28 +421,10 @@ namespace UnityEngine
             return PhysicsWorld.Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, out RaycastHit hit);
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return PhysicsWorld.Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-        }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return PhysicsWorld.Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction, out RaycastHit hit);
-        }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return PhysicsWorld.Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Linecast(start, end, out RaycastHit hit, layerMask, queryTriggerInteraction);
         }
 
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers,

@@ -6,16 +6,12 @@ namespace UnityEngine
     public enum FilterMode
     {
         Point,
-        Bilinear,
-        Trilinear
+        Bilinear
     }
 
     public enum TextureFormat
     {
-        Alpha8,
-        RGB24,
-        RGBA32,
-        ARGB32
+        RGB24
     }
 
     public enum ShadowQuality
@@ -29,28 +25,18 @@ namespace UnityEngine
     {
         Low,
         Medium,
-        High,
-        VeryHigh
+        High
     }
 
     public enum CursorLockMode
     {
         None,
-        Locked,
-        Confined
+        Locked
     }
 
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
+        UpperLeft
     }
 
     public class Shader : Object
@@ -327,17 +313,9 @@ namespace UnityEngine
     public class Renderer : Component
     {
         [SerializeField]
-        bool enabledValue = true;
-        [SerializeField]
         Material sharedMaterialValue;
         // The copy this renderer made of its material, which it may change alone.
         Material ownMaterial;
-
-        public bool enabled
-        {
-            get { return enabledValue; }
-            set { enabledValue = value; }
-        }
 
         public Material sharedMaterial
         {
@@ -409,19 +387,11 @@ namespace UnityEngine
     {
         [SerializeField]
         float intensityValue = 1f;
-        [SerializeField]
-        Color colorValue = Color.white;
 
         public float intensity
         {
             get { return intensityValue; }
             set { intensityValue = value; }
-        }
-
-        public Color color
-        {
-            get { return colorValue; }
-            set { colorValue = value; }
         }
     }
 
@@ -441,8 +411,6 @@ namespace UnityEngine
     {
         [SerializeField]
         uint randomSeedValue;
-        [SerializeField]
-        bool emissionEnabled = true;
         [SerializeField]
         float emissionRate = 10f;
         bool playing;
@@ -483,12 +451,6 @@ namespace UnityEngine
                 this.system = system;
             }
 
-            public bool enabled
-            {
-                get { return system.emissionEnabled; }
-                set { system.emissionEnabled = value; }
-            }
-
             public MinMaxCurve rateOverTime
             {
                 get { return new MinMaxCurve(system.emissionRate); }
@@ -514,21 +476,8 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        bool playing;
-
-        public bool isPlaying
-        {
-            get { return playing; }
-        }
-
         public void Play()
         {
-            playing = true;
-        }
-
-        public void Stop()
-        {
-            playing = false;
         }
     }
 

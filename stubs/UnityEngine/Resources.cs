@@ -16,11 +16,6 @@ namespace UnityEngine
             textValue = text ?? "";
         }
 
-        public string text
-        {
-            get { return textValue; }
-        }
-
         // Unity's TextAsset gives its text here, and the game reads it so.
         public override string ToString()
         {

@@ -38,8 +38,6 @@ namespace UnityEngine.UI
         private Color m_Color = Color.white;
         [SerializeField]
         private Material m_Material;
-        [SerializeField]
-        private bool m_RaycastTarget = true;
 
         public RectTransform rectTransform
         {
@@ -76,12 +74,6 @@ namespace UnityEngine.UI
                 m_Material = value;
                 SetMaterialDirty();
             }
-        }
-
-        public virtual bool raycastTarget
-        {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
         }
 
         public virtual void SetMaterialDirty()
@@ -214,12 +206,6 @@ namespace UnityEngine.UI
         [SerializeField]
         private ToggleEvent m_OnValueChanged = new ToggleEvent();
 
-        public ToggleEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
         // A change fires onValueChanged with the new value.
         public bool isOn
         {
@@ -263,12 +249,6 @@ namespace UnityEngine.UI
         private float m_Value;
         [SerializeField]
         private SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public SliderEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
 
         // Changing the range or wholeNumbers re-clamps the value (firing onValueChanged if it moves).
         public float minValue
