@@ -11,7 +11,7 @@ public class CQuestDataBase : MonoBehaviour
 {
     public string questsFileName = "quests";
 
-    [Header("Quest journal:")]
+    [Header("Журнал квестов:")]
     public Transform questsTableContent;
     public GameObject questButtonPrefab;
     public BISimpleSelectionInfo questInfo;
@@ -71,7 +71,7 @@ public class CQuestDataBase : MonoBehaviour
         }
 
         questsActive.Add(quest);
-        ShowNews("New quest: " + quest.name);
+        ShowNews("Новый квест: " + quest.name);
 
         PlayerInventoryUpdated();
     }
@@ -213,7 +213,7 @@ public class CQuestDataBase : MonoBehaviour
             if (quest.status != ECQuestStatusDialogueStatus.complete)
             {
                 quest.status = ECQuestStatusDialogueStatus.complete;
-                ShowNews("Quest complete: " + quest.name);
+                ShowNews("Квест выполнен: " + quest.name);
             }
         }
         else

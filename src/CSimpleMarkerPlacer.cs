@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// </summary>
 public class CSimpleMarkerPlacer : MonoBehaviour
 {
-    [Header("Marker type id in CMapDrawer.markerTypes:")]
+    [Header("Id типа маркера в CMapDrawer.markerTypes:")]
     public int markerId;
 
     private Text markerText;

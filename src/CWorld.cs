@@ -10,20 +10,20 @@ using System.IO;
 /// </summary>
 public class CWorld : MonoBehaviour
 {
-    [Header("Generation:")]
+    [Header("Генерация:")]
     public MapGenerator mapGenerator;
     public float cellSize = 2f;
     public List<CWorldGameObject> worldObjectsTemplates;
 
-    [Header("Player:")]
+    [Header("Игрок:")]
     public GameObject player;
 
-    [Header("Active area and map (in cells):")]
+    [Header("Активная зона и карта (в клетках):")]
     public int activeRadius = 10;
     public float activeCheckPeriod = 0.5f;
     public int discoverRadius = 10;
 
-    [Header("Map marker types:")]
+    [Header("Типы маркеров карты:")]
     public int playerMarkerId = 1;
     public int monumentMarkerId = 2;
 

@@ -36,20 +36,20 @@ namespace Start
 
             collection.pickableCollection = new[]
             {
-                Resource(Wood, "Wood", "Dry wood. Fuel, and the base of most recipes.", 20),
-                Resource(Stone, "Stone", "A hand-sized stone.", 20),
-                Food(Apple, "Apple", "A sweet apple.", 10, 0, 15, 5),
-                Food(Flask, "Flask", "A flask of fresh water.", 5, 0, 0, 30),
-                Food(Fish, "Fish", "A fish from the trap.", 10, 5, 25, 0),
-                Resource(Ammo, "Ammo", "Rounds for the pistol.", 30),
-                Resource(Lockpick, "Lockpick", "Opens a locked chest, if the hand is steady.", 10),
+                Resource(Wood, "Wood", "Дерево", "Сухое дерево. Топливо и основа большинства рецептов.", 20),
+                Resource(Stone, "Stone", "Камень", "Камень размером с ладонь.", 20),
+                Food(Apple, "Apple", "Яблоко", "Сладкое яблоко.", 10, 0, 15, 5),
+                Food(Flask, "Flask", "Фляга", "Фляга с пресной водой.", 5, 0, 0, 30),
+                Food(Fish, "Fish", "Рыба", "Рыба из сети.", 10, 5, 25, 0),
+                Resource(Ammo, "Ammo", "Патроны", "Патроны для пистолета.", 30),
+                Resource(Lockpick, "Lockpick", "Отмычка", "Открывает запертый сундук, если рука тверда.", 10),
                 NoteItem()
             };
 
             collection.weaponsCollection = new[]
             {
-                Tool(Axe, "Axe", "Chops trees.", EBIItemGatheringGroup.Axe, 12, 20, 100),
-                Tool(Pickaxe, "Pickaxe", "Breaks rocks.", EBIItemGatheringGroup.Pickaxe, 10, 20, 100),
+                Tool(Axe, "Axe", "Топор", "Рубит деревья.", EBIItemGatheringGroup.Axe, 12, 20, 100),
+                Tool(Pickaxe, "Pickaxe", "Кирка", "Разбивает камни.", EBIItemGatheringGroup.Pickaxe, 10, 20, 100),
                 KnifeItem(),
                 PistolItem(),
                 TorchItem()
@@ -57,10 +57,10 @@ namespace Start
 
             collection.structuresCollection = new[]
             {
-                Structure(Campfire, "Campfire", "Burns wood; warms and lights the night.", "Campfire"),
-                Structure(Chest, "Chest", "Keeps what you put in it.", "Chest"),
-                Structure(Workbench, "Workbench", "Some recipes need to be made at a workbench.", "Workbench"),
-                Structure(SpikeWall, "Spike wall", "A wall that hurts whoever hits it.", "SpikeWall")
+                Structure(Campfire, "Campfire", "Костёр", "Горит на дровах; греет и освещает ночь.", "Campfire"),
+                Structure(Chest, "Chest", "Сундук", "Хранит то, что в него положишь.", "Chest"),
+                Structure(Workbench, "Workbench", "Верстак", "Некоторые рецепты делаются только на верстаке.", "Workbench"),
+                Structure(SpikeWall, "Spike wall", "Стена с шипами", "Ранит всякого, кто её ударит.", "SpikeWall")
             };
 
             collection.recipesCollection = new[]
@@ -77,17 +77,19 @@ namespace Start
 
             collection.questItemsCollection = new[]
             {
-                Item(Amulet, "Amulet", "The guard's lost amulet.", EBIItemType.Quest, 1, "Amulet")
+                Item(Amulet, "Amulet", "Амулет", "Потерянный амулет стражника.", EBIItemType.Quest, 1, "Amulet")
             };
 
             // A recipe shows the sprite of what it makes, marked as a recipe.
             foreach (BIItem recipe in collection.recipesCollection)
             {
-                recipe.cellSprite = Resources.Load<Sprite>("recipe_" + SpriteName(collection.GetItemById(recipe.idCraft).name));
+                recipe.cellSprite = Resources.Load<Sprite>(collection.GetItemById(recipe.idCraft).cellSprite.name.Replace("item_", "recipe_"));
             }
         }
 
-        public static BIItem Item(int id, string name, string description, EBIItemType type, int stack, string prefab)
+        // key is the item's English name, by which its sprite is found (and, in the helpers below, its
+        // pickup and hand model); name and description are what the player reads.
+        public static BIItem Item(int id, string key, string name, string description, EBIItemType type, int stack, string prefab)
         {
             BIItem item = new BIItem();
             item.id = id;
@@ -98,7 +100,7 @@ namespace Start
             item.localizedDescription = description;
             item.itemType = type;
             item.itemGatheringGroup = EBIItemGatheringGroup.none;
-            item.cellSprite = Resources.Load<Sprite>("item_" + SpriteName(name));
+            item.cellSprite = Resources.Load<Sprite>("item_" + SpriteName(key));
             if (prefab != null)
             {
                 item.worldRepresentationPrefab = Prefabs.Get(prefab);
@@ -111,14 +113,14 @@ namespace Start
             return itemName.ToLowerInvariant().Replace(' ', '_');
         }
 
-        static BIItem Resource(int id, string name, string description, int stack)
+        static BIItem Resource(int id, string key, string name, string description, int stack)
         {
-            return Item(id, name, description, EBIItemType.Resource, stack, name);
+            return Item(id, key, name, description, EBIItemType.Resource, stack, key);
         }
 
-        static BIItem Food(int id, string name, string description, int stack, float heal, float food, float water)
+        static BIItem Food(int id, string key, string name, string description, int stack, float heal, float food, float water)
         {
-            BIItem item = Item(id, name, description, EBIItemType.Food, stack, name);
+            BIItem item = Item(id, key, name, description, EBIItemType.Food, stack, key);
             item.healAmount = heal;
             item.foodAmount = food;
             item.waterAmount = water;
@@ -127,27 +129,27 @@ namespace Start
 
         static BIItem NoteItem()
         {
-            BIItem note = Item(Note, "Note", "A page torn from a diary.", EBIItemType.Resource, 1, "Note");
-            note.textNote = "Day 12. The guard keeps the camp on the hill. Wood for the fire, always wood.";
+            BIItem note = Item(Note, "Note", "Записка", "Страница, вырванная из дневника.", EBIItemType.Resource, 1, "Note");
+            note.textNote = "День 12. Стражник держит лагерь на холме. Дрова для костра, всегда дрова.";
             return note;
         }
 
         // A weapon goes to the quickbar, is held in the right hand and wears out by 10 a hit.
-        static BIItem Weapon(int id, string name, string description, float fight, float gather, float durability)
+        static BIItem Weapon(int id, string key, string name, string description, float fight, float gather, float durability)
         {
-            BIItem item = Item(id, name, description, EBIItemType.Weapon, 1, name);
+            BIItem item = Item(id, key, name, description, EBIItemType.Weapon, 1, key);
             item.damageFight = fight;
             item.damageGathering = gather;
             item.durability = durability;
             item.durabilityCurrent = durability;
             item.playerWeaponType = ZPlayerWeaponType.melee;
-            item.handsRepresentationPrefab = Prefabs.Get(name + "Hand");
+            item.handsRepresentationPrefab = Prefabs.Get(key + "Hand");
             return item;
         }
 
-        static BIItem Tool(int id, string name, string description, EBIItemGatheringGroup group, float fight, float gather, float durability)
+        static BIItem Tool(int id, string key, string name, string description, EBIItemGatheringGroup group, float fight, float gather, float durability)
         {
-            BIItem item = Weapon(id, name, description, fight, gather, durability);
+            BIItem item = Weapon(id, key, name, description, fight, gather, durability);
             item.itemGatheringGroup = group;
             item.weaponType = EBIWeaponType.OneHanded;
             return item;
@@ -155,7 +157,7 @@ namespace Start
 
         static BIItem KnifeItem()
         {
-            BIItem knife = Weapon(Knife, "Knife", "Short and quiet: strikes from behind hit hard.", 20, 5, 60);
+            BIItem knife = Weapon(Knife, "Knife", "Нож", "Короткий и тихий: удар со спины бьёт сильнее.", 20, 5, 60);
             knife.weaponType = EBIWeaponType.OneHanded;
             knife.itemAttackAnimation = EBIItemAttackAnimationType.RightHandPuncture;
             knife.backstabAllowed = true;
@@ -165,7 +167,7 @@ namespace Start
 
         static BIItem PistolItem()
         {
-            BIItem pistol = Weapon(Pistol, "Pistol", "Loud. Needs ammo.", 40, 0, 200);
+            BIItem pistol = Weapon(Pistol, "Pistol", "Пистолет", "Громкий. Нужны патроны.", 40, 0, 200);
             pistol.playerWeaponType = ZPlayerWeaponType.gunsimple;
             pistol.ammoID = Ammo;
             return pistol;
@@ -173,14 +175,14 @@ namespace Start
 
         static BIItem TorchItem()
         {
-            BIItem torch = Weapon(Torch, "Torch", "Light for the night; it burns down.", 5, 0, 60);
+            BIItem torch = Weapon(Torch, "Torch", "Факел", "Свет в ночи; со временем прогорает.", 5, 0, 60);
             return torch;
         }
 
         // A building item: placed as craftRepresentationPrefab, previewed on the build marker.
-        static BIItem Structure(int id, string name, string description, string prefab)
+        static BIItem Structure(int id, string key, string name, string description, string prefab)
         {
-            BIItem item = Item(id, name, description, EBIItemType.Building, 5, null);
+            BIItem item = Item(id, key, name, description, EBIItemType.Building, 5, null);
             item.craftRepresentationPrefab = Prefabs.Get(prefab);
             item.buildingRepresentationPrefab = Prefabs.Get(prefab + "Preview");
             return item;

@@ -14,7 +14,7 @@ namespace Start
         public static void Build(BIItemCollection collection)
         {
             Prefabs.Pickup("Meat", Meat);
-            BIItem meat = Catalogue.Item(Meat, "Raw meat", "Better cooked, but it fills the belly.", EBIItemType.Food, 10, "Meat");
+            BIItem meat = Catalogue.Item(Meat, "Raw meat", "Сырое мясо", "Лучше приготовить, но и так утоляет голод.", EBIItemType.Food, 10, "Meat");
             meat.foodAmount = 20;
             collection.pickableCollection = collection.pickableCollection.Append(meat).ToArray();
 
@@ -59,7 +59,7 @@ namespace Start
         {
             GameObject root = Body("Zombie", "AgressiveNPC");
             CAIZombie zombie = root.AddComponent<CAIZombie>();
-            zombie.enemyName = "Zombie";
+            zombie.enemyName = "Зомби";
             zombie.parameters.health = 100;
             zombie.animController = root.GetComponent<Animator>();
             zombie.graphicModels = new[] { root.transform.GetChild(0).gameObject };
@@ -85,7 +85,7 @@ namespace Start
         {
             GameObject root = Body("Wolf", "AgressiveNPC");
             CAIWolf wolf = root.AddComponent<CAIWolf>();
-            wolf.enemyName = "Wolf";
+            wolf.enemyName = "Волк";
             wolf.parameters.health = 60;
             wolf.animController = root.GetComponent<Animator>();
             wolf.graphicModelVariations.Add(root.transform.GetChild(0).gameObject);
@@ -108,7 +108,7 @@ namespace Start
         {
             GameObject root = Body("Boar", "Creature");
             CAISimple boar = root.AddComponent<CAISimple>();
-            boar.enemyName = "Boar";
+            boar.enemyName = "Кабан";
             boar.parameters.health = 30;
             boar.aiHealth = 30;
             boar.animController = root.GetComponent<Animator>();

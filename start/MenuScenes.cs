@@ -18,20 +18,20 @@ namespace Start
             menu.gameSceneLoad = Scenes.Game;
             menu.gameSceneLoading = Scenes.Loading;
 
-            Ui.Button(root, "ButtonNewGame", () => menu.StartNew(false), "New game");
-            menu.buttonLoading = Ui.Button(root, "ButtonLoad", menu.LoadSave, "Continue");
-            Ui.Button(root, "ButtonRate", menu.RateApp, "Rate");
-            Ui.Button(root, "ButtonQuit", menu.CloseApp, "Quit");
+            Ui.Button(root, "ButtonNewGame", () => menu.StartNew(false), "Новая игра");
+            menu.buttonLoading = Ui.Button(root, "ButtonLoad", menu.LoadSave, "Продолжить");
+            Ui.Button(root, "ButtonRate", menu.RateApp, "Оценить");
+            Ui.Button(root, "ButtonQuit", menu.CloseApp, "Выход");
 
             menu.areUSureButton = Ui.Panel(root, "AreYouSure", false);
-            Ui.Text(menu.areUSureButton.transform, "AreYouSureText", "Start a new game? The saved game is lost.");
-            Ui.Button(menu.areUSureButton.transform, "ButtonNewGameSure", () => menu.StartNew(true), "Yes");
+            Ui.Text(menu.areUSureButton.transform, "AreYouSureText", "Начать новую игру? Сохранённая игра будет потеряна.");
+            Ui.Button(menu.areUSureButton.transform, "ButtonNewGameSure", () => menu.StartNew(true), "Да");
 
             Transform settings = Ui.Panel(root, "Settings").transform;
             menu.sliderVolume = Ui.Slider(settings, "SliderVolume", 0, 100, 100);
             menu.sliderGraphics = Ui.Slider(settings, "SliderGraphics", 0, 5, 2);
             menu.toonFilter = Ui.Toggle(settings, "ToggleToonFilter", false);
-            Ui.Button(settings, "ButtonApplySettings", menu.SettingsChanged, "Apply");
+            Ui.Button(settings, "ButtonApplySettings", menu.SettingsChanged, "Применить");
         }
 
         public static void BuildLoading()
@@ -42,9 +42,9 @@ namespace Start
             tips.textObject = Ui.Text(canvas.transform, "TextTooltip");
             tips.tooltips = new List<CLoadingTooltipTextAndModel>
             {
-                new CLoadingTooltipTextAndModel { toolTipText = "Chop trees with an axe to get wood." },
-                new CLoadingTooltipTextAndModel { toolTipText = "Zombies hunt faster at night: build walls and keep a fire." },
-                new CLoadingTooltipTextAndModel { toolTipText = "The game saves itself at dawn." }
+                new CLoadingTooltipTextAndModel { toolTipText = "Руби деревья топором, чтобы добыть дерево." },
+                new CLoadingTooltipTextAndModel { toolTipText = "Ночью зомби охотятся быстрее: строй стены и поддерживай огонь." },
+                new CLoadingTooltipTextAndModel { toolTipText = "Игра сохраняется сама на рассвете." }
             };
         }
     }

@@ -63,12 +63,12 @@ namespace Start
             inventory.collection = collection;
             inventory.RHand = hand;
             inventory.veslo = paddle;
-            inventory.inventoryBackpack = Store(player, "InventoryBackpack", collection, "Backpack", StartContents(BackpackSlots, new[] { Catalogue.Apple, 2, Catalogue.Flask, 1 }));
-            inventory.inventoryQuickbar = Store(player, "InventoryQuickbar", collection, "Quickbar", Prefabs.EmptySlots(QuickbarSlots));
-            inventory.inventoryQuickbarTool = Store(player, "InventoryTool", collection, "Tool", Prefabs.EmptySlots(1));
-            inventory.inventoryQuest = Store(player, "InventoryQuest", collection, "Quest items", Prefabs.EmptySlots(QuestSlots));
-            inventory.inventoryRecepies = Store(player, "InventoryRecipes", collection, "Recipes", Recipes());
-            inventory.inventoryReward = Store(player, "InventoryReward", collection, "Reward", Prefabs.EmptySlots(RewardSlots));
+            inventory.inventoryBackpack = Store(player, "InventoryBackpack", collection, "Рюкзак", StartContents(BackpackSlots, new[] { Catalogue.Apple, 2, Catalogue.Flask, 1 }));
+            inventory.inventoryQuickbar = Store(player, "InventoryQuickbar", collection, "Быстрые слоты", Prefabs.EmptySlots(QuickbarSlots));
+            inventory.inventoryQuickbarTool = Store(player, "InventoryTool", collection, "Инструмент", Prefabs.EmptySlots(1));
+            inventory.inventoryQuest = Store(player, "InventoryQuest", collection, "Квестовые предметы", Prefabs.EmptySlots(QuestSlots));
+            inventory.inventoryRecepies = Store(player, "InventoryRecipes", collection, "Рецепты", Recipes());
+            inventory.inventoryReward = Store(player, "InventoryReward", collection, "Награда", Prefabs.EmptySlots(RewardSlots));
             // Quest items picked into the backpack go to their own store.
             inventory.inventoryBackpack.questItemsContainer = inventory.inventoryQuest;
             inventory.inventoryQuickbar.questItemsContainer = inventory.inventoryQuest;

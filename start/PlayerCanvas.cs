@@ -40,7 +40,7 @@ namespace Start
             inventory.uiQuickbar = Grid(quickbar.transform, "Quickbar", inventory.inventoryQuickbar, cell, drag, player);
             inventory.inventoryQuickbar.uiContainer = inventory.uiQuickbar;
             inventory.inventoryQuickbarTool.uiContainer = Grid(quickbar.transform, "QuickbarTool", inventory.inventoryQuickbarTool, cell, drag, player);
-            Button eat = Ui.Button(quickbar.transform, "ButtonEat", null, "Eat");
+            Button eat = Ui.Button(quickbar.transform, "ButtonEat", null, "Съесть");
             eat.onClick.AddListener(() => inventory.UseItemInQuickslot(Rect(eat)));
             eat.gameObject.SetActive(false);
             gm.uiButtonEat = eat.gameObject;
@@ -102,22 +102,22 @@ namespace Start
             interaction.croachButtonImage = walk.GetComponent<Image>();
             interaction.croachButtonImage.sprite = interaction.spriteWalk;
             inventory.uiWalkButton = walk.gameObject;
-            Button pick = Ui.Button(c, "ButtonPick", interaction.PlayerCollectItems, "Pick up");
+            Button pick = Ui.Button(c, "ButtonPick", interaction.PlayerCollectItems, "Подобрать");
             inventory.uiPickButton = pick.gameObject;
             pick.gameObject.SetActive(false);
 
-            Ui.Button(c, "ButtonInventory", inventory.OpenInventoryCraft, "Inventory");
-            gm.unseenUpdatesBlueprints = Badge(Ui.Button(c, "ButtonCraft", inventory.OpenCraft, "Craft"));
-            Ui.Button(c, "ButtonBuild", inventory.OpenPlacement, "Build");
-            gm.unseenUpdatesMap = Badge(Ui.Button(c, "ButtonMap", () => inventory.OpenMap(), "Map"));
-            gm.unseenUpdatesQuests = Badge(Ui.Button(c, "ButtonQuests", inventory.OpenQuests, "Quests"));
+            Ui.Button(c, "ButtonInventory", inventory.OpenInventoryCraft, "Инвентарь");
+            gm.unseenUpdatesBlueprints = Badge(Ui.Button(c, "ButtonCraft", inventory.OpenCraft, "Крафт"));
+            Ui.Button(c, "ButtonBuild", inventory.OpenPlacement, "Строить");
+            gm.unseenUpdatesMap = Badge(Ui.Button(c, "ButtonMap", () => inventory.OpenMap(), "Карта"));
+            gm.unseenUpdatesQuests = Badge(Ui.Button(c, "ButtonQuests", inventory.OpenQuests, "Квесты"));
 
             // Shown while a chest is near: opens it beside the backpack.
-            Button container = Ui.Button(c, "ButtonContainer", inventory.OpenInventoryContainer, "Open");
+            Button container = Ui.Button(c, "ButtonContainer", inventory.OpenInventoryContainer, "Открыть");
             inventory.buttonContainerObject = container.gameObject;
             inventory.buttonContainerText = container.GetComponentInChildren<Text>(true);
             container.gameObject.SetActive(false);
-            Button leaveRaft = Ui.Button(c, "ButtonLeaveRaft", gm.LeaveRaft, "Leave raft");
+            Button leaveRaft = Ui.Button(c, "ButtonLeaveRaft", gm.LeaveRaft, "Сойти с плота");
             gm.uiRaftLeaveButton = leaveRaft.gameObject;
             leaveRaft.gameObject.SetActive(false);
         }
@@ -150,13 +150,13 @@ namespace Start
             inventory.uiInventoryCraft = window;
             gm.uiCraftInventoryContainer = window;
             Transform w = window.transform;
-            Ui.Button(w, "ButtonCloseInventory", inventory.OpenInventoryCraft, "Close");
+            Ui.Button(w, "ButtonCloseInventory", inventory.OpenInventoryCraft, "Закрыть");
 
             // The backpack grid shows beside the item actions and beside an open chest.
             GameObject backpack = Ui.Panel(w, "PanelBackpack");
             inventory.uiInventoryUIObject = backpack;
-            Ui.Button(backpack.transform, "ButtonTabBackpack", inventory.ShowBackpackItems, "Backpack");
-            Ui.Button(backpack.transform, "ButtonTabQuestItems", inventory.ShowQuestItems, "Quest items");
+            Ui.Button(backpack.transform, "ButtonTabBackpack", inventory.ShowBackpackItems, "Рюкзак");
+            Ui.Button(backpack.transform, "ButtonTabQuestItems", inventory.ShowQuestItems, "Квестовые предметы");
 
             GameObject actions = Ui.Panel(w, "PanelInventory");
             inventory.uiInventory = actions;
@@ -165,18 +165,18 @@ namespace Start
             inventory.biUIInventoryBackpack = grid;
             inventory.uiBackpack = grid;
             inventory.inventoryBackpack.uiContainer = grid;
-            Button use = Ui.Button(actions.transform, "ButtonUseItem", null, "Use");
+            Button use = Ui.Button(actions.transform, "ButtonUseItem", null, "Использовать");
             use.onClick.AddListener(() => inventory.UseItemInBackpack(Rect(use)));
-            Ui.Button(actions.transform, "ButtonDropItem", inventory.DropItemFromBackpack, "Drop");
-            Ui.Button(actions.transform, "ButtonDestroyItem", inventory.DestroyItemFromBackpack, "Destroy");
-            Button split = Ui.Button(actions.transform, "ButtonSplit", inventory.ShowSplitter, "Split");
+            Ui.Button(actions.transform, "ButtonDropItem", inventory.DropItemFromBackpack, "Выбросить");
+            Ui.Button(actions.transform, "ButtonDestroyItem", inventory.DestroyItemFromBackpack, "Уничтожить");
+            Button split = Ui.Button(actions.transform, "ButtonSplit", inventory.ShowSplitter, "Разделить");
             inventory.splitterUIButton = split.gameObject;
             split.gameObject.SetActive(false);
             GameObject splitPanel = Ui.Panel(actions.transform, "PanelSplitter", false);
             inventory.splitter = splitPanel.AddComponent<BUISplitter>();
             inventory.splitter.slider = Ui.Slider(splitPanel.transform, "SliderSplit", 1, 1, 1);
-            Ui.Button(splitPanel.transform, "ButtonSplitConfirm", inventory.splitter.Split, "Split");
-            Ui.Button(splitPanel.transform, "ButtonSplitCancel", inventory.HideSplitter, "Cancel");
+            Ui.Button(splitPanel.transform, "ButtonSplitConfirm", inventory.splitter.Split, "Разделить");
+            Ui.Button(splitPanel.transform, "ButtonSplitCancel", inventory.HideSplitter, "Отмена");
 
             GameObject craft = Ui.Panel(w, "PanelCraft");
             inventory.uiCraft = craft;
@@ -185,20 +185,20 @@ namespace Start
             recipes.itemTypeFilter = EBIItemType.Any;
             recipes.isDragAllowed = false;
             inventory.inventoryRecepies.uiContainer = recipes;
-            Button make = Ui.Button(craft.transform, "ButtonCraftItem", null, "Craft");
+            Button make = Ui.Button(craft.transform, "ButtonCraftItem", null, "Создать");
             make.onClick.AddListener(() => inventory.CraftItem(Rect(make)));
 
             // A chest's contents; the grid gets its store when the chest is opened.
             GameObject chest = Ui.Panel(w, "PanelContainer");
             inventory.uiInventoryContainer = chest;
             inventory.biUIInventoryContainer = Grid(chest.transform, "GridContainer", null, cell, drag, player);
-            Ui.Button(chest.transform, "ButtonTakeAll", inventory.TakeAllFromContainer, "Take all");
-            Button close = Ui.Button(chest.transform, "ButtonCloseContainer", inventory.CloseStorageContainer, "Close");
+            Ui.Button(chest.transform, "ButtonTakeAll", inventory.TakeAllFromContainer, "Взять всё");
+            Button close = Ui.Button(chest.transform, "ButtonCloseContainer", inventory.CloseStorageContainer, "Закрыть");
             close.onClick.AddListener(inventory.OpenInventoryCraft);
 
             // The lock-pick minigame's panel.
             inventory.uiLocker = Ui.Panel(root, "PanelLockPick", false);
-            Ui.Button(inventory.uiLocker.transform, "ButtonCloseLockPick", inventory.CloseLockPick, "Close");
+            Ui.Button(inventory.uiLocker.transform, "ButtonCloseLockPick", inventory.CloseLockPick, "Закрыть");
         }
 
         static BISimpleSelectionInfo Info(Transform parent, string name, ESelectionInfoType type)
@@ -218,10 +218,10 @@ namespace Start
             inventory.uiPlacement = placement;
             gm.uiBuildContainer = placement;
             Transform p = placement.transform;
-            Ui.Button(p, "ButtonTabBuilding", inventory.SwitchToBuildingInPlacementMenu, "From backpack");
-            Ui.Button(p, "ButtonTabPlacing", inventory.SwitchToPlacingInPlacementMenu, "From recipes");
-            Ui.Button(p, "ButtonBuildHere", inventory.CraftAndPlaceObjectFromInventoryToWorld, "Build here");
-            Ui.Button(p, "ButtonClosePlacement", inventory.OpenPlacement, "Close");
+            Ui.Button(p, "ButtonTabBuilding", inventory.SwitchToBuildingInPlacementMenu, "Из рюкзака");
+            Ui.Button(p, "ButtonTabPlacing", inventory.SwitchToPlacingInPlacementMenu, "Из рецептов");
+            Ui.Button(p, "ButtonBuildHere", inventory.CraftAndPlaceObjectFromInventoryToWorld, "Строить здесь");
+            Ui.Button(p, "ButtonClosePlacement", inventory.OpenPlacement, "Закрыть");
 
             inventory.uiBuilding = Ui.Panel(p, "PanelBuilding");
             inventory.uiBuildingInventoryBackpackUI = Grid(inventory.uiBuilding.transform, "GridBuildBackpack", inventory.inventoryBackpack, cell, drag, player);
@@ -255,7 +255,7 @@ namespace Start
             MapClick click = image.gameObject.AddComponent<MapClick>();
             click.reportObject = mapDrawer.gameObject;
             click.reportFunction = "MoveCustomMarker";
-            Ui.Button(map.transform, "ButtonCloseMap", inventory.CloseMap, "Close");
+            Ui.Button(map.transform, "ButtonCloseMap", inventory.CloseMap, "Закрыть");
 
             mapDrawer.mapGraphicObject = image.gameObject;
             mapDrawer.scrollRect = scroll;
@@ -278,13 +278,13 @@ namespace Start
             questBase.questsTableContent = Ui.Panel(quests.transform, "QuestsTable").transform;
             questBase.questInfo = Info(quests.transform, "InfoQuest", ESelectionInfoType.selectionBox);
             questBase.questNameText = Ui.Text(quests.transform, "TextQuestName");
-            Ui.Button(quests.transform, "ButtonCloseQuests", inventory.CloseQuests, "Close");
+            Ui.Button(quests.transform, "ButtonCloseQuests", inventory.CloseQuests, "Закрыть");
 
             GameObject rewards = Ui.Panel(root, "PanelRewards", false);
             inventory.uiQuestRewards = rewards;
             inventory.inventoryReward.uiContainer = Grid(rewards.transform, "GridRewards", inventory.inventoryReward, cell, drag);
             inventory.inventoryReward.uiContainer.isDragAllowed = false;
-            Ui.Button(rewards.transform, "ButtonCloseRewards", () => rewards.SetActive(false), "OK");
+            Ui.Button(rewards.transform, "ButtonCloseRewards", () => rewards.SetActive(false), "Хорошо");
 
             GameObject dialogue = Ui.Panel(root, "PanelDialogue", false);
             gm.uiQuestDialogue = dialogue;
@@ -327,7 +327,7 @@ namespace Start
         {
             gm.uiNote = Ui.Panel(root, "PanelNote", false);
             gm.uiNoteText = Ui.Text(gm.uiNote.transform, "TextNote");
-            Ui.Button(gm.uiNote.transform, "ButtonCloseNote", () => gm.uiNote.SetActive(false), "Close");
+            Ui.Button(gm.uiNote.transform, "ButtonCloseNote", () => gm.uiNote.SetActive(false), "Закрыть");
 
             gm.territoryTextObject = Ui.Panel(root, "TerritoryBanner", false);
             gm.territoryTextText = Ui.Text(gm.territoryTextObject.transform, "TextTerritory");
@@ -343,14 +343,14 @@ namespace Start
             gm.enemyHealthBarShower = enemyBar;
 
             gm.uiDeathScreen = Ui.Panel(root, "PanelDeath", false);
-            Ui.Text(gm.uiDeathScreen.transform, "TextDeath", "You died.");
+            Ui.Text(gm.uiDeathScreen.transform, "TextDeath", "Вы погибли.");
 
             // CWorld hides the loading screen once the world is up; the dawn save shows the saving
             // message.
             gm.uiLoadingScreen = Ui.Panel(root, "PanelLoading");
-            Ui.Text(gm.uiLoadingScreen.transform, "TextLoading", "Loading...");
+            Ui.Text(gm.uiLoadingScreen.transform, "TextLoading", "Загрузка...");
             gm.uiSavingMessage = Ui.Panel(root, "SavingMessage", false);
-            Ui.Text(gm.uiSavingMessage.transform, "TextSaving", "Saving...");
+            Ui.Text(gm.uiSavingMessage.transform, "TextSaving", "Сохранение...");
         }
     }
 }

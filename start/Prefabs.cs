@@ -149,7 +149,7 @@ namespace Start
         static void Chest()
         {
             GameObject root = Building("Chest", "InteractiveContainers");
-            GameObject model = ContainerBody(root, ChestSlots, "Chest");
+            GameObject model = ContainerBody(root, ChestSlots, "Сундук");
             CChestContainer chest = root.AddComponent<CChestContainer>();
             chest.parameters.ItemsContentById = EmptySlots(ChestSlots);
             chest.selectionObjects.Add(model);
@@ -160,7 +160,7 @@ namespace Start
         static void Campfire()
         {
             GameObject root = Building("Campfire", "InteractiveContainers");
-            ContainerBody(root, CampfireSlots, "Campfire");
+            ContainerBody(root, CampfireSlots, "Костёр");
             // The night vignette brightens near a collider on the Light layer.
             GameObject light = new GameObject("CampfireLight");
             light.transform.SetParent(root.transform, false);

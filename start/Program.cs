@@ -8,6 +8,8 @@ namespace Start
     {
         public static void Main(string[] args)
         {
+            // The game's texts are Russian: print them as UTF-8 whatever the terminal's locale.
+            Console.OutputEncoding = new System.Text.UTF8Encoding(false);
             Scenes.Boot();
             Console.WriteLine("scene " + EngineHost.ActiveScene + "; commands: tap, set, drag, stick, release, key, wait, show, near, quit");
             string line;

@@ -95,7 +95,7 @@ namespace Start
             CAIPet pet = dog.AddComponent<CAIPet>();
             pet.animController = dog.GetComponent<Animator>();
             pet.layerForCollectingItems = LayerMask.GetMask("PickableItems", "Attackable");
-            Button call = Ui.Button(gm.playerControlUI.transform, "ButtonCallPet", pet.CallBackToPlayer, "Dog");
+            Button call = Ui.Button(gm.playerControlUI.transform, "ButtonCallPet", pet.CallBackToPlayer, "Пёс");
             Wake("DogGround", at, 6, dog, call.gameObject);
         }
 
@@ -111,7 +111,7 @@ namespace Start
             hunter.GetComponent<NavMeshAgent>().stoppingDistance = 1;
             GameObject model = Prefabs.Model(hunter.transform, "HunterModel");
             CAINPC npc = hunter.AddComponent<CAINPC>();
-            npc.enemyName = "Hunter";
+            npc.enemyName = "Охотник";
             npc.parameters.health = 100;
             npc.animController = hunter.GetComponent<Animator>();
             npc.graphicModel = model;
@@ -125,10 +125,10 @@ namespace Start
             npc.canRoam = true;
             npc.roamtimer = 6;
             npc.floatingTextColorHealth = Color.red;
-            npc.neutralPhrasesToSay.Add("Keep your voice down, stranger.");
-            npc.neutralPhrasesToSay.Add("The dead walk west of here.");
-            npc.agressivePhrasesToSay.Add("Back to the grave!");
-            npc.agressivePhrasesToSay.Add("Come here!");
+            npc.neutralPhrasesToSay.Add("ПОТИШЕ, ПУТНИК.");
+            npc.neutralPhrasesToSay.Add("К ЗАПАДУ ОТСЮДА БРОДЯТ МЕРТВЕЦЫ.");
+            npc.agressivePhrasesToSay.Add("НАЗАД В МОГИЛУ!");
+            npc.agressivePhrasesToSay.Add("ИДИ СЮДА!");
 
             GameObject bubble = new GameObject("HunterSpeech");
             bubble.transform.SetParent(hunter.transform, false);

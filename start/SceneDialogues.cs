@@ -12,7 +12,7 @@ namespace Start
         public static void Build(CGameManager gm)
         {
             // The dialogue's close button; the quest news hides after 3 s.
-            Ui.Button(gm.uiQuestDialogue.transform, "ButtonCloseDialogue", gm.uiQuestDialogueControls1.DropCurrentDialogueToStart, "Close");
+            Ui.Button(gm.uiQuestDialogue.transform, "ButtonCloseDialogue", gm.uiQuestDialogueControls1.DropCurrentDialogueToStart, "Закрыть");
             gm.questInfoMessageObject.AddComponent<CAutoDeactivate>().timer = 3;
 
             // The guard west of the start, tapped at GuardTalk; it stands still (no targets) and talks.
@@ -20,7 +20,7 @@ namespace Start
             guard.transform.position = PlayerStart + new Vector3(-4, 0, 1);
             GameObject guardModel = Prefabs.Model(guard.transform, "GuardModel");
             CAINPC npc = guard.AddComponent<CAINPC>();
-            npc.enemyName = "Guard";
+            npc.enemyName = "Стражник";
             npc.graphicMesh = guardModel;
             npc.animController = guard.GetComponent<Animator>();
             GameObject talk = new GameObject("GuardTalk");

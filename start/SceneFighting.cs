@@ -9,7 +9,7 @@ namespace Start
         public static void Build(CGameManager gm)
         {
             ZPlayerInteraction interaction = gm.playerInteraction;
-            Ui.Button(gm.playerControlUI.transform, "ButtonWeapon", interaction.CycleWeaponType, "Weapon");
+            Ui.Button(gm.playerControlUI.transform, "ButtonWeapon", interaction.CycleWeaponType, "Оружие");
             interaction.defaultProjectile = Bullet();
             PistolMuzzle(Prefabs.Get("PistolHand"));
 

@@ -17,11 +17,11 @@ namespace Start
         public static void Build(CGameManager gm)
         {
             BIItemCollection collection = gm.objectsCollection;
-            BIItem soup = Good(collection, Catalogue.Fish, FishSoup, "Fish soup", "Hot and filling.");
+            BIItem soup = Good(collection, Catalogue.Fish, FishSoup, "Fish soup", "Уха", "Горячая и сытная.");
             soup.healAmount = 10;
             soup.foodAmount = 40;
             soup.waterAmount = 20;
-            BIItem iron = Good(collection, Catalogue.Stone, Iron, "Iron", "Smelted from stone in the furnace.");
+            BIItem iron = Good(collection, Catalogue.Stone, Iron, "Iron", "Железо", "Выплавлено из камня в печи.");
             collection.pickableCollection = collection.pickableCollection.Concat(new[] { soup, iron }).ToArray();
 
             // A held torch loses 1 of its 60 durability every 2 s.
@@ -47,7 +47,7 @@ namespace Start
             Stock(fire.GetComponent<BITemContainer>(), Catalogue.Wood, 2);
 
             // The pot cooks on every third burn.
-            CCampFireWithPot pot = Station<BITemContainer, CCampFireWithPot>("ShorePot", "Pot", new Vector3(124, 0, 128), Catalogue.Wood, 3, Catalogue.Fish, 1, Catalogue.Flask, 1);
+            CCampFireWithPot pot = Station<BITemContainer, CCampFireWithPot>("ShorePot", "Котелок", new Vector3(124, 0, 128), Catalogue.Wood, 3, Catalogue.Fish, 1, Catalogue.Flask, 1);
             pot.particlesFire = Effect(pot.transform, "ShorePotFlames").gameObject;
             pot.fuel.id = Catalogue.Wood;
             pot.fuelBurnTimer = 5;
@@ -59,7 +59,7 @@ namespace Start
             });
 
             // The furnace smelts two stones into iron on every burn.
-            CFurnace furnace = Station<BIItemContainerFurnace, CFurnace>("ShoreFurnace", "Furnace", new Vector3(118, 0, 124), Catalogue.Wood, 2, Catalogue.Stone, 4);
+            CFurnace furnace = Station<BIItemContainerFurnace, CFurnace>("ShoreFurnace", "Печь", new Vector3(118, 0, 124), Catalogue.Wood, 2, Catalogue.Stone, 4);
             furnace.particlesFire = Effect(furnace.transform, "ShoreFurnaceFlames").gameObject;
             furnace.particlesSmoke = Effect(furnace.transform, "ShoreFurnaceSmoke");
             furnace.fuel.id = Catalogue.Wood;
@@ -67,24 +67,24 @@ namespace Start
             furnace.cookPairs.Add(new CFurnaceCookPair { itemFromID = Catalogue.Stone, itemFromCOUNT = 2, itemToID = Iron, itemToCOUNT = 1 });
 
             // The trap stands in the lake: a fish after 5 s, then after twice the last wait.
-            CFishingGrid trap = Station<BITemContainer, CFishingGrid>("ShoreFishTrap", "Fish trap", new Vector3(120, 0, 132));
+            CFishingGrid trap = Station<BITemContainer, CFishingGrid>("ShoreFishTrap", "Сеть", new Vector3(120, 0, 132));
             trap.fishItemId = Catalogue.Fish;
             trap.fishEffect = Effect(trap.transform, "ShoreFishTrapSplash");
         }
 
-        // A catalogue item made like another one, with a pickup of its own.
-        static BIItem Good(BIItemCollection collection, int like, int id, string name, string description)
+        // A catalogue item made like another one, with a pickup of its own (sprite and pickup by key).
+        static BIItem Good(BIItemCollection collection, int like, int id, string key, string name, string description)
         {
             BIItem item = new BIItem(collection.GetItemById(like));
             item.id = id;
             item.name = name;
             item.localizedName = name;
             item.localizedDescription = description;
-            item.cellSprite = Resources.Load<Sprite>("item_" + name.ToLowerInvariant().Replace(' ', '_'));
+            item.cellSprite = Resources.Load<Sprite>("item_" + key.ToLowerInvariant().Replace(' ', '_'));
             GameObject pickup = Object.Instantiate(item.worldRepresentationPrefab);
-            pickup.name = name;
+            pickup.name = key;
             pickup.GetComponent<CPickableItem>().itemId = id;
-            Resources.Register(name, EngineHost.MakePrefab(pickup));
+            Resources.Register(key, EngineHost.MakePrefab(pickup));
             item.worldRepresentationPrefab = pickup;
             return item;
         }

@@ -14,7 +14,7 @@ namespace Start
             // when the backpack is full.
             BIItemCollection collection = gm.objectsCollection;
             Prefabs.Pickup("EmptyFlask", EmptyFlask);
-            BIItem empty = Catalogue.Item(EmptyFlask, "Empty flask", "It held water once.", EBIItemType.Resource, 5, "EmptyFlask");
+            BIItem empty = Catalogue.Item(EmptyFlask, "Empty flask", "Пустая фляга", "Когда-то в ней была вода.", EBIItemType.Resource, 5, "EmptyFlask");
             collection.pickableCollection = collection.pickableCollection.Append(empty).ToArray();
             collection.GetItemById(Catalogue.Flask).itemSpawnAfterEat = EmptyFlask;
         }

@@ -24,28 +24,28 @@ namespace Start
         static void ListInventory(CGameManager gm)
         {
             CPickableObjectsBase items = new GameObject("PICKABLE_OBJECTS").AddComponent<CPickableObjectsBase>();
-            items.weapons.Add(Item("Axe", 1, "Chops trees.", 3, 4));
-            items.food.Add(Item("Apple", 5, "A ripe apple."));
-            items.resources.Add(Item("Wood", 10, "A log."));
-            items.resources.Add(Item("Stone", 10, "A rough stone."));
+            items.weapons.Add(Item("Axe", "Топор", 1, "Рубит деревья.", 3, 4));
+            items.food.Add(Item("Apple", "Яблоко", 5, "Спелое яблоко."));
+            items.resources.Add(Item("Wood", "Дерево", 10, "Бревно."));
+            items.resources.Add(Item("Stone", "Камень", 10, "Грубый камень."));
 
             CRecipeBase recipes = new GameObject("RECIPE_BASE").AddComponent<CRecipeBase>();
             recipes.recipes = new List<CCraftingRecipe>
             {
-                Recipe("Campfire", "Warms and cooks.", 5, 3),
-                Recipe("Axe", "Chops trees.", 2, 1)
+                Recipe("Campfire", "Костёр", "Греет и готовит еду.", 5, 3),
+                Recipe("Axe", "Топор", "Рубит деревья.", 2, 1)
             };
 
             // The stores fill as AddItem stacks: two 6-wood stacks make 10 and 2.
             CInventoryContainer backpack = Container(gm.playerObject, "OldBackpack", 8);
-            string[] names = { "Wood", "Wood", "Stone", "Axe", "Apple" };
+            string[] names = { "Дерево", "Дерево", "Камень", "Топор", "Яблоко" };
             int[] counts = { 6, 6, 3, 1, 2 };
             for (int i = 0; i < names.Length; i++)
             {
                 backpack.AddItem(Take(items, names[i], counts[i]));
             }
             CInventoryContainer stash = Container(gm.playerObject, "OldStash", 4);
-            stash.AddItem(Take(items, "Apple", 3));
+            stash.AddItem(Take(items, "Яблоко", 3));
 
             GameObject panel = Ui.Panel(gm.canvasPlayer.transform, "PanelListInventory", false);
             Transform p = panel.transform;
@@ -92,11 +92,12 @@ namespace Start
                 stash.UpdateUI();
                 recipeList.UpdateCUI(recipes.recipes);
             };
-            Ui.Button(p, "ButtonCloseListInventory", toggle, "Close");
-            Ui.Button(gm.playerControlUI.transform, "ButtonListInventory", toggle, "List");
+            Ui.Button(p, "ButtonCloseListInventory", toggle, "Закрыть");
+            Ui.Button(gm.playerControlUI.transform, "ButtonListInventory", toggle, "Список");
         }
 
-        static CInventoryItem Item(string name, int stack, string description, float fight = 1, float gathering = 1)
+        // key is the English name, by which the sprite is found; the older stores find items by name.
+        static CInventoryItem Item(string key, string name, int stack, string description, float fight = 1, float gathering = 1)
         {
             return new CInventoryItem
             {
@@ -105,7 +106,7 @@ namespace Start
                 itemDescription = description,
                 damageFight = fight,
                 damageGathering = gathering,
-                sprite = Resources.Load<Sprite>("item_" + name.ToLowerInvariant())
+                sprite = Resources.Load<Sprite>("item_" + key.ToLowerInvariant())
             };
         }
 
@@ -114,18 +115,18 @@ namespace Start
             return new CInventoryItem(items.GetItemByName(name)) { itemCount = count };
         }
 
-        static CCraftingRecipe Recipe(string name, string description, int wood, int stone)
+        static CCraftingRecipe Recipe(string key, string name, string description, int wood, int stone)
         {
             return new CCraftingRecipe
             {
                 recipeName = name,
                 textName = name,
                 textDescription = description,
-                sprite = Resources.Load<Sprite>("item_" + name.ToLowerInvariant()),
+                sprite = Resources.Load<Sprite>("item_" + key.ToLowerInvariant()),
                 ingredients = new List<CCraftingRecipeIngredient>
                 {
-                    new CCraftingRecipeIngredient { itemName = "Wood", count = wood },
-                    new CCraftingRecipeIngredient { itemName = "Stone", count = stone }
+                    new CCraftingRecipeIngredient { itemName = "Дерево", count = wood },
+                    new CCraftingRecipeIngredient { itemName = "Камень", count = stone }
                 }
             };
         }
@@ -238,7 +239,7 @@ namespace Start
         {
             GameObject root = new GameObject("LEVEL_PROTOTYPES");
             root.SetActive(false);
-            Ui.Button(gm.playerControlUI.transform, "ButtonLevelPrototypes", () => root.SetActive(true), "Prototypes");
+            Ui.Button(gm.playerControlUI.transform, "ButtonLevelPrototypes", () => root.SetActive(true), "Прототипы");
 
             // The placer's island, its tiles and objects under the real one; the smallest map its
             // corner recolouring allows, on cells of 2 as its border walls assume.

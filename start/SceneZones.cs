@@ -14,9 +14,9 @@ namespace Start
             // Every new game makes the same island: the player starts at (132, 0, 132), with sand
             // for five cells to the west.
             CSpeechZone speech = Zone("SpeechZoneShore", null, new Vector3(128, 1, 132), new Vector3(2, 2, 6)).AddComponent<CSpeechZone>();
-            speech.textToShow = "Only sand and water. I need a fire before dark.";
+            speech.textToShow = "ТОЛЬКО ПЕСОК И ВОДА. ДО ТЕМНОТЫ НУЖЕН ОГОНЬ...";
             speech.untriggerTimer = 60;
-            Zone("TerritoryShore", null, new Vector3(123, 1, 131), new Vector3(4, 2, 6)).AddComponent<CTerritoryTrigger>().territoryText = "Lake Shore";
+            Zone("TerritoryShore", null, new Vector3(123, 1, 131), new Vector3(4, 2, 6)).AddComponent<CTerritoryTrigger>().territoryText = "Берег озера";
 
             // Nothing in the game hides the territory banner.
             gm.territoryTextObject.AddComponent<CAutoDeactivate>().timer = 3;

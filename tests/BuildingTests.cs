@@ -121,7 +121,7 @@ namespace Tests
             Assert.Equal(Spot + Vector3.down, fire.transform.position);
             Assert.Equal(3, Count(Catalogue.Wood));
             Assert.Equal(2, Count(Catalogue.Stone));
-            Assert.Contains("Quest complete: Campfire", Commands.Run("show QuestMessage"));
+            Assert.Contains("Квест выполнен: Костёр", Commands.Run("show QuestMessage"));
             World.QuickSave();
             Assert.Contains("\"prefabName\":\"Campfire\"", File.ReadAllText(SavePath));
 

@@ -51,7 +51,7 @@ namespace Tests
             Commands.Run("tap ButtonCraft");
 
             Craft(AxeRecipe);
-            Assert.Contains("FloatingText(Clone) \"+ 1 Axe\"", Commands.Run("show"));
+            Assert.Contains("FloatingText(Clone) \"+ 1 Топор\"", Commands.Run("show"));
             Assert.Equal(8, Held(Catalogue.Wood));
             Assert.Equal(0, Held(Catalogue.Stone));
             Assert.Equal(1, Held(Catalogue.Axe));
@@ -70,15 +70,15 @@ namespace Tests
             Commands.Run("tap ButtonCraft");
             Commands.Run("tap " + SpikeWallRecipe);
             Assert.Equal("Рецепт", Find<Text>("InfoRecipeType").text);
-            Assert.Equal(" Spike wall \n  <size=23><color=yellow>A wall that hurts whoever hits it.</color></size>\n\nWood x <color=red>4</color> (0) \n\n\n Нужен <color=red>верстак</color>", RecipeInfo);
+            Assert.Equal(" Стена с шипами \n  <size=23><color=yellow>Ранит всякого, кто её ударит.</color></size>\n\nДерево x <color=red>4</color> (0) \n\n\n Нужен <color=red>верстак</color>", RecipeInfo);
 
             Commands.Run("tap ButtonCloseInventory");
             WalkToTheBenchAndPick();
             Commands.Run("tap ButtonCraft");
             Commands.Run("tap " + SpikeWallRecipe);
-            Assert.EndsWith("Wood x <color=yellow>4</color> (10) \n\n\n Нужен <color=yellow>верстак</color>", RecipeInfo);
+            Assert.EndsWith("Дерево x <color=yellow>4</color> (10) \n\n\n Нужен <color=yellow>верстак</color>", RecipeInfo);
             Commands.Run("tap " + AxeRecipe);
-            Assert.EndsWith("Wood x <color=yellow>2</color> (10) \nStone x <color=yellow>2</color> (2) ", RecipeInfo);
+            Assert.EndsWith("Дерево x <color=yellow>2</color> (10) \nКамень x <color=yellow>2</color> (2) ", RecipeInfo);
             Assert.Empty(EngineHost.Errors);
         }
 

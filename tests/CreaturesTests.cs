@@ -243,7 +243,7 @@ namespace Tests
             NewGameWithControls();
             CAIZombie zombie = Bring<CAIZombie>("Zombie", new Vector3(-8, 0, 0));
             Hit(zombie, 25, Player.gameObject);
-            Assert.Contains("TextEnemyName \"Zombie\"", Commands.Run("show EnemyHealth"));
+            Assert.Contains("TextEnemyName \"Зомби\"", Commands.Run("show EnemyHealth"));
             Assert.Equal(150, Find<RectTransform>("BarEnemyHealth").sizeDelta.x);
             Commands.Run("wait 1.5");
             Hit(zombie, 5, Player.gameObject);
@@ -310,7 +310,7 @@ namespace Tests
             CAIWolf other = Bring<CAIWolf>("Wolf", new Vector3(-28, 0, 0));
             Hit(wolf, 20, Player.gameObject);
             string shown = Commands.Run("show");
-            Assert.Contains("TextEnemyName \"Wolf\"", shown);
+            Assert.Contains("TextEnemyName \"Волк\"", shown);
             Assert.Contains("FloatingText(Clone) \"- 20 hp\"", shown);
             Assert.Equal(200 * 40 / 60f, Find<RectTransform>("BarEnemyHealth").sizeDelta.x, 2);
             Assert.True(wolf.stunStatusObject.activeSelf);
@@ -469,7 +469,7 @@ namespace Tests
             CAINPC hunter = WakeAt(new Vector3(70, 0, 147.5f), "Hunter").GetComponent<CAINPC>();
             Hit(hunter, 10, Player.gameObject);
             string shown = Commands.Run("show");
-            Assert.Contains("TextEnemyName \"Hunter\"", shown);
+            Assert.Contains("TextEnemyName \"Охотник\"", shown);
             Assert.Contains("FloatingText(Clone) \"- 10 hp\"", shown);
             Assert.True(hunter.isAlarmedAgainstPlayer);
             Assert.False(hunter.questDialogueObject.activeSelf);
@@ -487,7 +487,7 @@ namespace Tests
             Assert.True(hunter.GetComponent<Animator>().GetBool("IsMoving"));
             Commands.Run("tap HunterTalk");
             Commands.Run("wait 2");
-            Assert.Contains("The dead come out of the west at night.", Find<Text>("TextStory").text);
+            Assert.Contains("По ночам мертвецы приходят с запада.", Find<Text>("TextStory").text);
             Assert.True(hunter.isSpeaking);
             Vector3 at = hunter.transform.position;
             Commands.Run("wait 3");

@@ -103,7 +103,7 @@ namespace Tests
             Cycle.currentDayTime = 5.95f;
             Commands.Run("wait 1");
             Assert.Equal(2, Cycle.currentDay);
-            Assert.Contains("TextSaving \"Saving...\"", Commands.Run("show"));
+            Assert.Contains("TextSaving \"Сохранение...\"", Commands.Run("show"));
             Assert.True(File.Exists(SavePath));
             Commands.Run("wait 2");
             Assert.DoesNotContain("SavingMessage", Commands.Run("show"));

@@ -37,11 +37,11 @@ namespace Tests
             Commands.Run("wait 2");
             string shown = Commands.Run("show PanelDialogue");
             Assert.True(typing.Length < 10);
-            Assert.Contains("TextStory \"An old wooden sign. Words are carved on it.\"", shown);
-            Assert.Contains("\"Read it.\"", shown);
-            Assert.Contains("\"Leave.\"", shown);
+            Assert.Contains("TextStory \"Старый деревянный указатель. На нём вырезаны слова.\"", shown);
+            Assert.Contains("\"Прочитать.\"", shown);
+            Assert.Contains("\"Уйти.\"", shown);
             // Shown only once the campfire quest is done.
-            Assert.DoesNotContain("Read the new line.", shown);
+            Assert.DoesNotContain("Прочитать новую строку.", shown);
             Assert.DoesNotContain("ButtonOption3", shown);
 
             // While it is open, world taps are off; the pick button reaches the sign and closes it.
@@ -49,7 +49,7 @@ namespace Tests
             Assert.Contains("PanelDialogue", Commands.Run("show"));
             Close("ButtonPick");
             Assert.DoesNotContain("PanelDialogue", Commands.Run("show"));
-            Assert.Contains("Read it.", Say("Sign"));
+            Assert.Contains("Прочитать.", Say("Sign"));
             Assert.Empty(EngineHost.Errors);
         }
 
@@ -60,19 +60,19 @@ namespace Tests
             CAINPC guard = GameObject.Find("Guard").GetComponent<CAINPC>();
             Say("GuardTalk");
             Assert.True(guard.isSpeaking);
-            Assert.Contains("Bring me five pieces of wood", Say("ButtonOption1"));
+            Assert.Contains("Принеси мне пять поленьев", Say("ButtonOption1"));
 
             string back = Say("ButtonOption1");
             Assert.True(Quests.IsQuestActiveOrComplete(1));
             Assert.Contains("ButtonQuestsNew", Commands.Run("show ButtonQuests"));
-            Assert.Contains("About the firewood...", back);
-            // The work file took "I need work." away.
-            Assert.DoesNotContain("I need work.", back);
+            Assert.Contains("Насчёт дров...", back);
+            // The work file took "Мне нужна работа." away.
+            Assert.DoesNotContain("Мне нужна работа.", back);
 
             Close("ButtonOption6");
             Assert.DoesNotContain("PanelDialogue", Commands.Run("show"));
             Assert.False(guard.isSpeaking);
-            Assert.Contains("Read it.", Say("Sign"));
+            Assert.Contains("Прочитать.", Say("Sign"));
             Assert.Equal(new Vector3(128, 0, 133), guard.transform.position);
             Assert.Empty(EngineHost.Errors);
         }
@@ -90,7 +90,7 @@ namespace Tests
             Assert.Contains("CellCounter \"2\"", rewards);
             // The bag is gone and the option that led to it with it.
             Assert.False(GameObject.Find("SignBag"));
-            Assert.DoesNotContain("Look behind it.", back);
+            Assert.DoesNotContain("Заглянуть за него.", back);
             Assert.Empty(EngineHost.Errors);
         }
 
@@ -100,7 +100,7 @@ namespace Tests
             NewGameWithControls();
             Assert.False(GameObject.Find("QuestAmulet"));
             Say("Sign");
-            Assert.Contains("LOST: my amulet", Say("ButtonOption4"));
+            Assert.Contains("ПОТЕРЯН амулет", Say("ButtonOption4"));
             Say("ButtonOption1");
             Close("ButtonCloseDialogue");
 
@@ -113,7 +113,7 @@ namespace Tests
             Commands.Run("tap ButtonCloseRewards");
 
             Say("Sign");
-            Assert.Contains("The notice is crossed out: FOUND.", Say("ButtonOption4"));
+            Assert.Contains("Объявление перечёркнуто: НАЙДЕН.", Say("ButtonOption4"));
             Assert.Empty(EngineHost.Errors);
         }
 
@@ -125,13 +125,13 @@ namespace Tests
             Quests.AddQuest(3);
             Commands.Run("tap ButtonQuests");
             string journal = Commands.Run("show PanelQuests");
-            Assert.Contains("QuestRowName \"Firewood\"", journal);
-            Assert.Contains("QuestRowName \"Campfire\"", journal);
+            Assert.Contains("QuestRowName \"Дрова\"", journal);
+            Assert.Contains("QuestRowName \"Костёр\"", journal);
             Assert.DoesNotContain("ButtonQuestsNew", Commands.Run("show ButtonQuests"));
 
             Commands.Run("tap QuestRow(Clone)");
-            Assert.Equal("Firewood", Find<Text>("TextQuestName").text);
-            Assert.Equal("The guard needs five pieces of wood for the night. Bring them to him.\n0 / 5", Find<Text>("InfoQuestText").text);
+            Assert.Equal("Дрова", Find<Text>("TextQuestName").text);
+            Assert.Equal("Стражнику нужно пять поленьев на ночь. Принеси их ему.\n0 / 5", Find<Text>("InfoQuestText").text);
             Commands.Run("tap ButtonCloseQuests");
             Assert.DoesNotContain("PanelQuests", Commands.Run("show"));
             Assert.Empty(EngineHost.Errors);
@@ -151,12 +151,12 @@ namespace Tests
             Commands.Run("wait 1.2");
             Assert.True(Quests.IsQuestComplete(1));
 
-            Assert.DoesNotContain("Any more work?", Say("GuardTalk"));
-            Assert.Contains("That is enough wood.", Say("ButtonOption2"));
+            Assert.DoesNotContain("Есть ещё работа?", Say("GuardTalk"));
+            Assert.Contains("Дров хватит.", Say("ButtonOption2"));
             string back = Say("ButtonOption1");
             Assert.True(Quests.IsQuestDone(1));
             Assert.Contains("CellCounter \"3\"", Commands.Run("show PanelRewards"));
-            Assert.Contains("Any more work?", back);
+            Assert.Contains("Есть ещё работа?", back);
             Assert.Empty(EngineHost.Errors);
         }
     }

@@ -231,7 +231,7 @@ namespace Tests
             Assert.DoesNotContain("PanelDeath", Commands.Run("show"));
 
             Commands.Run("wait 2");
-            Assert.Contains("PanelDeath\n    TextDeath \"You died.\"", Commands.Run("show"));
+            Assert.Contains("PanelDeath\n    TextDeath \"Вы погибли.\"", Commands.Run("show"));
             Assert.False(Player.gameObject.activeSelf);
             Assert.Empty(EngineHost.Errors);
         }

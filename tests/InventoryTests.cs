@@ -128,7 +128,7 @@ namespace Tests
 
             Commands.Run("tap GridBackpack/0");
             Assert.Equal("Пища", Find<Text>("InfoBackpackType").text);
-            Assert.Contains(" Apple \n  <size=23><color=yellow>A sweet apple. </color>\n  x<color=yellow>2</color> ( макс. 10)", Info);
+            Assert.Contains(" Яблоко \n  <size=23><color=yellow>Сладкое яблоко. </color>\n  x<color=yellow>2</color> ( макс. 10)", Info);
             Assert.Contains("еда: <color=yellow>15</color> \nвода: <color=yellow>5</color>", Info);
             Commands.Run("tap GridBackpack/2");
             Assert.Equal("Оружие", Find<Text>("InfoBackpackType").text);
@@ -195,12 +195,12 @@ namespace Tests
             Commands.Run("tap ButtonUseItem");
             Assert.Equal(1, Inventory.inventoryRecepies.CountItems(new BIItem { id = 108 }));
             Assert.Equal(0, Backpack.Content[2].id);
-            Assert.Contains("+ Изучен рецепт Knife", Commands.Run("show"));
+            Assert.Contains("+ Изучен рецепт Нож", Commands.Run("show"));
 
             // The note is read.
             Commands.Run("tap GridBackpack/3");
             Commands.Run("tap ButtonUseItem");
-            Assert.Contains("TextNote \"Day 12. The guard keeps the camp on the hill.", Commands.Run("show PanelNote"));
+            Assert.Contains("TextNote \"День 12. Стражник держит лагерь на холме.", Commands.Run("show PanelNote"));
             Commands.Run("tap ButtonCloseNote");
 
             // The axe goes to the quickbar and into the hand.
@@ -280,7 +280,7 @@ namespace Tests
             Assert.Equal(Catalogue.StartRecipes.Length, recipes.Split('\n').Count(line => line == "  Cell(Clone)"));
             Assert.Contains("CellContents sprite=recipe_campfire\n    CellCounter \"\"", recipes);
             Assert.Equal(2, Backpack.Content[0].count);
-            Assert.Equal("Apple", Backpack.Content[0].name);
+            Assert.Equal("Яблоко", Backpack.Content[0].name);
             Assert.Equal(Catalogue.Flask, Backpack.Content[1].id);
             Assert.Equal(0, Inventory.inventoryQuickbar.Content.Sum(item => item.count));
         }

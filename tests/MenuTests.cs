@@ -84,9 +84,9 @@ namespace Tests
             string tip = Find<Text>("TextTooltip").text;
             Assert.Contains(tip, new[]
             {
-                "Chop trees with an axe to get wood.",
-                "Zombies hunt faster at night: build walls and keep a fire.",
-                "The game saves itself at dawn."
+                "Руби деревья топором, чтобы добыть дерево.",
+                "Ночью зомби охотятся быстрее: строй стены и поддерживай огонь.",
+                "Игра сохраняется сама на рассвете."
             });
         }
 

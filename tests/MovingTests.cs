@@ -131,7 +131,7 @@ namespace Tests
 
             // The apples lie in reach: they fly to the player and go into the backpack.
             Commands.Run("tap ButtonPick");
-            Assert.Contains("FloatingText(Clone) \"+ 2 Apple\"", Commands.Run("show"));
+            Assert.Contains("FloatingText(Clone) \"+ 2 Яблоко\"", Commands.Run("show"));
             Commands.Run("wait 1.1");
             Assert.DoesNotContain("Apple(Clone)", Commands.Run("near 5"));
             Assert.Equal(Catalogue.Apple, BackpackSlot(0).id);

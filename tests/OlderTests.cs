@@ -60,11 +60,11 @@ namespace Tests
         {
             OpenListInventory();
             Commands.Run("tap ListBackpackCell3");
-            Assert.Equal(" \" Axe \" \nChops trees. \n\n fight damage : 3 \n gathering damage : 4", Find<Text>("InfoListText").text);
+            Assert.Equal(" \" Топор \" \nРубит деревья. \n\n fight damage : 3 \n gathering damage : 4", Find<Text>("InfoListText").text);
             Assert.Contains("ListCellFrame sprite=list_cell_selected", Commands.Run("show ListBackpackCell3"));
 
             Commands.Run("tap ListStashCell0");
-            Assert.Contains(" \" Apple \" ", Find<Text>("InfoListText").text);
+            Assert.Contains(" \" Яблоко \" ", Find<Text>("InfoListText").text);
             Assert.Contains("ListCellFrame sprite=list_cell_frame", Commands.Run("show ListBackpackCell3"));
             Assert.Equal(0, Manager.playerObject.transform.Find("OldStash").GetComponent<CInventoryContainer>().currentSelection);
             Assert.Empty(EngineHost.Errors);
@@ -76,7 +76,7 @@ namespace Tests
             OpenListInventory();
             Assert.Contains("RecipeCellItem sprite=item_campfire", Commands.Run("show RecipeCell0"));
             Commands.Run("tap RecipeCell1");
-            Assert.Equal(" \" Axe \" \nChops trees. \" \nWood x 2 \nStone x 1 \n", Find<Text>("InfoListText").text);
+            Assert.Equal(" \" Топор \" \nРубит деревья. \" \nДерево x 2 \nКамень x 1 \n", Find<Text>("InfoListText").text);
             Assert.Contains("RecipeCellFrame sprite=list_cell_selected", Commands.Run("show RecipeCell1"));
             Assert.Empty(EngineHost.Errors);
         }

@@ -8,7 +8,7 @@ namespace Tests
 {
     public class ZonesTests : GameSceneTest
     {
-        const string ShoreLine = "Only sand and water. I need a fire before dark.";
+        const string ShoreLine = "ТОЛЬКО ПЕСОК И ВОДА. ДО ТЕМНОТЫ НУЖЕН ОГОНЬ...";
 
         // The ruins nearest the start, with the player put 4 units south of their centre (off
         // their zone) as a loaded save would; CWorld shows them within half a second.
@@ -42,7 +42,7 @@ namespace Tests
         {
             NewGameWithControls();
             WalkWest(2);
-            Assert.Contains("TextTerritory \"Lake Shore\"", Commands.Run("show"));
+            Assert.Contains("TextTerritory \"Берег озера\"", Commands.Run("show"));
 
             // Out and back in once the banner has gone.
             Commands.Run("wait 3.5");
@@ -57,7 +57,7 @@ namespace Tests
             Commands.Run("wait 56.5");
             Player.position = new Vector3(123, 0, 132);
             Commands.Run("wait 0.1");
-            Assert.Contains("TextTerritory \"Lake Shore\"", Commands.Run("show"));
+            Assert.Contains("TextTerritory \"Берег озера\"", Commands.Run("show"));
             Assert.Empty(EngineHost.Errors);
         }
 
@@ -172,7 +172,7 @@ namespace Tests
             StandShown();
             Commands.Run("tap ButtonPick");
             Commands.Run("wait 0.9");
-            Assert.Contains("FloatingText(Clone) \"+ 1 Lockpick\"", Commands.Run("show CanvasPlayer"));
+            Assert.Contains("FloatingText(Clone) \"+ 1 Отмычка\"", Commands.Run("show CanvasPlayer"));
             Commands.Run("wait 0.2");
             Assert.DoesNotContain("FloatingText", Commands.Run("show CanvasPlayer"));
             Assert.Empty(EngineHost.Errors);
