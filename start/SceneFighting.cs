@@ -10,7 +10,7 @@ namespace Start
         public static void Build(CGameManager gm)
         {
             ZPlayerInteraction interaction = gm.playerInteraction;
-            Ui.Button(gm.playerControlUI.transform, "ButtonWeapon", interaction.CycleWeaponType, "Weapon");
+            Ui.Button(gm.playerControlUI.transform, "ButtonWeapon", interaction.CycleWeaponType, "Оружие");
             interaction.defaultProjectile = Bullet();
             PistolMuzzle(Prefabs.Get("PistolHand"));
             Object.Instantiate(Prefabs.Get("Pistol"), new Vector3(134.9f, 0, 129.1f), Quaternion.identity).name = "ShorePistol";
