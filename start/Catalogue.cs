@@ -28,6 +28,8 @@ namespace Start
         public const int Amulet = 40;
         public const int KnifeRecipe = 108;
 
+        public const string NoteText = "День 12. Стражник держит лагерь на холме. Дрова для костра, всегда дрова.";
+
         // The recipes a new game knows (the knife's, 108, is learned from a recipe item).
         public static readonly int[] StartRecipes = { 101, 102, 103, 104, 105, 106, 107 };
 
@@ -131,7 +133,7 @@ namespace Start
         static BIItem NoteItem()
         {
             BIItem note = Item(Note, "Note", "Записка", "Страница, вырванная из дневника.", EBIItemType.Resource, 1, "Note");
-            note.textNote = "День 12. Стражник держит лагерь на холме. Дрова для костра, всегда дрова.";
+            note.textNote = NoteText;
             return note;
         }
 

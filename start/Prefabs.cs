@@ -28,7 +28,8 @@ namespace Start
             Pickup("Ammo", Catalogue.Ammo);
             Pickup("Torch", Catalogue.Torch);
             Pickup("Lockpick", Catalogue.Lockpick);
-            Pickup("Note", Catalogue.Note);
+            // A note lying in the world carries its text (CPickableItem.GetItem gives it to the item).
+            Pickup("Note", Catalogue.Note).parameters.textNote = Catalogue.NoteText;
             Pickup("Amulet", Catalogue.Amulet);
             Pickup("CampfireItem", Catalogue.Campfire);
             Pickup("ChestItem", Catalogue.Chest);
@@ -105,7 +106,7 @@ namespace Start
             return box;
         }
 
-        public static void Pickup(string name, int itemId)
+        public static CPickableItem Pickup(string name, int itemId)
         {
             GameObject root = new GameObject(name);
             root.tag = "PickableItem";
@@ -116,6 +117,7 @@ namespace Start
             pickable.itemCount = 1;
             pickable.graphicObject = Model(root.transform, name + "Model");
             Register(root);
+            return pickable;
         }
 
         // Player-built objects carry the BuildableItem tag (builder-mode tint, container facing).

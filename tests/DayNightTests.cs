@@ -113,6 +113,21 @@ namespace Tests
             Commands.Run("wait 2.8");
             Assert.Equal(2, Cycle.currentDay);
             Assert.Equal("6:08 \n День 2", Find<Text>("TextClock").text);
+
+            // Dawn after dawn, each from the last Continue: the save stops growing at the engine's
+            // depth limit (CWorldGameObject holds its own type) and still loads.
+            long[] sizes = new long[10];
+            for (int round = 0; round < sizes.Length; round++)
+            {
+                Cycle.currentDayTime = 5.95f;
+                Commands.Run("wait 1");
+                sizes[round] = new FileInfo(SavePath).Length;
+                Boot();
+                Commands.Run("tap ButtonLoad");
+                Commands.Run("wait 2.8");
+            }
+            Assert.InRange(sizes[9] - sizes[8], -8, 8);
+            Assert.Equal("6:08 \n День 12", Find<Text>("TextClock").text);
             Assert.Empty(EngineHost.Errors);
         }
 

@@ -214,6 +214,15 @@ namespace Tests
             Assert.Contains("TextNote \"День 12. Стражник держит лагерь на холме.", Commands.Run("show PanelNote"));
             Commands.Run("tap ButtonCloseNote");
 
+            // Dropped and picked up again, it opens and reads as one lying in the world.
+            Commands.Run("tap ButtonDropItem");
+            Commands.Run("tap ButtonInventory");
+            Commands.Run("tap ButtonPick");
+            Commands.Run("wait 1");
+            Assert.Contains("TextNote \"День 12. Стражник держит лагерь на холме.", Commands.Run("show PanelNote"));
+            Commands.Run("tap ButtonCloseNote");
+            Commands.Run("tap ButtonInventory");
+
             // The axe goes to the quickbar and into the hand.
             Commands.Run("tap GridBackpack/7");
             Commands.Run("tap ButtonUseItem");
