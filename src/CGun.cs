@@ -16,6 +16,8 @@ public class CGun : MonoBehaviour {
     public float alarmRange = 25;
     CGameManager gameManager;
     int alarmMask;
+    // The vignette as it was before the flashes near the player; one vignette for every gun.
+    static float vigBefore;
 
     void Awake () {
         GameObject go = GameObject.Find("GAMEMANAGER");
@@ -40,7 +42,12 @@ public class CGun : MonoBehaviour {
         if (Vector3.Distance(transform.position, gameManager.playerObjectTransform.position) < 10)
         {
             needVig = true;
-            vig = gameManager.dayNightCycle.vignetteEffect.intensity / 3;
+            // A flash still on keeps the value saved before it.
+            if (gameManager.dayNightCycle.vignetteEffect.intensity != vigBefore / 3)
+            {
+                vigBefore = gameManager.dayNightCycle.vignetteEffect.intensity;
+            }
+            vig = vigBefore / 3;
             gameManager.dayNightCycle.vignetteEffect.intensity = vig;
         }
 
@@ -55,9 +62,12 @@ public class CGun : MonoBehaviour {
 
         if (needVig)
         {
-            // The value is restored by multiplying back, not from a saved copy. For example, 0.6
-            // becomes 0.2, then 0.6 again.
-            gameManager.dayNightCycle.vignetteEffect.intensity = vig * 3;
+            // The saved value comes back unless the day cycle has set the vignette meanwhile. For
+            // example, 0.6 becomes 0.2, then 0.6 again.
+            if (gameManager.dayNightCycle.vignetteEffect.intensity == vig)
+            {
+                gameManager.dayNightCycle.vignetteEffect.intensity = vigBefore;
+            }
             gameManager.dayNightCycle.lightChanged = true;
         }
 

@@ -156,6 +156,23 @@ public class CPlayerInventory : MonoBehaviour
         StartCoroutine(CheckForInteractiveObjectsAround(1f));
     }
 
+    void OnDestroy()
+    {
+        FMODEventInstance_env_open_map.release();
+        FMODEventInstance_env_open_storage.release();
+        FMODEventInstance_pl_eat.release();
+        FMODEventInstance_pl_drink.release();
+        FMODEventInstance_pl_build.release();
+        FMODEventInstance_pl_craft.release();
+        FMODEventInstance_pl_craft_cannot.release();
+        FMODEventInstance_env_close_storage.release();
+        FMODEventInstance_env_open_backpack.release();
+        FMODEventInstance_env_close_backpack.release();
+        FMODEventInstance_button_click.release();
+        FMODEventInstance_drop_item.release();
+        FMODEventInstance_destroy_item.release();
+    }
+
     public void DefaultButtonClickSound()
     {
         FMODEventInstance_button_click.start();
@@ -328,8 +345,7 @@ public class CPlayerInventory : MonoBehaviour
             c_interaction.LockMouseRaycast(false);
             uiInventoryCraft.SetActive(false);
             c_interaction.LockActions(false);
-            // Closing relocks the mouse, unlike the other close paths that unlock it.
-            c_interaction.LockMouse(true);
+            c_interaction.LockMouse(false);
             uiInventoryContainer.SetActive(false);
             uiInventoryUIObject.SetActive(false);
             uiInventory.SetActive(false);

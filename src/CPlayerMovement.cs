@@ -29,6 +29,7 @@ public class CPlayerMovement : MonoBehaviour
     /// later.
     /// </summary>
     private float attackNoiseLevel = 0;
+    private int noiseResets = 0;
 
     private Vector3 playerMovement;
     private Rigidbody playerRigidBody;
@@ -639,8 +640,11 @@ public class CPlayerMovement : MonoBehaviour
             dmg = 1.0f;
         }
         // The sender goes with the damage. CPlayerStats.TakeDamage ignores hits whose sender is
-        // gameManager.playerObject.
-        obj.SendMessage("TakeDamage", new CDamage(dmg, this.gameObject));
+        // gameManager.playerObject. A target destroyed during the delay gets nothing.
+        if (obj)
+        {
+            obj.SendMessage("TakeDamage", new CDamage(dmg, this.gameObject));
+        }
         attackLock = false;
     }
 
@@ -652,7 +656,12 @@ public class CPlayerMovement : MonoBehaviour
 
     private IEnumerator DelayedNoise(float timeDelay)
     {
+        // Only the reset of the latest attack clears the noise.
+        int reset = ++noiseResets;
         yield return new WaitForSeconds(timeDelay);
-        attackNoiseLevel = 0;
+        if (reset == noiseResets)
+        {
+            attackNoiseLevel = 0;
+        }
     }
 }

@@ -40,6 +40,11 @@ public class CProjectile : MonoBehaviour {
 
     private void OnTriggerEnter(Collider other)
     {
+        // A projectile stuck in a target hits nothing more.
+        if (stop)
+        {
+            return;
+        }
         // Layers are matched by raw index. Colliders on any other layer are passed through.
         if (other.gameObject.layer == 19)
         {

@@ -45,7 +45,7 @@ public class IOStick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IB
         CrossPlatformInputManager.UnRegisterVirtualAxis(pressTimeAxisName);
 
         //resize stick in mm
-        float curStickSize = stickBaseTransform.GetComponent<RectTransform>().sizeDelta.x * stickBaseTransform.lossyScale.x * 25.4f * Screen.dpi / 50000;
+        float curStickSize = stickBaseTransform.GetComponent<RectTransform>().sizeDelta.x * stickBaseTransform.lossyScale.x * 25.4f / Screen.dpi;
         // Scales both the stick and its base by stickBaseRealSize / curStickSize. For example,
         // 17.5 against the default 35 doubles both rects.
         float k = stickBaseRealSize / curStickSize;

@@ -18,6 +18,14 @@ public class ZPlayerFootsteps : MonoBehaviour {
 		StartCoroutine(FootStep());
 	}
 	
+	void OnDestroy ()
+	{
+		for(int i = 0; i < surfaceSounds.Count; i++)
+		{
+			surfaceSounds[i].FMODEventInstance_footstep_sound.release();
+		}
+	}
+	
 	IEnumerator FootStep ()
 	{
 		// Interval shrinks as speed grows: moveSpeed 4 gives one step every 0.5 s.

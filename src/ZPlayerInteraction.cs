@@ -27,6 +27,7 @@ public class ZPlayerInteraction : MonoBehaviour
 
 	private bool mouseLock;
 	private bool actionsLock = false;
+	private bool timedActionsLock;
 	private bool mouseLockRaycast;
 
 	[HideInInspector]
@@ -73,6 +74,7 @@ public class ZPlayerInteraction : MonoBehaviour
 	private CPlayerStats c_stats;
 
 	private float attackNoiseLevel = 0;
+	private int noiseResets;
 
 	private CQuestDataBase questDataBase;
 
@@ -189,8 +191,11 @@ public class ZPlayerInteraction : MonoBehaviour
 	IEnumerator LockActions(float time)
 	{
 		actionsLock = true;
+		timedActionsLock = true;
 		yield return new WaitForSeconds(time);
-		actionsLock = false;
+		// A lock set meanwhile by a panel or by death stays.
+		if (timedActionsLock)
+			actionsLock = false;
 	}
 
 	void FixedUpdate()
@@ -546,8 +551,12 @@ public class ZPlayerInteraction : MonoBehaviour
 			attackDamage = item.damageFight;
 			gatherDamage = item.damageGathering;
 			if (item.FMODEvent_sound!=null)
-			if (item.FMODEvent_sound != string.Empty)
-			RuntimeManager.CreateInstance (item.FMODEvent_sound).start ();
+			if (item.FMODEvent_sound != string.Empty) {
+				// Released at once: FMOD frees it when the sound ends.
+				FMOD.Studio.EventInstance sound = RuntimeManager.CreateInstance (item.FMODEvent_sound);
+				sound.start ();
+				sound.release ();
+			}
 		}
 
 		// An item with zero fight or gathering damage falls back to 8 and 10.
@@ -654,14 +663,19 @@ public class ZPlayerInteraction : MonoBehaviour
 		float gatherDamage = 10;
 		if (currentWeaponType == ZPlayerWeaponType.melee)
 			attackRadius = 0.5f;
+		attackRadius = 0.5f;
 
 		if (item != null) {
 			attackRadius *= item.attackDistanceMultiplyer;
 			attackDamage = item.damageFight;
 			gatherDamage = item.damageGathering;
 			if (item.FMODEvent_sound!=null)
-			if (item.FMODEvent_sound != string.Empty)
-			RuntimeManager.CreateInstance (item.FMODEvent_sound).start ();
+			if (item.FMODEvent_sound != string.Empty) {
+				// Released at once: FMOD frees it when the sound ends.
+				FMOD.Studio.EventInstance sound = RuntimeManager.CreateInstance (item.FMODEvent_sound);
+				sound.start ();
+				sound.release ();
+			}
 		}
 
 		if (attackDamage == 0)
@@ -696,6 +710,9 @@ public class ZPlayerInteraction : MonoBehaviour
 		allOverlappingColliders = Physics.OverlapSphere(transform.position + attackHeight + graphicModel.transform.forward*2, attackRadius, attackLayerMask);
 		foreach ( Collider c in allOverlappingColliders)
 		{
+			// Targets behind a building collider are skipped, as in the plain melee.
+			if (CheckCollisionsBetweenPlayerAndEnemy(c.gameObject))
+				continue;
 			c.SendMessage("TakeDamage", new CDamage(Mathf.RoundToInt(attackDamage + attackDamage*AttackArrowObject.growCurrent),gameObject));
 			damageproc = true;
 			CAIBase ai = c.gameObject.GetComponent<CAIBase>();
@@ -713,6 +730,7 @@ public class ZPlayerInteraction : MonoBehaviour
 			c_inventory.inventoryQuickbar.UpdateUI ();
 			c_inventory.SelectionChanged (c_inventory.inventoryQuickbar.uiContainer);
 		}
+		StartCoroutine(DelayedNoise(3f));
 	}
 
 	/// <summary>
@@ -759,8 +777,13 @@ public class ZPlayerInteraction : MonoBehaviour
 				shootPos = g.bulletPosition.position;
 		}
 
+		// As in the melee, an item with no sound plays none.
 		if (item != null)
-		FMODUnity.RuntimeManager.CreateInstance(item.FMODEvent_sound).start();
+		if (!string.IsNullOrEmpty(item.FMODEvent_sound)) {
+			FMOD.Studio.EventInstance sound = RuntimeManager.CreateInstance(item.FMODEvent_sound);
+			sound.start();
+			sound.release();
+		}
 		}
 
 		attackLock = true;
@@ -799,8 +822,11 @@ public class ZPlayerInteraction : MonoBehaviour
 		} else {
 				gameManager.speechPlayer.ShowText(" ПАТРОНОВ НЕТ ",false);
 				attackLock = false;
-				if (item != null)
-				FMODUnity.RuntimeManager.CreateInstance(item.FMODEvent_sound2).start();
+				if (item != null) {
+					FMOD.Studio.EventInstance sound = RuntimeManager.CreateInstance(item.FMODEvent_sound2);
+					sound.start();
+					sound.release();
+				}
 		}
 	}
 
@@ -986,6 +1012,7 @@ public class ZPlayerInteraction : MonoBehaviour
 	public void LockActions(bool b)
 	{
 		actionsLock = b;
+		timedActionsLock = false;
 	}
 
 	public void LockMouse(bool b)
@@ -1009,8 +1036,16 @@ public class ZPlayerInteraction : MonoBehaviour
 	}
 
 	IEnumerator DelayedNoise(float timeDelay){
+		// Only the latest action's reset clears the noise.
+		int reset = ++noiseResets;
 		yield return new WaitForSeconds(timeDelay);
-		attackNoiseLevel = 0;
+		if (reset == noiseResets)
+			attackNoiseLevel = 0;
+	}
+
+	void OnDestroy()
+	{
+		FMODEventInstance_env_pick_item.release();
 	}
 
 	/// <summary>
@@ -1020,7 +1055,7 @@ public class ZPlayerInteraction : MonoBehaviour
 	{
 		animationController.SetTrigger("Death");
 		mouseLock = true;
-		actionsLock = true;
+		LockActions(true);
 		LockMouseRaycast(true);
 	}
 

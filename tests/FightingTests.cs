@@ -2,6 +2,7 @@ using System.IO;
 using Start;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityStandardAssets.ImageEffects;
 using Xunit;
 
 namespace Tests
@@ -91,6 +92,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ACrouchedHitDoesNotReachAZombieBehindAWall()
+        {
+            NewGameBesideTheZombie();
+            Commands.Run("tap ButtonWalk");
+            Commands.Run("tap ButtonWalk");
+            Commands.Run("stick StickMove -1 0");
+            Commands.Run("wait 0.1");
+            Commands.Run("release StickMove");
+            // A workbench stands between the player and the zombie.
+            Object.Instantiate(Prefabs.Get("Workbench"), Player.position + new Vector3(-2.6f, 0, -0.55f), Quaternion.identity);
+            Commands.Run("tap StickAttack");
+            Commands.Run("wait 1.1");
+            Assert.Equal(100, Zombie.parameters.health);
+            Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
         public void APistolShotUsesARoundAndHurtsWhatItHitsThenItIsOutOfAmmo()
         {
             NewGameBesideTheZombie();
@@ -132,6 +150,29 @@ namespace Tests
             Assert.Equal(100, Zombie.parameters.health);
             Assert.Null(GameObject.Find("PistolFlash"));
             Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
+        public void AtNightTwoQuickShotsLeaveTheVignetteAsItWas()
+        {
+            NewGameWithControls();
+            Manager.dayNightCycle.currentDayTime = 17.95f;
+            Commands.Run("wait 5");
+            PickUpThePistol();
+            BITemContainer backpack = Manager.playerInventory.inventoryBackpack;
+            backpack.PutItem(Round);
+            VignetteAndChromaticAberration vignette = Manager.playerCamera.GetComponent<VignetteAndChromaticAberration>();
+            float night = vignette.intensity;
+
+            // Held east on automatic fire: a second shot within the first one's flash.
+            Commands.Run("tap ButtonWeapon");
+            Commands.Run("stick StickAttack 0.7 0.7");
+            Commands.Run("wait 0.2");
+            Commands.Run("release StickAttack");
+            Assert.True(vignette.intensity < night);
+            Commands.Run("wait 0.6");
+            Assert.False(backpack.CheckIfHasItem(Round));
+            Assert.Equal(night, vignette.intensity, 3);
         }
 
         [Fact]

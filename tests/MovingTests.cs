@@ -54,6 +54,17 @@ namespace Tests
         }
 
         [Fact]
+        public void TheMoveSticksBaseIsItsSetSizeOnTheScreen()
+        {
+            NewGameWithControls();
+            Commands.Run("stick StickMove -0.5 0");
+            IOStick stick = Find<IOStick>("StickMove");
+            // Its screen pixels at the screen's dots per inch: 35 mm.
+            float pixels = stick.stickBaseTransform.GetComponent<RectTransform>().sizeDelta.x * stick.stickBaseTransform.lossyScale.x;
+            Assert.Equal(stick.stickBaseRealSize, pixels / Screen.dpi * 25.4f, 0.01f);
+        }
+
+        [Fact]
         public void TheSpeedButtonCyclesRunCrouchAndWalk()
         {
             NewGameWithControls();
