@@ -229,11 +229,10 @@ public class CDayNightCycle : MonoBehaviour
             gameManager.clock.SetTime(currentDayTime);
         }
 
-        // Time.deltaTime is the last frame's duration, not the 0.1 second wait, so the clock
-        // advances by one frame's worth per tick.
-        currentDayTime += dayTimeSpeed * Time.deltaTime;
-        // Fractional hour as minutes; for example 10.25 gives 15, which is shown as 10:15.
-        smallPartOfTime = Mathf.RoundToInt((currentDayTime % 1) * 60);
+        // Each tick adds the 0.1 second wait's worth of time.
+        currentDayTime += dayTimeSpeed * 0.1f;
+        // Whole minutes of the fractional hour; for example 10.25 gives 15, which is shown as 10:15.
+        smallPartOfTime = (int)((currentDayTime % 1) * 60);
         // Pads single-digit minutes so 7 shows as 07.
         if (smallPartOfTime < 10)
         {
@@ -273,6 +272,10 @@ public class CDayNightCycle : MonoBehaviour
                     nightToDayLerpTime));
                 StartCoroutine(LerpLightIntesity(lightIntensityNight, lightIntensityDay, nightToDayLerpTime));
                 StartCoroutine(LerpVingetteIntesity(vignetteDarkIntensity, 0f, dayToNightLerpTime));
+                // Rain keeps the sky darkened: this later fade wins over the one above.
+                if (weatherCurrent == EWeatherStates.rain)
+                    StartCoroutine(LerpAmbientSkyColor(RenderSettings.ambientSkyColor, new Color(dayAmbientSkyColor.r - 0.5f,
+                        dayAmbientSkyColor.g - 0.5f, dayAmbientSkyColor.b - 0.5f, dayAmbientSkyColor.a), nightToDayLerpTime));
             }
         }
         else
@@ -284,6 +287,9 @@ public class CDayNightCycle : MonoBehaviour
                 StartCoroutine(LerpAmbientEquatorColor(dayAmbientEquatorColor, nightAmbientEquatorColor,
                     dayToNightLerpTime));
                 StartCoroutine(LerpLightIntesity(lightIntensityDay, lightIntensityNight, dayToNightLerpTime));
+                if (weatherCurrent == EWeatherStates.rain)
+                    StartCoroutine(LerpAmbientSkyColor(RenderSettings.ambientSkyColor, new Color(nightAmbientSkyColor.r - 0.5f,
+                        nightAmbientSkyColor.g - 0.5f, nightAmbientSkyColor.b - 0.5f, nightAmbientSkyColor.a), dayToNightLerpTime));
 
                 // Tells the light check to re-evaluate the vignette even if lightNearby has not
                 // changed.

@@ -66,6 +66,8 @@ public class CMapDrawer : MonoBehaviour
         // The UI rect is scale (5) times the world size, but the texture is one pixel per cell.
         // Point filtering keeps each cell a sharp 5x5 block.
         rectUI.sizeDelta = new Vector2((float)(gameManager.world.worldSize * scale), (float)(gameManager.world.worldSize * scale));
+        if (texture)
+            Destroy(texture);
         texture = new Texture2D(Mathf.RoundToInt((float)gameManager.world.worldSize), Mathf.RoundToInt((float)gameManager.world.worldSize), TextureFormat.RGB24, false);
         image.material.mainTexture = texture;
 
@@ -232,9 +234,7 @@ public class CMapDrawer : MonoBehaviour
             else
             {
                 markers.RemoveAt(i);
-                // Destroys only the Image component and leaves the marker GameObject in the
-                // hierarchy.
-                Destroy(marker.image);
+                Destroy(marker.worldObject);
             }
         }
 

@@ -12,6 +12,7 @@ public class CMonumentCoroutinedActivation : MonoBehaviour {
 
     void OnDisable()
     {
+        StopAllCoroutines();
         foreach (GameObject obj in objects)
         {
             if (obj)

@@ -343,6 +343,8 @@ public class CQuestDialogueDataBase : MonoBehaviour
         gameManager.uiQuestDialogue.SetActive(false);
         gameManager.playerInventory.CloseQuests();
         curentStoryIndex = 1;
+        // Stops the typing, so no speech sound plays after the close.
+        StopAllCoroutines();
     }
 
     /// <summary>
@@ -581,7 +583,7 @@ public class CQuestDialogueDataBase : MonoBehaviour
 
                             worldObject.parameters.intVarible01 = curentStoryIndex;
                         }
-                        catch (Exception)
+                        catch (FormatException)
                         {
                         }
                     }

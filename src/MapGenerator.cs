@@ -152,7 +152,7 @@ public class MapGenerator : MonoBehaviour {
         // set.
         try
         {
-            RecolorAt(waterOtstup / 2, waterOtstup / 2, cellMap[waterOtstup][waterOtstup].cellType, 0);
+            RecolorAt(waterOtstup / 2, waterOtstup / 2, cellMap[waterOtstup / 2][waterOtstup / 2].cellType, 0);
             RecolorAt(waterOtstup, waterOtstup, cellMap[waterOtstup][waterOtstup].cellType, 0);
             RecolorAt(waterOtstup, newSize - waterOtstup, cellMap[waterOtstup][newSize - waterOtstup].cellType, 0);
             RecolorAt(newSize - waterOtstup, waterOtstup, cellMap[newSize - waterOtstup][waterOtstup].cellType, 0);
@@ -174,7 +174,7 @@ public class MapGenerator : MonoBehaviour {
         RecolorByCorner();
 
         // Display texture only; cell data does not depend on it.
-        GetComponent<Renderer>().material.SetTexture(0, TextureMaker.RampTexture(800, 800, currentGen, Ramp));
+        GetComponent<Renderer>().material.mainTexture = TextureMaker.RampTexture(800, 800, currentGen, Ramp);
     }
 
     /// <summary>
@@ -198,11 +198,11 @@ public class MapGenerator : MonoBehaviour {
 
                 if (x + 1 < mapSize && cellMap[x + 1][y].cellType == oldCellType)
                     RecolorAt(x + 1, y, oldCellType, newCellType);
-                if (x - 1 > 0 && cellMap[x - 1][y].cellType == oldCellType)
+                if (x - 1 >= 0 && cellMap[x - 1][y].cellType == oldCellType)
                     RecolorAt(x - 1, y, oldCellType, newCellType);
                 if (y + 1 < mapSize && cellMap[x][y + 1].cellType == oldCellType)
                     RecolorAt(x, y + 1, oldCellType, newCellType);
-                if (y - 1 > 0 && cellMap[x][y - 1].cellType == oldCellType)
+                if (y - 1 >= 0 && cellMap[x][y - 1].cellType == oldCellType)
                     RecolorAt(x, y - 1, oldCellType, newCellType);
             }
         }
@@ -276,16 +276,16 @@ public class MapGenerator : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Samples every 15th cell in the top-left (x and y below 150) and from x 300 on, and recolours
-    /// whole zones whose colour is not allowed at that corner. Water and zero results are left
-    /// alone.
+    /// Samples every 15th cell in the top-left (x and y below 150 and below mapSize) and from x 300
+    /// on, and recolours whole zones whose colour is not allowed at that corner. Water and zero
+    /// results are left alone.
     /// </summary>
     void RecolorByCorner()
     {
         float tmpValue = 0f;
-        for (int x = 0; x < 150; x += 15)
+        for (int x = 0; x < 150 && x < mapSize; x += 15)
         {
-            for (int y = 0; y < 150; y += 15)
+            for (int y = 0; y < 150 && y < mapSize; y += 15)
             {
                 tmpValue = GetAllowedColor(cellMap[x][y].cellType, colorsAllowedAtLT);
 
@@ -321,7 +321,7 @@ public class MapGenerator : MonoBehaviour {
         }
 
         if (!flag)
-            return colorsList[UnityEngine.Random.Range(0, colorsList.Count - 1)];
+            return colorsList[UnityEngine.Random.Range(0, colorsList.Count)];
         
         return colorAlready;
     }

@@ -191,9 +191,7 @@ public class MapObjectsPlacer : MonoBehaviour {
                 //NORTH-WEST
                 currentCellOffsetNW = 0f; currentCellOffsetSW = 0f;
 
-                // For x = 1 this requires x-1 > 0, so column 0 never counts as a land diagonal
-                // here.
-                if (x - 1 > 0 && z - 1 >= 0 && cellMap[x - 1][z - 1].cellType != 0) //NW check
+                if (x - 1 >= 0 && z - 1 >= 0 && cellMap[x - 1][z - 1].cellType != 0) //NW check
                     currentCellOffsetNW = cellSizeGap;
 
                 if (x - 1 >= 0 && z + 1 < cellCount && cellMap[x - 1][z + 1].cellType != 0) //SW check

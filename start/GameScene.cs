@@ -9,7 +9,7 @@ namespace Start
 {
     public static class GameScene
     {
-        // Cells a side; MapGenerator's corner recolouring reads cells up to 135.
+        // Cells a side.
         public const int MapSize = 136;
         public const float CellSize = 2f;
 
@@ -176,7 +176,8 @@ namespace Start
             cycle.nightAmbientSkyColor = new Color(0.1f, 0.1f, 0.25f);
             cycle.nightAmbientEquatorColor = new Color(0.05f, 0.05f, 0.1f);
             cycle.edetectionEffect = toonFilter;
-            // The weather is rolled every two minutes.
+            // An hour in ten seconds, a day in four minutes; the weather is rolled every two minutes.
+            cycle.dayTimeSpeed = 0.1f;
             cycle.weatherPeriod = 120;
             gm.dayNightCycle = cycle;
 

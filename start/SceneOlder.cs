@@ -241,8 +241,8 @@ namespace Start
             root.SetActive(false);
             Ui.Button(gm.playerControlUI.transform, "ButtonLevelPrototypes", () => root.SetActive(true), "Прототипы");
 
-            // The placer's island, its tiles and objects under the real one; the smallest map its
-            // corner recolouring allows, on cells of 2 as its border walls assume.
+            // The placer's island, its tiles and objects under the real one; the real island's size,
+            // on cells of 2 as its border walls assume.
             GameObject map = new GameObject("MapPrototype", typeof(MeshRenderer));
             map.transform.SetParent(root.transform, false);
             MapGenerator generator = map.AddComponent<MapGenerator>();

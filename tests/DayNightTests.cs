@@ -23,10 +23,10 @@ namespace Tests
         public void TheClockRunsShowsTheTimeAndTurnsTheDial()
         {
             NewGameWithControls();
-            Assert.Equal("10:38 \n День 1", Find<Text>("TextClock").text);
+            Assert.Equal("10:37 \n День 1", Find<Text>("TextClock").text);
             // 0.01 hours a tick, ten ticks a second: an hour in ten seconds.
             Commands.Run("wait 10");
-            Assert.Equal("11:38 \n День 1", Find<Text>("TextClock").text);
+            Assert.Equal("11:37 \n День 1", Find<Text>("TextClock").text);
 
             // The dial: night on segments 11 and 0, evening on 10, day on 1 to 9; the hand at 15° an hour.
             CClock clock = Manager.clock;
@@ -112,7 +112,7 @@ namespace Tests
             Commands.Run("tap ButtonLoad");
             Commands.Run("wait 2.8");
             Assert.Equal(2, Cycle.currentDay);
-            Assert.Equal("6:08 \n День 2", Find<Text>("TextClock").text);
+            Assert.Equal("6:07 \n День 2", Find<Text>("TextClock").text);
 
             // Dawn after dawn, each from the last Continue: the save stops growing at the engine's
             // depth limit (CWorldGameObject holds its own type) and still loads.
@@ -127,7 +127,7 @@ namespace Tests
                 Commands.Run("wait 2.8");
             }
             Assert.InRange(sizes[9] - sizes[8], -8, 8);
-            Assert.Equal("6:08 \n День 12", Find<Text>("TextClock").text);
+            Assert.Equal("6:07 \n День 12", Find<Text>("TextClock").text);
             Assert.Empty(EngineHost.Errors);
         }
 
