@@ -140,7 +140,6 @@ namespace UnityEngine
 
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-        readonly Dictionary<int, Texture> texturesById = new Dictionary<int, Texture>();
         readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
         // The shader's own properties, as the game's shaders have them.
         readonly HashSet<string> properties = new HashSet<string> { ColorName, "_XRayColor", MainTexName };
@@ -163,10 +162,6 @@ namespace UnityEngine
             foreach (KeyValuePair<string, Texture> t in source.textures)
             {
                 textures[t.Key] = t.Value;
-            }
-            foreach (KeyValuePair<int, Texture> t in source.texturesById)
-            {
-                texturesById[t.Key] = t.Value;
             }
             foreach (KeyValuePair<string, Vector2> o in source.offsets)
             {
@@ -212,11 +207,6 @@ namespace UnityEngine
         {
             textures[name] = value;
             properties.Add(name);
-        }
-
-        public void SetTexture(int nameID, Texture value)
-        {
-            texturesById[nameID] = value;
         }
 
         public void SetTextureOffset(string name, Vector2 value)
