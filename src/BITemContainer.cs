@@ -56,8 +56,8 @@ public class BITemContainer : MonoBehaviour
 
         var _gamemanager = GameObject.Find("GAMEMANAGER");
 
-        // The game manager is optional here, but RemoveEmpty and FixContentDataProblems
-        // dereference it without checking.
+        // The game manager is optional here, but FixContentDataProblems dereferences it without
+        // checking.
         if (_gamemanager)
         {
             gameManager = GameObject.Find("GAMEMANAGER").GetComponent<CGameManager>();
@@ -68,6 +68,11 @@ public class BITemContainer : MonoBehaviour
     }
 
     virtual public void AfterAWake() { }
+
+    void OnDestroy()
+    {
+        FMODEventInstance_durability_lost.release();
+    }
 
     //Убдивиться, что данные контейнера загружены верно
     public void reloadItemsDefaultFromCollection()
@@ -394,7 +399,8 @@ public class BITemContainer : MonoBehaviour
         {
             if (Content[i].durabilityCurrent <= 0 && Content[i].durability > 0)
             {
-                gameManager.speechPlayer.ShowText(" ЧТО ТО СЛОМАЛОСЬ ", false);
+                if (gameManager)
+                    gameManager.speechPlayer.ShowText(" ЧТО ТО СЛОМАЛОСЬ ", false);
 
                 Content[i].Clear();
 
@@ -408,9 +414,9 @@ public class BITemContainer : MonoBehaviour
 
     public BIItem GetSelectedItem()
     {
-        // The bounds check is done on currentSelection, but the slot is read using
-        // currentSelectionAlt.
-        if (uiContainer.currentSelection >= 0 && uiContainer.currentSelection < Content.Length)
+        // currentSelectionAlt is the selected cell's slot in Content (currentSelection is its
+        // index in the grid).
+        if (uiContainer.currentSelectionAlt >= 0 && uiContainer.currentSelectionAlt < Content.Length)
         {
             return Content[uiContainer.currentSelectionAlt];
         }

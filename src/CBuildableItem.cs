@@ -17,6 +17,7 @@ public class CBuildableItem : CWorldObjectBase {
 	public GameObject objectForShake;
 	Vector3 savedPos;
 	float shakeTimer;
+	int shakesRunning;
 
 	CPlayerInventory inventory;
 	GameObject player;
@@ -132,7 +133,9 @@ public class CBuildableItem : CWorldObjectBase {
 
 	public IEnumerator Shake(float time)
 	{
-		// Each jitter step returns to the saved position, so the object ends where it started.
+		// Each jitter step returns to the saved position, so the object ends where it started. A
+		// shake that starts during another keeps the position that one saved.
+		if (shakesRunning++ == 0)
 		savedPos = objectForShake.transform.position;
 		while(time>0)
 		{
@@ -141,6 +144,13 @@ public class CBuildableItem : CWorldObjectBase {
 			yield return new WaitForSeconds(0.02f);
 			objectForShake.transform.position = savedPos;
 		}
+		shakesRunning--;
+	}
+
+	void OnDestroy()
+	{
+		FMODEventInstance_take_Damage.release();
+		FMODEventInstance_destroyed.release();
 	}
 
 	void OnMouseDown()

@@ -35,6 +35,9 @@ public class CCampFire : CChestContainer
 
 	void OnEnable()
 	{
+		// This hides CChestContainer's OnEnable, so the saved contents are loaded here.
+		ReloadContent();
+
 		// Catches up on burns missed while disabled, one per fuelBurnTimer; with the default 0.1
 		// s, 5 s away gives 50 burns.
 		int burns = Mathf.RoundToInt(((Time.time-parameters.time)/fuelBurnTimer));

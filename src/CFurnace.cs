@@ -50,16 +50,18 @@ public class CFurnace : CCampFire {
 
 	void OnEnable()
 	{
+		ReloadContent();
+
 		int burns = Mathf.RoundToInt(((Time.time-parameters.time)/fuelBurnTimer));
 		for (int i = 0; i < burns; i++)
 		{
 			BurnFuel();
 		}
 
-		// Catches up on smelting missed while disabled, one cook per cookTime, with no smoke
-		// effect.
+		// Catches up on smelting missed while disabled, one cook per cookTime while fuel burns,
+		// with no smoke effect.
 		int fornaceBurns = Mathf.RoundToInt(((Time.time-parameters.time)/cookTime));
-		for (int i = 0; i < fornaceBurns; i++)
+		for (int i = 0; i < fornaceBurns && !burned; i++)
 		{
 			CookEvent(false);
 		}

@@ -42,6 +42,7 @@ public class CGatherableObject : CWorldObjectBase
 	public GameObject objectHarvestedState;
 
 	Vector3 savedPos;
+	int shakesRunning;
 
 	private float shakeTimer;
 
@@ -242,7 +243,9 @@ public class CGatherableObject : CWorldObjectBase
 
 	IEnumerator Shake(float time)
     {
-        savedPos = objectForShake.transform.position;
+        // Overlapping shakes keep the position the first one saved; the last to end puts it back.
+        if (shakesRunning++ == 0)
+            savedPos = objectForShake.transform.position;
 
         // Shake duration is measured in frame time while each step waits 0.02 s, so the number of
         // jiggles depends on frame rate.
@@ -251,6 +254,8 @@ public class CGatherableObject : CWorldObjectBase
             objectForShake.transform.position = savedPos + Random.insideUnitSphere * 0.1f;
             yield return new WaitForSeconds(0.02f);
         }
+        if (--shakesRunning == 0)
+            objectForShake.transform.position = savedPos;
     }
 
 	/// <summary>
@@ -283,9 +288,9 @@ public class CGatherableObject : CWorldObjectBase
 			}
 			else
 			{
-				// The final step snaps the shaken object to full scale since the loop skips the
+				// The final step snaps the full model to full scale since the loop skips the
 				// last partial frame.
-				objectForShake.transform.localScale 	= scalerVec;
+				objectFullState.transform.localScale 	= scalerVec;
 			}
 
 		}
@@ -320,6 +325,10 @@ public class CGatherableObject : CWorldObjectBase
 
     public void OnDisable(){
 		StopAllCoroutines();
+		// Stopped shakes leave the object where it rested.
+		if (shakesRunning > 0)
+			objectForShake.transform.position = savedPos;
+		shakesRunning = 0;
 
 		// Disabling stops Grow, so the disable time is stored for OnEnable to subtract.
 		parameters.time = Time.time;
@@ -328,5 +337,8 @@ public class CGatherableObject : CWorldObjectBase
     public void OnDestroy()
 	{
 		StopAllCoroutines();
+		FMODEventInstance_gathered_sound.release();
+		FMODEventInstance_gathering_sound.release();
+		FMODEventInstance_gathering_wrong_sound.release();
     }
 }

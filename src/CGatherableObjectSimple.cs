@@ -105,5 +105,11 @@ public class CGatherableObjectSimple : CWorldObjectBase
 			objectForShake.transform.position = savedPos + Random.insideUnitSphere * 0.1f;
 			yield return new WaitForSeconds(0.02f);
 		}
+		objectForShake.transform.position = savedPos;
+	}
+
+	void OnDestroy()
+	{
+		FMODEventInstance_sound_gathering.release();
 	}
 }

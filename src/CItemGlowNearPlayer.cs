@@ -36,7 +36,8 @@ public class CItemGlowNearPlayer : MonoBehaviour {
 
 	void OnDisable()
 	{
-		StopCoroutine(CheckGlow());
+		// Disabling the component alone stops no coroutine, and each check chains a new one.
+		StopAllCoroutines();
 	}
 
 	/// <summary>

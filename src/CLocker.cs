@@ -198,9 +198,8 @@ public class CLocker : MonoBehaviour
                 availableLockpicks = gameManager.playerInventory.inventoryBackpack.CountItems(lickpickItem);
                 lockpicksCounterText.text = "Отмычки: " + availableLockpicks;
 
-                // The minigame closes while one lockpick is still left, so the last pick in the
-                // backpack is never used here.
-                if (availableLockpicks<=1)
+                // The minigame closes once the last lockpick is used up.
+                if (availableLockpicks<=0)
                 {
                     StartCoroutine(FailedLockNoLockpicks());
                 }                
@@ -221,11 +220,11 @@ public class CLocker : MonoBehaviour
                 if (FMODEventInstance_sound_good.isValid())
                     FMODEventInstance_sound_good.start();
 
-                // The lock opens only when the open sound instance is valid, so a missing open
-                // event leaves a solved lock shut.
-                if (isFinished && FMODEventInstance_sound_open.isValid())
+                // A missing open sound leaves the lock to open silently.
+                if (isFinished)
                 {
-                    FMODEventInstance_sound_open.start();
+                    if (FMODEventInstance_sound_open.isValid())
+                        FMODEventInstance_sound_open.start();
                     lockerObject.transform.localPosition = lockerOpenedPosition;
                     cameraAnimator.SetTrigger("FlyOut");                    
                     StartCoroutine(LockIsOpened());
@@ -340,6 +339,15 @@ public class CLocker : MonoBehaviour
         interactionLocked = true;
         yield return new WaitForSeconds(timer);
         interactionLocked = false;
+    }
+
+    private void OnDestroy()
+    {
+        FMODEventInstance_sound_good.release();
+        FMODEventInstance_sound_error.release();
+        FMODEventInstance_sound_try.release();
+        FMODEventInstance_sound_open.release();
+        FMODEventInstance_sound_move.release();
     }
 }
 

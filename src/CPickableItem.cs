@@ -77,20 +77,21 @@ public class CPickableItem : CWorldObjectBase {
     }
 
     /// <summary>
-    /// Re-enabling undoes the hidden, disabled state that Collected sets.
+    /// Re-enabling shows the pickup again unless its parameters mark it taken (destroyNeeded), as
+    /// Collected and a loaded save do.
     /// </summary>
     public void OnEnable()
     {
         if (graphicObject != null)
         {
-            graphicObject.SetActive(true);
+            graphicObject.SetActive(!parameters.destroyNeeded);
         }
 
         if (colliderBox != null)
         {
-            colliderBox.enabled = true;
+            colliderBox.enabled = !parameters.destroyNeeded;
         }
-        isDisabled = false;
+        isDisabled = parameters.destroyNeeded;
     }
 
     public void Collected(GameObject col)
@@ -112,6 +113,7 @@ public class CPickableItem : CWorldObjectBase {
         {
             if(parameters != null)
             parameters.destroyNeeded = true;
+            if (graphicObject != null)
             graphicObject.SetActive(false);
             if (colliderBox != null)
             {

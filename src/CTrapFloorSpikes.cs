@@ -137,6 +137,11 @@ public class CTrapFloorSpikes : CWorldObjectBase {
 		locked = false;
 	}
 
+	void OnDestroy()
+	{
+		FMODEventInstance_attack_sound.release();
+	}
+
 	void OnDrawGizmosSelected()
 	{
 		Gizmos.color = Color.yellow;

@@ -164,8 +164,9 @@ public class CUIInventoryList : MonoBehaviour
         {
             rowsCount = 1;
         }
-        float test = cellsCountForBG / rowsCount;
-        int columnsCount = Mathf.RoundToInt(test);
+        // A part-filled last line counts as a line: 10 cells at 4 per line take 3.
+        float test = (float)cellsCountForBG / rowsCount;
+        int columnsCount = Mathf.CeilToInt(test);
 
         // Unlike CreateCUI, this height adds no spare line.
         parentRect.sizeDelta = new Vector2(((int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize)) * cellsSize, cellsSize * columnsCount + 16);

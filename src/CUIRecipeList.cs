@@ -31,13 +31,14 @@ public class CUIRecipeList : MonoBehaviour
 
 
     /// <summary>
-    /// Resets the name and image of every cell, then fills the first recipes.Count cells.
+    /// Resets and hides every cell, then fills and shows the first recipes.Count cells.
     /// recipes.Count must not exceed cellsCount.
     /// </summary>
     public void UpdateCUI(List<CCraftingRecipe> recipes)
     {
         for (int i = 0; i < cellsCount; i++)
         {
+            uiCells[i].gameObject.SetActive(false);
             uiCells[i].recipeName = string.Empty;
             uiCells[i].SetMainImage(uiCells[i].spriteMainDefault);
         }

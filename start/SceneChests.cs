@@ -51,7 +51,7 @@ namespace Start
             locker.cameraAnimator.transform.SetParent(root.transform, false);
             locker.lockpicksCounterText = Ui.Text(gm.playerInventory.uiLocker.transform, "TextLockpicks");
             locker.lickpickItemId = Catalogue.Lockpick;
-            // The lock opens only when its open sound gives a valid instance.
+            // The sound as the lock opens.
             locker.FMODEvent_sound_open = "event:/env/lock_open";
             for (int i = 0; i < 4; i++)
             {

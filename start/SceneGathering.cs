@@ -44,7 +44,7 @@ namespace Start
 
             // Each fuel tick burns a piece of wood: every 10 s here, every 5 s in the pot and the furnace.
             GameObject fire = Place("Campfire", "ShoreCampfire", new Vector3(124, 0, 136));
-            Stock(fire.GetComponent<BITemContainer>(), Catalogue.Wood, 2);
+            Stock(fire.GetComponent<CCampFire>(), Catalogue.Wood, 2);
 
             // The pot cooks on every third burn.
             CCampFireWithPot pot = Station<BITemContainer, CCampFireWithPot>("ShorePot", "Котелок", new Vector3(124, 0, 128), Catalogue.Wood, 3, Catalogue.Fish, 1, Catalogue.Flask, 1);
@@ -96,12 +96,13 @@ namespace Start
             return go;
         }
 
-        // Fills the first slots from id, count pairs.
-        static void Stock(BITemContainer container, params int[] idCounts)
+        // Fills the first slots from id, count pairs (kept as the station's saved slots, which
+        // OnEnable loads, as a chest's are).
+        static void Stock(CChestContainer station, params int[] idCounts)
         {
             for (int i = 0; i < idCounts.Length / 2; i++)
             {
-                container.DefaultContentIDs[i] = new BIITemShort { id = idCounts[i * 2], count = idCounts[i * 2 + 1] };
+                station.parameters.ItemsContentById[i] = new BIITemShort { id = idCounts[i * 2], count = idCounts[i * 2 + 1] };
             }
         }
 
@@ -124,9 +125,9 @@ namespace Start
             TStore store = root.AddComponent<TStore>();
             store.nameContainer = title;
             store.DefaultContentIDs = Prefabs.EmptySlots(StationSlots);
-            Stock(store, idCounts);
             T station = root.AddComponent<T>();
             station.parameters.ItemsContentById = Prefabs.EmptySlots(StationSlots);
+            Stock(station, idCounts);
             station.selectionObjects.Add(model);
             station.shiftButtonsPos = new Vector3(0, 2, 0);
             return station;

@@ -171,6 +171,25 @@ namespace Tests
         }
 
         [Fact]
+        public void ASolvedLockOpensWithoutAnOpenSound()
+        {
+            NewGameWithControls();
+            Put(Backpack, Catalogue.Lockpick, 1);
+            // The lock wakes with the pick, here with no open sound set.
+            Inventory.locker.FMODEvent_sound_open = "";
+            PickLockedChest();
+            foreach (CLockerSlider pin in Inventory.locker.sliders)
+            {
+                pin.locked = true;
+            }
+            Commands.Run("tap StickAttack");
+            Commands.Run("wait 1.1");
+            Assert.DoesNotContain("PanelLockPick", Commands.Run("show"));
+            Assert.Contains("openChest (113.00, 2.00, 122.00)", Commands.Run("near 4"));
+            Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
         public void AMissResetsThePinsAndCostsALockpickAndWithNoneThePickIsGone()
         {
             NewGameWithControls();
@@ -193,12 +212,17 @@ namespace Tests
             Assert.Equal(0, Inventory.locker.lockpickPosition);
             Assert.Contains("\"Отмычки: 2\"", Counter);
 
-            // The next miss leaves one: the pick closes a second later.
+            // The next miss leaves one to try with; the miss after uses it up and the pick closes a
+            // second later.
             Commands.Run("tap StickAttack");
             Assert.Contains("\"Отмычки: 1\"", Counter);
             Commands.Run("wait 1.1");
+            Assert.Contains("PanelLockPick", Commands.Run("show"));
+            Commands.Run("tap StickAttack");
+            Assert.Contains("\"Отмычки: 0\"", Counter);
+            Commands.Run("wait 1.1");
             Assert.DoesNotContain("PanelLockPick", Commands.Run("show"));
-            Assert.Equal(1, Backpack.CountItems(new BIItem { id = Catalogue.Lockpick }));
+            Assert.Equal(0, Backpack.CountItems(new BIItem { id = Catalogue.Lockpick }));
             Assert.True(Inventory.chestToOpenWithLocker.locked);
             Assert.Empty(EngineHost.Errors);
         }

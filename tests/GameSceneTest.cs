@@ -1,3 +1,4 @@
+using System.Linq;
 using Start;
 using UnityEngine;
 
@@ -43,6 +44,16 @@ namespace Tests
             Commands.Run("wait 1.9");
             Commands.Run("release StickMove");
             Commands.Run("wait 0.5");
+        }
+
+        // A building the world makes from its prefab a cell east of the player, and its store.
+        protected static BITemContainer BuildBesidePlayer(string prefab)
+        {
+            GameObject at = new GameObject(prefab + "Place");
+            at.transform.position = Player.position + new Vector3(GameScene.CellSize, 0, 0);
+            World.CreateObject(Prefabs.Get(prefab), at.transform, true);
+            EngineHost.Step();
+            return EngineHost.SceneObjects().Single(g => g.name == prefab + "(Clone)").GetComponent<BITemContainer>();
         }
 
         protected static float SurfaceUnderPlayer()

@@ -47,11 +47,7 @@ namespace Tests
             inventory.inventoryBackpack.PutItem(stones);
 
             // A chest built beside the player, with wood in it.
-            GameObject at = new GameObject("ChestPlace");
-            at.transform.position = Player.position + new Vector3(GameScene.CellSize, 0, 0);
-            World.CreateObject(Prefabs.Get("Chest"), at.transform, true);
-            EngineHost.Step();
-            BITemContainer chest = EngineHost.SceneObjects().Single(g => g.name == "Chest(Clone)").GetComponent<BITemContainer>();
+            BITemContainer chest = BuildBesidePlayer("Chest");
             chest.PutItem(new BIItem(Manager.objectsCollection.GetItemById(Catalogue.Wood)) { count = 3 });
 
             // The player walks off to land a few cells north.

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using Start;
 using UnityEngine;
@@ -79,6 +80,19 @@ namespace Tests
             Commands.Run("wait 11");
             Assert.Contains(Tree + "3", Commands.Run("near 4"));
             Assert.False(GameObject.Find("TreeHarvested"));
+            Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
+        public void AHitTreeShakesAndSettlesWhereItStood()
+        {
+            TakeTheAxeTo("1");
+            Transform shake = EngineHost.SceneObjects().Single(g => g.name == "Tree(Clone)" && g.transform.position == new Vector3(128, 0, 136))
+                .GetComponent<CGatherableObject>().objectForShake.transform;
+            Vector3 rest = shake.position;
+            Attack();
+            Commands.Run("wait 0.3");
+            Assert.Equal(rest, shake.position);
             Assert.Empty(EngineHost.Errors);
         }
 
@@ -185,6 +199,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ABuiltCampfireKeepsItsWoodThroughTheQuickSave()
+        {
+            NewGameWithControls();
+            BITemContainer fire = BuildBesidePlayer("Campfire");
+            fire.PutItem(new BIItem(Manager.objectsCollection.GetItemById(Catalogue.Wood)) { count = 3 });
+            World.QuickSave();
+
+            Boot();
+            Commands.Run("tap ButtonLoad");
+            Commands.Run("wait 1.6");
+            BITemContainer loaded = EngineHost.SceneObjects().Single(g => g.name == "Campfire(Clone)").GetComponent<BITemContainer>();
+            Assert.Equal(3, loaded.CountItems(new BIItem { id = Catalogue.Wood }));
+            Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
         public void ThePotCooksFishAndWaterIntoSoup()
         {
             Open("2", "0 -1", "0.5");
@@ -205,6 +235,21 @@ namespace Tests
             furnace = Commands.Run("show GridContainer");
             Assert.Contains("item_iron\n    CellCounter \"2\"", furnace);
             Assert.DoesNotContain("item_stone", furnace);
+            Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
+        public void AFurnaceWithoutFuelSmeltsNothingWhileAway()
+        {
+            NewGameWithControls();
+            // Its two pieces of wood burn out in 12 s; then two more stones, and it is put away for a minute.
+            Commands.Run("wait 12");
+            CFurnace furnace = Find<CFurnace>("ShoreFurnace");
+            furnace.itemContainer.PutItem(new BIItem(Manager.objectsCollection.GetItemById(Catalogue.Stone)) { count = 2 });
+            furnace.gameObject.SetActive(false);
+            Commands.Run("wait 60");
+            furnace.gameObject.SetActive(true);
+            Assert.Equal(2, furnace.itemContainer.CountItems(new BIItem { id = Catalogue.Stone }));
             Assert.Empty(EngineHost.Errors);
         }
 

@@ -82,6 +82,30 @@ namespace Tests
         }
 
         [Fact]
+        public void ANarrowerListGrowsALineForItsPartFilledLastLine()
+        {
+            OpenListInventory();
+            // Three cells a line: the eight cells take three lines of 64 and the 16 of margins.
+            Find<Image>("ListBackpack").rectTransform.sizeDelta = new Vector2(220, 140);
+            Commands.Run("tap ButtonCloseListInventory");
+            Commands.Run("tap ButtonListInventory");
+            Assert.Equal(64 * 3 + 16, Find<Image>("ListBackpackContent").rectTransform.sizeDelta.y);
+            Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
+        public void AShorterRecipeListHidesTheCellsItNoLongerFills()
+        {
+            OpenListInventory();
+            CUIRecipeList recipes = Find<CUIRecipeList>("ListRecipes");
+            recipes.UpdateCUI(GameObject.Find("RECIPE_BASE").GetComponent<CRecipeBase>().recipes.Take(1).ToList());
+            string list = Commands.Run("show ListRecipes");
+            Assert.Contains("RecipeCellItem sprite=item_campfire", list);
+            Assert.DoesNotContain("RecipeCell1", list);
+            Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
         public void ThePrototypePlayerWalksAndAimsWithTheSticks()
         {
             NewGameWithControls();

@@ -164,6 +164,24 @@ namespace Tests
         }
 
         [Fact]
+        public void ATakenLockpickStaysTakenWhenTheRuinsShowAgain()
+        {
+            Transform relic = StandShown();
+            Commands.Run("tap ButtonPick");
+            Commands.Run("wait 1.2");
+            // Far enough away for the ruins to be put away, and back.
+            Vector3 inside = Player.position;
+            Player.position = inside + new Vector3(0, 0, -60);
+            Commands.Run("wait 1");
+            Player.position = inside;
+            Commands.Run("wait 1");
+            CPickableItem pickable = relic.GetComponent<CPickableItem>();
+            Assert.False(pickable.graphicObject.activeSelf);
+            Assert.Null(pickable.GetItem());
+            Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
         public void TheWaterScrollsAndTheWaypointSignFacesTheCamera()
         {
             NewGame();
