@@ -20,6 +20,8 @@ public class CFishingGrid : CChestContainer
 
 	void OnEnable()
 	{
+		// This hides CChestContainer's OnEnable, so the saved contents are loaded here.
+		ReloadContent();
 		// Clears any spawn chain left from an earlier enable so only one runs.
 		StopAllCoroutines();
 		StartCoroutine(FishSpawn(fishSpawnRate));
