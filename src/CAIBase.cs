@@ -24,7 +24,8 @@ public class CAIBase : CWorldObjectBase
     public bool isSpeaking;
 
     /// <summary>
-    /// shortWait is created before the coroutine starts because its first run yields it at once.
+    /// shortWait is created before OnEnable, which comes right after Awake, starts the coroutine,
+    /// because its first run yields it at once.
     /// defaultHealth keeps health as it was before InitAwake and AfterAwake run.
     /// </summary>
     protected void Awake()
@@ -33,7 +34,6 @@ public class CAIBase : CWorldObjectBase
 
         // aiTickRate is read only here, so changing it later leaves the tick unchanged.
         shortWait = new WaitForSeconds(aiTickRate);
-        StartCoroutine(CoroutinedUpdate());
 
 
         defaultHealth = parameters.health;

@@ -326,8 +326,7 @@ public class CAINPC : CAIBase
         foreach (Collider co in allOverlappingColliders)
         {
             co.SendMessage("TakeDamage",
-                new CDamage(Mathf.RoundToInt(attackDamage +
-                                          attackDamage), gameObject));
+                new CDamage(Mathf.RoundToInt(attackDamage), gameObject));
         }
 
         // attackLock stays set through the recovery delay, so melee attacks are at most one per

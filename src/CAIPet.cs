@@ -82,6 +82,7 @@ public class CAIPet : CAIBase
         {
             agent.speed = speedCatchUp;
             calledBackToPlayer = false;
+            agent.SetDestination(pointOfInterest);
             return EAIActions.walk;
         }
         
@@ -132,8 +133,7 @@ public class CAIPet : CAIBase
                 {
                     agent.isStopped = false;
                     
-                    // This faces the old pointOfInterest, not the target.
-                    transform.LookAt(pointOfInterest);
+                    transform.LookAt(target.transform.position);
                     animController.SetFloat("Speed_f", 0.9f);
                     agent.SetDestination(target.transform.position);
                 }
@@ -153,6 +153,10 @@ public class CAIPet : CAIBase
             agent.speed = speedCatchUp;
             calledBackToPlayer = false;
             return EAIActions.walk;
+        }
+        if (target == null)
+        {
+            return EAIActions.idle;
         }
         animController.SetFloat("Speed_f", 0);
         animController.SetTrigger("Eat_b");
@@ -196,9 +200,10 @@ public class CAIPet : CAIBase
 
     bool CheckForObjectAround(float radius)
     {
-        // Targets are reset every scan. targetAi and targetCPickableItem are not cleared here, so
-        // a stale value from an earlier scan can remain alongside the new target.
+        // Targets are reset every scan.
         target = null;
+        targetAi = null;
+        targetCPickableItem = null;
         Collider[] allOverlappingColliders = Physics.OverlapSphere(transform.position, radius, layerForCollectingItems.value);
 
         foreach (var col in allOverlappingColliders)
@@ -251,11 +256,12 @@ public class CAIPet : CAIBase
 
 
     /// <summary>
-    /// Sets the player as the destination. The flag is consumed on the next tick of any state,
-    /// which switches to walk at catch-up speed.
+    /// Drops the target and sets the player as the destination. The flag is consumed on the next
+    /// tick of any state, which switches to walk at catch-up speed.
     /// </summary>
     public void CallBackToPlayer()
     {
+        target = null;
         pointOfInterest = player.transform.position;
         agent.speed = speedCatchUp;
         calledBackToPlayer = true;

@@ -139,6 +139,7 @@ public class CAIPigeon : CWorldObjectBase
 			if (Random.Range(0, 10) > 5) 
 			{
 				animController.SetTrigger("Eat");
+				timer = flydownTimer;
 			} 
 			else 
 			{
@@ -226,10 +227,9 @@ public class CAIPigeon : CWorldObjectBase
 				graphicModel.transform.localRotation = Quaternion.Euler (0, 0, -60);
 				pos = graphicModel.transform.localPosition;
 				pos.y = 0;
-				// Offsets are subtracted from the current position, so starting at flyingPosition
-				// the landing x and z end at 0.
-				pos.x -= flyingPosition.x;
-				pos.z -= flyingPosition.z;
+				// The landing x and z end at 0, wherever the bird took off to.
+				pos.x = 0;
+				pos.z = 0;
 				StartCoroutine (MoveObject (graphicModel.transform, graphicModel.transform.localPosition, pos, 1f));
 				graphicModel.SetActive (true);
                 

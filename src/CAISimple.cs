@@ -145,7 +145,7 @@ public class CAISimple : CAIBase
 
 		if(isStaggered)
 		{
-			currentAction = EAIActions.stagger;
+			return EAIActions.stagger;
 		}
 
         if (isCanAttackPlayer())
@@ -197,7 +197,7 @@ public class CAISimple : CAIBase
 
 		if(isStaggered)
 		{
-			currentAction = EAIActions.stagger;
+			return EAIActions.stagger;
 		}
 
 		// The attack ends when the animator's base layer returns to a state tagged "idle".
@@ -326,6 +326,7 @@ public class CAISimple : CAIBase
 
 	void OnEnable()
 	{
+		base.OnEnable();
 		// On re-enable a dead enemy stays dead; only living ones get their collider, agent, bar
 		// and model restored.
 		if (CheckHealth() == true)

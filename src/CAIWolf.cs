@@ -496,9 +496,8 @@ public class CAIWolf : CAIBase
 
     protected override EAIActions ActionEat()
     {
-        // eatTimer goes up by 100 times the frame time per call, so with eatTime at 2 eating ends
-        // after about 0.02 seconds of summed deltaTime.
-        eatTimer += Time.deltaTime * 100f;
+        // eatTimer goes up by aiTickRate per call, so eating lasts about eatTime seconds.
+        eatTimer += aiTickRate;
         if (eatTimer > eatTime)
         {
             eatTimer = 0f;
@@ -555,13 +554,14 @@ public class CAIWolf : CAIBase
     /// <param Description="Linecast between ai and player returns true if something is in the way"> </param>
     public bool CheckCollisionsBetweenPlayer()
     {
-        if (!currentTarget) {
+        if (!player) {
             return false;
         }
 
         RaycastHit hit;
 
-        return Physics.Linecast(player.transform.position + Vector3.up * 1F, transform.position + Vector3.up * 1F, out hit, buildingLayerMask, QueryTriggerInteraction.Ignore);
+        // The sight mask, as for other targets; the building mask holds the wolf's own body.
+        return Physics.Linecast(player.transform.position + Vector3.up * 1F, transform.position + Vector3.up * 1F, out hit, targetBuildingsMask, QueryTriggerInteraction.Ignore);
     }
 
     /// <param Description="Looks for target objects in range"> </param>
@@ -1016,6 +1016,13 @@ public class CAIWolf : CAIBase
         return true;
     }
 
+    void OnDestroy()
+    {
+        FMODEventInstance_Zombie_TakeDamage.release();
+        FMODEventInstance_Zombie_Roam.release();
+        FMODEventInstance_Zombie_Attack.release();
+    }
+
     public override void OnDisable()
     {
         base.OnDisable();
@@ -1045,10 +1052,9 @@ public class CAIWolf : CAIBase
         }
 
         if (randomSkinOnAwake) {
-            // Random.Range with int arguments excludes the upper bound, so with Count - 1 the last
-            // entry of graphicModelVariations is never picked; a single variation always yields
-            // index 0.
-            parameters.intVarible01 = Random.Range(0, graphicModelVariations.Count - 1);
+            // Random.Range with int arguments excludes the upper bound, so any entry of
+            // graphicModelVariations can be picked; a single variation always yields index 0.
+            parameters.intVarible01 = Random.Range(0, graphicModelVariations.Count);
         }
         if (graphicModelVariations.Count > parameters.intVarible01) {
             foreach (GameObject item in graphicModelVariations)

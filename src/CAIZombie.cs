@@ -94,10 +94,6 @@ public class CAIZombie : CAIBase
         gameManager = GameObject.Find("GAMEMANAGER").GetComponent<CGameManager>();
 
 
-        // The original texture is cached so DamageColorBlink and OnEnable can restore it after
-        // blanking it.
-        modelTex = graphicModels[parameters.type].GetComponent<Renderer>().material.mainTexture;
-
         isAlarmed = false;
 
         _roamtimer = roamtimer;
@@ -105,10 +101,13 @@ public class CAIZombie : CAIBase
         if (randomSkinOnAwake)
         {
             // Random.Range with int bounds excludes the upper bound, so with 4 models this picks
-            // 0..2. The choice comes after modelTex was read, so modelTex holds the texture of the
-            // type set before this line.
-            parameters.type = Random.Range(0, graphicModels.Length - 1);
+            // 0..3.
+            parameters.type = Random.Range(0, graphicModels.Length);
         }
+
+        // The texture of the chosen model is cached so DamageColorBlink and OnEnable can restore
+        // it after blanking it.
+        modelTex = graphicModels[parameters.type].GetComponent<Renderer>().material.mainTexture;
 
         if (graphicModelVariations.Count > parameters.intVarible01)
         {
@@ -560,9 +559,8 @@ public class CAIZombie : CAIBase
     private float eatTimer;
     protected override EAIActions ActionEat()
     {
-        // The timer grows by deltaTime*100 per call rather than by aiTickRate, so with eatTime = 2
-        // and a 60 fps frame (0.0167 s) it runs out after two calls.
-        eatTimer += Time.deltaTime * 100;
+        // The timer grows by aiTickRate per call, so eating lasts about eatTime seconds.
+        eatTimer += aiTickRate;
         if (eatTimer > eatTime)
         {
             eatTimer = 0;
@@ -620,12 +618,13 @@ public class CAIZombie : CAIBase
 
     public bool CheckCollisionsBetweenPlayer()
     {
-        if (!currentTarget)
+        if (!player)
         {
             return false;
         }
         RaycastHit hit;
-        return Physics.Linecast(player.transform.position + Vector3.up * 1, transform.position + Vector3.up * 1, out hit, buildingLayerMask, QueryTriggerInteraction.Ignore);
+        // The sight mask, as for other targets; the building mask holds the zombie's own body.
+        return Physics.Linecast(player.transform.position + Vector3.up * 1, transform.position + Vector3.up * 1, out hit, targetBuildingsMask, QueryTriggerInteraction.Ignore);
     }
 
     bool FindNewTarget(float range, bool onlyBuildings = false, bool anyTarget = false)
@@ -742,9 +741,8 @@ public class CAIZombie : CAIBase
             {
                 if (closestTarged == 0 || Vector3.Distance(colliders[i].transform.position, transform.position) < closestTarged)
                 {
-                    // This compares a GameObject with a Collider, so it tests object identity
-                    // across types rather than matching the old target's object.
-                    if (currentTarget_old != colliders[i])
+                    // The old target is skipped, so a blocked building gets swapped for another.
+                    if (currentTarget_old != colliders[i].gameObject)
                     {
                         currentTarget = colliders[i].gameObject;
                         closestTarged = Vector3.Distance(colliders[i].transform.position, transform.position);
@@ -1030,7 +1028,7 @@ public class CAIZombie : CAIBase
                 AppMetricaReporter.Instance.ZombieKilled();
             }
             //если убили - дропаем лут, ставим дестрой в true
-            if (gameManager.dayNightCycle)
+            if (isAlarmed && gameManager.dayNightCycle)
             {
                 gameManager.dayNightCycle.EnemyDespotted();
             }
@@ -1103,6 +1101,10 @@ public class CAIZombie : CAIBase
         {
             gameManager.dayNightCycle.EnemyDespotted();
         }
+
+        FMODEventInstance_Zombie_TakeDamage.release();
+        FMODEventInstance_Zombie_Roam.release();
+        FMODEventInstance_Zombie_Attack.release();
     }
     public override void OnDisable()
     {
@@ -1137,9 +1139,9 @@ public class CAIZombie : CAIBase
 
         if (randomSkinOnAwake)
         {
-            // Int Random.Range excludes the upper bound, so with 3 variations this picks index 0
-            // or 1.
-            parameters.intVarible01 = Random.Range(0, graphicModelVariations.Count - 1);
+            // Int Random.Range excludes the upper bound, so with 3 variations this picks index 0,
+            // 1 or 2.
+            parameters.intVarible01 = Random.Range(0, graphicModelVariations.Count);
         }
 
         if (graphicModelVariations.Count > parameters.intVarible01)

@@ -13,8 +13,6 @@ public class CEnemyAutoSpot : MonoBehaviour {
 	void Awake ()
     {
         gameManager = GameObject.Find("GAMEMANAGER").GetComponent<CGameManager>();
-        // Resets the count first, so every instance starts from zero and replaces earlier spots.
-        gameManager.dayNightCycle.spottedEnemies = 0;
         if (!despot)
         {
             gameManager.dayNightCycle.EnemySpotted();

@@ -103,13 +103,16 @@ namespace Tests
         }
 
         [Fact]
-        public void AZombieBesideThePlayerHitsFor20()
+        public void AZombieBesideThePlayerHitsFor20OnceATick()
         {
             NewGameWithControls();
             Bring<CAIZombie>("Zombie", new Vector3(-1.4f, 0, 0));
-            Commands.Run("wait 1.8");
+            // A tick to close in, then a swing a tick, each landing 0.7 s into it.
+            Commands.Run("wait 2.8");
             Assert.Equal("- 20 HP", Find<Text>("TextDamage").text);
             Assert.Equal(80, HealthBar, 1);
+            Commands.Run("wait 1.7");
+            Assert.Equal(60, HealthBar, 1);
             Assert.Empty(EngineHost.Errors);
         }
 
@@ -121,12 +124,12 @@ namespace Tests
             wall.layer = LayerMask.NameToLayer("Obstacle");
             wall.transform.position = Player.position + new Vector3(-3, 0, 0);
             wall.AddComponent<BoxCollider>().size = new Vector3(0.5f, 3, 6);
-            CAIZombie zombie = Bring<CAIZombie>("Zombie", new Vector3(-20, 0, 0));
+            CAIZombie zombie = Bring<CAIZombie>("Zombie", new Vector3(-30, 0, 0));
             zombie.ForceTarget(Player.gameObject);
-            // Eleven blocked ticks (two a second) while it closes in.
-            Commands.Run("wait 5");
+            // Eleven blocked ticks (one a second) while it closes in.
+            Commands.Run("wait 11.5");
             Assert.True(zombie.isAlarmed);
-            Commands.Run("wait 1.2");
+            Commands.Run("wait 1");
             Assert.False(zombie.isAlarmed);
             Vector3 at = zombie.transform.position;
             Commands.Run("wait 2");
@@ -164,13 +167,13 @@ namespace Tests
             GameObject apple = Object.Instantiate(Prefabs.Get("Apple"), zombie.transform.position + new Vector3(0, 0, 6), Quaternion.identity);
             // Every few seconds it roams, and picks each item near on one roll in five.
             Animator animator = zombie.animController;
-            for (int i = 0; i < 120 && !animator.GetBool("Eat"); i++)
+            for (int i = 0; i < 160 && !animator.GetBool("Eat"); i++)
             {
                 Commands.Run("wait 0.5");
             }
             Assert.True(animator.GetBool("Eat"));
             Assert.True(Vector3.Distance(zombie.transform.position, apple.transform.position) < 2);
-            Commands.Run("wait 1.5");
+            Commands.Run("wait 3");
             Assert.False(animator.GetBool("Eat"));
             Assert.True(apple);
             Assert.Empty(EngineHost.Errors);
@@ -194,7 +197,7 @@ namespace Tests
             Vector3 at = zombie.transform.position;
             Commands.Run("wait 1");
             Assert.Equal(at, zombie.transform.position);
-            Commands.Run("wait 2");
+            Commands.Run("wait 4");
             Assert.False(zombie.stunStatusObject.activeSelf);
             Assert.True(Vector3.Distance(zombie.transform.position, Player.position) < 7);
             Assert.Empty(EngineHost.Errors);
@@ -212,7 +215,7 @@ namespace Tests
             Assert.Contains("Ammo(Clone)", Commands.Run("near 8"));
             Commands.Run("wait 3");
             Assert.True(zombie.transform.position.y < -1);
-            Commands.Run("wait 4");
+            Commands.Run("wait 5");
             Assert.False(zombie);
             Assert.Empty(EngineHost.Errors);
         }
@@ -276,12 +279,34 @@ namespace Tests
         }
 
         [Fact]
+        public void AtNightAWolfDoesNotSeeThePlayerRunningBehindAWall()
+        {
+            NewGameWithControls();
+            Manager.dayNightCycle.currentDayTime = 22;
+            GameObject wall = new GameObject("TestWall");
+            wall.layer = LayerMask.NameToLayer("Obstacle");
+            wall.transform.position = Player.position + new Vector3(-4, 0, 0);
+            wall.AddComponent<BoxCollider>().size = new Vector3(0.5f, 3, 12);
+            CAIWolf wolf = Bring<CAIWolf>("Wolf", new Vector3(-10, 0, 0));
+            // Running is noise 8: out of hearing at 10, but loud enough for its wide cone at night.
+            Commands.Run("tap ButtonWalk");
+            Commands.Run("wait 0.8");
+            Commands.Run("stick StickMove 0 1");
+            Commands.Run("wait 0.6");
+            Commands.Run("release StickMove");
+            Commands.Run("wait 2");
+            Assert.False(wolf.isAlarmed);
+            Assert.True(Vector3.Distance(wolf.transform.position, Player.position) > 8);
+            Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
         public void AtNightAWolfBesideThePlayerBitesFor30()
         {
             NewGameWithControls();
             Manager.dayNightCycle.currentDayTime = 22;
             Bring<CAIWolf>("Wolf", new Vector3(-1.4f, 0, 0));
-            Commands.Run("wait 1.6");
+            Commands.Run("wait 2.6");
             Assert.Equal("- 30 HP", Find<Text>("TextDamage").text);
             Assert.Equal(70, HealthBar, 1);
             Assert.Empty(EngineHost.Errors);
@@ -394,7 +419,7 @@ namespace Tests
             // Back from its first wander, it runs for what lies near and takes it to the player.
             Commands.Run("wait 6");
             GameObject apple = Object.Instantiate(Prefabs.Get("Apple"), dog.position + new Vector3(-6, 0, 0), Quaternion.identity);
-            Commands.Run("wait 5");
+            Commands.Run("wait 7");
             Assert.False(apple);
             Assert.Equal(3, Manager.playerInventory.inventoryBackpack.CountItems(new BIItem { id = Catalogue.Apple }));
 
@@ -404,6 +429,21 @@ namespace Tests
                 Commands.Run("wait 0.5");
             }
             Assert.Equal(20, boar.parameters.health);
+            Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
+        public void TheDogCalledBackWhileRunningForAnAppleComesBackFirst()
+        {
+            NewGameWithControls();
+            GameObject apple = Object.Instantiate(Prefabs.Get("Apple"), new Vector3(92, 0, 130), Quaternion.identity);
+            Transform dog = WakeAt(new Vector3(100, 0, 128), "Dog");
+            // It sees the apple at its first tick and runs for it at the second.
+            Commands.Run("wait 2.4");
+            Commands.Run("tap ButtonCallPet");
+            Commands.Run("wait 1.6");
+            Assert.True(Vector3.Distance(dog.position, Player.position) < 2.5f);
+            Assert.True(apple);
             Assert.Empty(EngineHost.Errors);
         }
 
@@ -447,7 +487,8 @@ namespace Tests
             {
                 Commands.Run("wait 0.5");
             }
-            Assert.Equal(60, zombie.parameters.health);
+            // One swing, for his attack damage of 20.
+            Assert.Equal(80, zombie.parameters.health);
             Assert.Empty(EngineHost.Errors);
         }
 
@@ -473,8 +514,8 @@ namespace Tests
             Assert.Contains("FloatingText(Clone) \"- 10 hp\"", shown);
             Assert.True(hunter.isAlarmedAgainstPlayer);
             Assert.False(hunter.questDialogueObject.activeSelf);
-            Commands.Run("wait 1.7");
-            Assert.Equal(60, HealthBar, 1);
+            Commands.Run("wait 2.7");
+            Assert.Equal(80, HealthBar, 1);
             Assert.Empty(EngineHost.Errors);
         }
 
@@ -599,6 +640,40 @@ namespace Tests
             Assert.InRange(Manager.dayNightCycle.spottedEnemies, 22, 24);
             Assert.False(RenderSettings.fog);
             Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
+        public void TheTensionSpotAddsToTheZombiesAlreadyAfterThePlayer()
+        {
+            NewGameWithControls();
+            Bring<CAIZombie>("Zombie", new Vector3(-10, 0, 0)).ForceTarget(Player.gameObject);
+            Commands.Run("wait 3.1");
+            Assert.InRange(Manager.dayNightCycle.spottedEnemies, 0.9f, 1.1f);
+            WakeAt(new Vector3(84, 0, 128), "Zombie");
+            Commands.Run("wait 1.5");
+            Assert.InRange(Manager.dayNightCycle.spottedEnemies, 1.4f, 1.6f);
+            Assert.Empty(EngineHost.Errors);
+        }
+
+        [Fact]
+        public void AfterThePlayerDiesAtNightTheZombiesStillComingRaiseNoErrors()
+        {
+            NewGameWithControls();
+            Manager.dayNightCycle.currentDayTime = 22;
+            Manager.playerStats.parameters.healthCurrent = 10;
+            Player.gameObject.SendMessage("TakeDamage", new CDamage(20));
+            Commands.Run("wait 5");
+            Assert.False(Player.gameObject.activeSelf);
+            // The spawner looks every 4 s and spawns on one look in three.
+            Transform spawner = GameObject.Find("EnemySpawner").transform;
+            for (int i = 0; i < 40 && spawner.childCount < 2; i++)
+            {
+                Commands.Run("wait 0.5");
+            }
+            Commands.Run("wait 2");
+            Assert.Equal(2, spawner.childCount);
+            // (The spawner's "I heard something" line finds the dead player's bubble inactive.)
+            Assert.DoesNotContain(EngineHost.Errors, e => e.Contains("Exception"));
         }
 
         // The old controller the dog hands its finds to never walks or turns the player itself.
