@@ -267,15 +267,15 @@ public class CDayNightCycle : MonoBehaviour
                 gameManager.uiSavingMessage.SetActive(true);
                 gameManager.world.QuickSave();
                 currentState = EDayNightCycleStates.day;
-                StartCoroutine(LerpAmbientSkyColor(nightAmbientSkyColor, dayAmbientSkyColor, nightToDayLerpTime));
+                // Rain keeps the sky darkened, as WeatherChanged darkens it.
+                Color sky = dayAmbientSkyColor;
+                if (weatherCurrent == EWeatherStates.rain)
+                    sky = new Color(sky.r - 0.5f, sky.g - 0.5f, sky.b - 0.5f, sky.a);
+                StartCoroutine(LerpAmbientSkyColor(nightAmbientSkyColor, sky, nightToDayLerpTime));
                 StartCoroutine(LerpAmbientEquatorColor(nightAmbientEquatorColor, dayAmbientEquatorColor,
                     nightToDayLerpTime));
                 StartCoroutine(LerpLightIntesity(lightIntensityNight, lightIntensityDay, nightToDayLerpTime));
                 StartCoroutine(LerpVingetteIntesity(vignetteDarkIntensity, 0f, dayToNightLerpTime));
-                // Rain keeps the sky darkened: this later fade wins over the one above.
-                if (weatherCurrent == EWeatherStates.rain)
-                    StartCoroutine(LerpAmbientSkyColor(RenderSettings.ambientSkyColor, new Color(dayAmbientSkyColor.r - 0.5f,
-                        dayAmbientSkyColor.g - 0.5f, dayAmbientSkyColor.b - 0.5f, dayAmbientSkyColor.a), nightToDayLerpTime));
             }
         }
         else
@@ -283,13 +283,13 @@ public class CDayNightCycle : MonoBehaviour
             if (currentState != EDayNightCycleStates.night)
             {
                 currentState = EDayNightCycleStates.night;
-                StartCoroutine(LerpAmbientSkyColor(dayAmbientSkyColor, nightAmbientSkyColor, dayToNightLerpTime));
+                Color sky = nightAmbientSkyColor;
+                if (weatherCurrent == EWeatherStates.rain)
+                    sky = new Color(sky.r - 0.5f, sky.g - 0.5f, sky.b - 0.5f, sky.a);
+                StartCoroutine(LerpAmbientSkyColor(dayAmbientSkyColor, sky, dayToNightLerpTime));
                 StartCoroutine(LerpAmbientEquatorColor(dayAmbientEquatorColor, nightAmbientEquatorColor,
                     dayToNightLerpTime));
                 StartCoroutine(LerpLightIntesity(lightIntensityDay, lightIntensityNight, dayToNightLerpTime));
-                if (weatherCurrent == EWeatherStates.rain)
-                    StartCoroutine(LerpAmbientSkyColor(RenderSettings.ambientSkyColor, new Color(nightAmbientSkyColor.r - 0.5f,
-                        nightAmbientSkyColor.g - 0.5f, nightAmbientSkyColor.b - 0.5f, nightAmbientSkyColor.a), dayToNightLerpTime));
 
                 // Tells the light check to re-evaluate the vignette even if lightNearby has not
                 // changed.
