@@ -180,14 +180,15 @@ public class BITemContainer : MonoBehaviour
             //Try to place item in empty slots
             for (int i = 0; i < charactersLength; i++)
             {
-                // The remainder goes whole into the first empty slot, without being split by
-                // stackMaxSize.
+                // The remainder fills empty slots a stack (stackMaxSize) at a time.
                 if (Content[i].id == 0)
                 {
                     placementid = i;
                     Content[i].CopyValuesFrom(item);
-                    item.count = 0;
-                    break;
+                    Content[i].count = Mathf.Min(item.count, item.stackMaxSize);
+                    item.count -= Content[i].count;
+                    if (item.count == 0)
+                        break;
                 }
             }
         }

@@ -746,7 +746,6 @@ public class CAIZombie : CAIBase
                     {
                         currentTarget = colliders[i].gameObject;
                         closestTarged = Vector3.Distance(colliders[i].transform.position, transform.position);
-                        return true;
                     }
                 }
             }
@@ -765,6 +764,12 @@ public class CAIZombie : CAIBase
                     return true;
                 }
             }
+        }
+
+        // The closest building found is the target.
+        if (closestTarged > 0)
+        {
+            return true;
         }
 
         //поиск рандомных объектов

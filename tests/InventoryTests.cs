@@ -332,11 +332,12 @@ namespace Tests
         public void StacksFillInSlotOrderAndTakingSpansSlots()
         {
             NewGame();
-            // Two apples in slot 0 (stack 10): it is topped up, the rest goes whole to the first empty slot.
+            // Two apples in slot 0 (stack 10): it is topped up, the rest fills empty slots a stack at a time.
             BIItem apples = Put(Backpack, Catalogue.Apple, 25);
             Assert.Equal(0, apples.count);
             Assert.Equal(10, Backpack.Content[0].count);
-            Assert.Equal(17, Backpack.Content[2].count);
+            Assert.Equal(10, Backpack.Content[2].count);
+            Assert.Equal(7, Backpack.Content[3].count);
 
             // Taken from slot 2 first, then from any other stack; short by what is not there.
             BIItem taken = new BIItem(Backpack.Content[2]) { count = 30 };

@@ -23,6 +23,11 @@ namespace Tests
             Commands.Run("wait 1.1");
             Assert.Equal(Scenes.Game, EngineHost.ActiveScene);
             Assert.False(Menu().isLoadSaveNeeded);
+
+            // The menu scene again: its new menu gives way to the one kept from the first.
+            EngineHost.LoadScene(Scenes.Menu);
+            EngineHost.Step();
+            Assert.Single(EngineHost.SceneObjects(), g => g.name == "MAINMENU");
         }
 
         [Fact]
