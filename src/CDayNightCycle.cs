@@ -267,11 +267,7 @@ public class CDayNightCycle : MonoBehaviour
                 gameManager.uiSavingMessage.SetActive(true);
                 gameManager.world.QuickSave();
                 currentState = EDayNightCycleStates.day;
-                // Rain keeps the sky darkened, as WeatherChanged darkens it.
-                Color sky = dayAmbientSkyColor;
-                if (weatherCurrent == EWeatherStates.rain)
-                    sky = new Color(sky.r - 0.5f, sky.g - 0.5f, sky.b - 0.5f, sky.a);
-                StartCoroutine(LerpAmbientSkyColor(nightAmbientSkyColor, sky, nightToDayLerpTime));
+                StartCoroutine(LerpAmbientSkyColor(nightAmbientSkyColor, WeatherSkyColor(dayAmbientSkyColor), nightToDayLerpTime));
                 StartCoroutine(LerpAmbientEquatorColor(nightAmbientEquatorColor, dayAmbientEquatorColor,
                     nightToDayLerpTime));
                 StartCoroutine(LerpLightIntesity(lightIntensityNight, lightIntensityDay, nightToDayLerpTime));
@@ -283,10 +279,7 @@ public class CDayNightCycle : MonoBehaviour
             if (currentState != EDayNightCycleStates.night)
             {
                 currentState = EDayNightCycleStates.night;
-                Color sky = nightAmbientSkyColor;
-                if (weatherCurrent == EWeatherStates.rain)
-                    sky = new Color(sky.r - 0.5f, sky.g - 0.5f, sky.b - 0.5f, sky.a);
-                StartCoroutine(LerpAmbientSkyColor(dayAmbientSkyColor, sky, dayToNightLerpTime));
+                StartCoroutine(LerpAmbientSkyColor(dayAmbientSkyColor, WeatherSkyColor(nightAmbientSkyColor), dayToNightLerpTime));
                 StartCoroutine(LerpAmbientEquatorColor(dayAmbientEquatorColor, nightAmbientEquatorColor,
                     dayToNightLerpTime));
                 StartCoroutine(LerpLightIntesity(lightIntensityDay, lightIntensityNight, dayToNightLerpTime));
@@ -385,6 +378,16 @@ public class CDayNightCycle : MonoBehaviour
 
         // Repeats every weatherPeriod seconds for as long as this object is alive.
         StartCoroutine(WeatherChanger());
+    }
+
+    /// <summary>
+    /// The sky colour under the current weather: rain keeps it darkened, as WeatherChanged darkens it.
+    /// </summary>
+    Color WeatherSkyColor(Color sky)
+    {
+        if (weatherCurrent == EWeatherStates.rain)
+            sky = new Color(sky.r - 0.5f, sky.g - 0.5f, sky.b - 0.5f, sky.a);
+        return sky;
     }
 
     public void WeatherChanged()

@@ -551,12 +551,8 @@ public class ZPlayerInteraction : MonoBehaviour
 			attackDamage = item.damageFight;
 			gatherDamage = item.damageGathering;
 			if (item.FMODEvent_sound!=null)
-			if (item.FMODEvent_sound != string.Empty) {
-				// Released at once: FMOD frees it when the sound ends.
-				FMOD.Studio.EventInstance sound = RuntimeManager.CreateInstance (item.FMODEvent_sound);
-				sound.start ();
-				sound.release ();
-			}
+			if (item.FMODEvent_sound != string.Empty)
+			RuntimeManager.PlayOneShot (item.FMODEvent_sound);
 		}
 
 		// An item with zero fight or gathering damage falls back to 8 and 10.
@@ -670,12 +666,8 @@ public class ZPlayerInteraction : MonoBehaviour
 			attackDamage = item.damageFight;
 			gatherDamage = item.damageGathering;
 			if (item.FMODEvent_sound!=null)
-			if (item.FMODEvent_sound != string.Empty) {
-				// Released at once: FMOD frees it when the sound ends.
-				FMOD.Studio.EventInstance sound = RuntimeManager.CreateInstance (item.FMODEvent_sound);
-				sound.start ();
-				sound.release ();
-			}
+			if (item.FMODEvent_sound != string.Empty)
+			RuntimeManager.PlayOneShot (item.FMODEvent_sound);
 		}
 
 		if (attackDamage == 0)
@@ -779,11 +771,8 @@ public class ZPlayerInteraction : MonoBehaviour
 
 		// As in the melee, an item with no sound plays none.
 		if (item != null)
-		if (!string.IsNullOrEmpty(item.FMODEvent_sound)) {
-			FMOD.Studio.EventInstance sound = RuntimeManager.CreateInstance(item.FMODEvent_sound);
-			sound.start();
-			sound.release();
-		}
+		if (!string.IsNullOrEmpty(item.FMODEvent_sound))
+			RuntimeManager.PlayOneShot(item.FMODEvent_sound);
 		}
 
 		attackLock = true;
@@ -822,11 +811,8 @@ public class ZPlayerInteraction : MonoBehaviour
 		} else {
 				gameManager.speechPlayer.ShowText(" ПАТРОНОВ НЕТ ",false);
 				attackLock = false;
-				if (item != null) {
-					FMOD.Studio.EventInstance sound = RuntimeManager.CreateInstance(item.FMODEvent_sound2);
-					sound.start();
-					sound.release();
-				}
+				if (item != null)
+				RuntimeManager.PlayOneShot(item.FMODEvent_sound2);
 		}
 	}
 

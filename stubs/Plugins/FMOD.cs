@@ -96,6 +96,16 @@ namespace FMODUnity
             }
             return new FMOD.Studio.EventInstance(true);
         }
+
+        /// <summary>
+        /// Plays an event once: an instance that is started and released at once.
+        /// </summary>
+        public static void PlayOneShot(string path)
+        {
+            FMOD.Studio.EventInstance instance = CreateInstance(path);
+            instance.start();
+            instance.release();
+        }
     }
 
     public static class RuntimeUtils
