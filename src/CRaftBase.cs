@@ -19,7 +19,7 @@ public class CRaftBase : CWorldObjectBase {
     float vR;
     float vA;
     Vector3 playerMovement;
-    Rigidbody playerRigidBody;
+    Rigidbody raftRigidBody;
     float rotY;
     public float moveSpeed = 2f;
     
@@ -48,7 +48,7 @@ public class CRaftBase : CWorldObjectBase {
         {
             FMODEventInstance_raft_idle_sound = FMODUnity.RuntimeManager.CreateInstance(FMODEvent_raft_idle_sound);
         }
-        playerRigidBody = GetComponent<Rigidbody>();
+        raftRigidBody = GetComponent<Rigidbody>();
         // RaftEffect starts itself again each round, so it keeps running for the raft's life.
         StartCoroutine(RaftEffect(RaftEffectDelay));
     }
@@ -140,21 +140,21 @@ public class CRaftBase : CWorldObjectBase {
             // 0.02 s step the raft moves 0.04 units.
             playerMovement = playerMovement.normalized * moveSpeed * Time.deltaTime;
 
-            playerRigidBody.MovePosition(transform.position + playerMovement);
+            raftRigidBody.MovePosition(transform.position + playerMovement);
 
             // The player is held 0.9 units above the raft.
             gameManager.playerObject.transform.position = transform.position + Vector3.up * 0.9f;
-            FMOD.Studio.PLAYBACK_STATE state;
-            FMOD.Studio.PLAYBACK_STATE state1;
+            FMOD.Studio.PLAYBACK_STATE moveState;
+            FMOD.Studio.PLAYBACK_STATE idleState;
             if (FMODEventInstance_raft_move_sound.isValid())
             {
-                FMODEventInstance_raft_move_sound.getPlaybackState(out state);
-                FMODEventInstance_raft_idle_sound.getPlaybackState(out state1);
+                FMODEventInstance_raft_move_sound.getPlaybackState(out moveState);
+                FMODEventInstance_raft_idle_sound.getPlaybackState(out idleState);
                 if (h != 0 || v != 0)
                 {
                     // The move sound starts only when not already playing, so it isn't restarted
                     // each physics step.
-                    if (state != FMOD.Studio.PLAYBACK_STATE.PLAYING && state != FMOD.Studio.PLAYBACK_STATE.STARTING && state != FMOD.Studio.PLAYBACK_STATE.SUSTAINING)
+                    if (moveState != FMOD.Studio.PLAYBACK_STATE.PLAYING && moveState != FMOD.Studio.PLAYBACK_STATE.STARTING && moveState != FMOD.Studio.PLAYBACK_STATE.SUSTAINING)
                     {
                         FMODEventInstance_raft_move_sound.start();
                         FMODEventInstance_raft_idle_sound.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
@@ -165,7 +165,7 @@ public class CRaftBase : CWorldObjectBase {
                     // With no input the splash effect stops and the idle sound starts once.
                     raftEffectSystem.Stop();
                     FMODEventInstance_raft_move_sound.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
-                    if (state1 != FMOD.Studio.PLAYBACK_STATE.PLAYING && state1 != FMOD.Studio.PLAYBACK_STATE.STARTING && state1 != FMOD.Studio.PLAYBACK_STATE.SUSTAINING)
+                    if (idleState != FMOD.Studio.PLAYBACK_STATE.PLAYING && idleState != FMOD.Studio.PLAYBACK_STATE.STARTING && idleState != FMOD.Studio.PLAYBACK_STATE.SUSTAINING)
                     {
                         FMODEventInstance_raft_idle_sound.start();
                     }
