@@ -237,8 +237,6 @@ public class CGatherableObject : CWorldObjectBase
 		// Only the world prefab is spawned; its pickup component is left with its own values.
 		GameObject spawnedItem = Instantiate( itemToSpawn.worldRepresentationPrefab );
 		spawnedItem.transform.position = pos;
-
-		CPickableItem pickableItem = spawnedItem.GetComponent<CPickableItem>();
 	}
 
 	IEnumerator Shake(float time)

@@ -302,7 +302,6 @@ public class CLocker : MonoBehaviour
             // Once t reaches 1, which takes about 0.1 s, the pick lands exactly on the
             // destination.
             lerpTimer += Time.deltaTime * 10;
-            Vector3 position = lockpickObject.transform.localPosition;
             lockpickObject.transform.localPosition = Vector3.Lerp(lockpickObject.transform.localPosition, lockpickDestination, lerpTimer);
         }
     }

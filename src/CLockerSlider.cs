@@ -83,7 +83,6 @@ public class CLockerSlider : MonoBehaviour
                 // The rise uses unscaled t. The pin and zip lerp from their current values, so
                 // motion slows near the target, and the 0.01 threshold ends the rise.
                 lerpTimer += Time.deltaTime;
-                Vector3 position = sliderObject.transform.localPosition;
                 sliderObject.transform.localPosition = Vector3.Lerp(sliderObject.transform.localPosition, slideTo, lerpTimer);
                 zipObject.transform.localScale = Vector3.Lerp(zipObject.transform.localScale, ZipScaleTo, lerpTimer);
             }
@@ -105,7 +104,6 @@ public class CLockerSlider : MonoBehaviour
                 // With slideSpeed 0.05 the fall takes about 20 s at t += dt*0.05, which gives the
                 // player a long window on the way down.
                 lerpTimer += Time.deltaTime * slideSpeed;
-                Vector3 position = sliderObject.transform.localPosition;
                 sliderObject.transform.localPosition = Vector3.Lerp(sliderObject.transform.localPosition, slideFrom, Mathf.SmoothStep(0f, 1f, lerpTimer));
                 zipObject.transform.localScale = Vector3.Lerp(zipObject.transform.localScale, ZipScaleFrom, Mathf.SmoothStep(0f, 1f, lerpTimer));
             }
