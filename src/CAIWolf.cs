@@ -243,9 +243,9 @@ public class CAIWolf : CAIBase
                 //Eat like an animal
                 animController.SetBool("IsMoving", false);
                 animController.SetFloat("MoveSpeed", 0f);
-                Vector3 temp = currentTarget.transform.position;
-                temp.y = transform.position.y;
-                transform.LookAt(temp);
+                Vector3 itemPosition = currentTarget.transform.position;
+                itemPosition.y = transform.position.y;
+                transform.LookAt(itemPosition);
                 animController.SetBool("Eat", true);
                 return EAIActions.eat;
             }
@@ -254,9 +254,9 @@ public class CAIWolf : CAIBase
             animController.SetTrigger("Attack");
             animController.SetBool("IsMoving", false);
             animController.SetFloat("MoveSpeed", 0f);
-            Vector3 temp2 = currentTarget.transform.position;
-            temp2.y = transform.position.y;
-            transform.LookAt(temp2);
+            Vector3 targetPosition = currentTarget.transform.position;
+            targetPosition.y = transform.position.y;
+            transform.LookAt(targetPosition);
             // Night attacks deal 1.5 times the damage, for example 30 instead of 20. Repeated
             // attacks from ActionAttack always use the base damage.
             if (gameManager.dayNightCycle.IsNight()) {
@@ -341,14 +341,14 @@ public class CAIWolf : CAIBase
         }
         else if (currentTarget == null)
         {
-            Vector3 tempVector = currentTargetVec;
-            tempVector.y = transform.position.y;
+            Vector3 targetPosition = currentTargetVec;
+            targetPosition.y = transform.position.y;
             agent.SetDestination(currentTargetVec);
         }
         else
         {
-            Vector3 tempVector = currentTarget.transform.position;
-            tempVector.y = transform.position.y;
+            Vector3 targetPosition = currentTarget.transform.position;
+            targetPosition.y = transform.position.y;
 
             targetVector = currentTarget.transform.position - transform.position;
             targetVector.Normalize();
@@ -454,9 +454,9 @@ public class CAIWolf : CAIBase
                     animController.SetTrigger("Attack");
                     animController.SetBool("IsMoving", false);
                     animController.SetFloat("MoveSpeed", 0f);
-                    Vector3 temp = currentTarget.transform.position;
-                    temp.y = transform.position.y;
-                    transform.LookAt(temp);
+                    Vector3 targetPosition = currentTarget.transform.position;
+                    targetPosition.y = transform.position.y;
+                    transform.LookAt(targetPosition);
                     StartCoroutine(SendDamage(attackDamage));
 
                     return EAIActions.idle;
@@ -989,9 +989,9 @@ public class CAIWolf : CAIBase
 
         for (int i = 0; i < cols.Length; i++)
         {
-            CAIBase tempAI = cols[i].gameObject.GetComponent<CAIBase>();
-            if (tempAI) {
-                tempAI.isAlarmed = true;
+            CAIBase nearbyAI = cols[i].gameObject.GetComponent<CAIBase>();
+            if (nearbyAI) {
+                nearbyAI.isAlarmed = true;
             }
         }
     }

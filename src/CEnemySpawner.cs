@@ -14,8 +14,8 @@ public class CEnemySpawner : MonoBehaviour
     // Use this for initialization
     void Awake()
     {
-        GameObject tempGameObject = GameObject.Find("GAMEMANAGER");
-        if (tempGameObject)
+        GameObject gameManagerObject = GameObject.Find("GAMEMANAGER");
+        if (gameManagerObject)
         {
             gameManager = GameObject.Find("GAMEMANAGER").GetComponent<CGameManager>();
         }

@@ -49,20 +49,20 @@ public class CGameEventZombieHorde : CGameEvent
         {
             if (spawnedZombies.Count > 0)
             {
-                bool gameObjecteventdone = true;
+                bool eventDone = true;
                 // Entries that were destroyed and set to null count as dead.
                 for (int i = 0; i < zombiesCount; i++)
                 {
                     if (spawnedZombies[i] == null) continue;
-                    CAIBase tmpOrder = spawnedZombies[i].GetComponent<CAIBase>();
-                    if (tmpOrder && tmpOrder.parameters.health > 0)
+                    CAIBase zombieAI = spawnedZombies[i].GetComponent<CAIBase>();
+                    if (zombieAI && zombieAI.parameters.health > 0)
                     {
-                        gameObjecteventdone = false;
+                        eventDone = false;
                         break;
                     }
                 }
 
-                if (gameObjecteventdone)
+                if (eventDone)
                 {
                     gameManager.questDataBase.InformKill(id);
                     // Destroy takes effect at the end of the frame, so the rest of this pass still
@@ -166,7 +166,7 @@ public class CGameEventZombieHorde : CGameEvent
                     if (spawnedZombies.Count == zombiesCount && distance < spawnDistance * 4)
                     {
                         //If the horde is far enough, zombies are destroyed for optimization
-                        int tcount = zombiesCount;
+                        int survivors = zombiesCount;
                         for (int i = zombiesCount - 1; i >= 0; --i)
                         {
                             if (spawnedZombies[i] != null)
@@ -175,10 +175,10 @@ public class CGameEventZombieHorde : CGameEvent
                             }
                             else
                             {
-                                tcount--;
+                                survivors--;
                             }
                         }
-                        zombiesCount = tcount;
+                        zombiesCount = survivors;
                         spawnedZombies.Clear();
                         spawned = false;
                     }
