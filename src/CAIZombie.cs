@@ -268,9 +268,9 @@ public class CAIZombie : CAIBase
             {
                 animController.SetBool("IsMoving", false);
                 animController.SetFloat("MoveSpeed", 0);
-                Vector3 targetVector = currentTarget.transform.position;
-                targetVector.y = transform.position.y;
-                transform.LookAt(targetVector);
+                Vector3 itemPosition = currentTarget.transform.position;
+                itemPosition.y = transform.position.y;
+                transform.LookAt(itemPosition);
                 animController.SetBool("Eat", true);
                 return EAIActions.eat;
             }
@@ -580,8 +580,8 @@ public class CAIZombie : CAIBase
             return false;
         }
 
-        var curGO = currentTarget.GetComponent<CAIBase>();
-        if (curGO && curGO.parameters.health <= 0)
+        var currentTargetAI = currentTarget.GetComponent<CAIBase>();
+        if (currentTargetAI && currentTargetAI.parameters.health <= 0)
         {
             currentTarget = null;
             return false;
@@ -1051,14 +1051,14 @@ public class CAIZombie : CAIBase
         Collider[] colliders = Physics.OverlapSphere(transform.position, viewDistance * 2, buildingLayerMask);
         for (int i = 0; i < colliders.Length; i++)
         {
-            var curGO = colliders[i].gameObject.GetComponent<CAIBase>();
-            if (curGO && !curGO.isAlarmed && gameManager.dayNightCycle)
+            var nearbyAI = colliders[i].gameObject.GetComponent<CAIBase>();
+            if (nearbyAI && !nearbyAI.isAlarmed && gameManager.dayNightCycle)
             {
                 gameManager.dayNightCycle.EnemySpotted();
             }
-            if (curGO)
+            if (nearbyAI)
             {
-                curGO.isAlarmed = true;
+                nearbyAI.isAlarmed = true;
             }
         }
     }
