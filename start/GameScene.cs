@@ -40,7 +40,7 @@ namespace Start
             gm.smoothCamera.target = player.transform;
             PlayerCanvas.Build(gm);
 
-            // Each job's own additions to the scene.
+            // Each part's own additions to the scene.
             SceneMoving.Build(gm);
             SceneGathering.Build(gm);
             SceneInventory.Build(gm);
