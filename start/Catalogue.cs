@@ -178,8 +178,7 @@ namespace Start
 
         static BIItem TorchItem()
         {
-            BIItem torch = Weapon(Torch, "Torch", "Факел", "Свет в ночи; со временем прогорает.", 5, 0, 60);
-            return torch;
+            return Weapon(Torch, "Torch", "Факел", "Свет в ночи; со временем прогорает.", 5, 0, 60);
         }
 
         // A building item: placed as craftRepresentationPrefab, previewed on the build marker, lying

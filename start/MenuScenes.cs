@@ -12,8 +12,7 @@ namespace Start
             GameObject canvas = Ui.Canvas("CanvasMenu");
             Transform root = canvas.transform;
 
-            GameObject menuObject = new GameObject("MAINMENU");
-            CMainMenu menu = menuObject.AddComponent<CMainMenu>();
+            CMainMenu menu = new GameObject("MAINMENU").AddComponent<CMainMenu>();
             menu.gameSceneNew = Scenes.Game;
             menu.gameSceneLoad = Scenes.Game;
             menu.gameSceneLoading = Scenes.Loading;
@@ -37,8 +36,7 @@ namespace Start
         public static void BuildLoading()
         {
             GameObject canvas = Ui.Canvas("CanvasLoading");
-            GameObject tipObject = new GameObject("LOADING");
-            CLoadingTooltipText tips = tipObject.AddComponent<CLoadingTooltipText>();
+            CLoadingTooltipText tips = new GameObject("LOADING").AddComponent<CLoadingTooltipText>();
             tips.textObject = Ui.Text(canvas.transform, "TextTooltip");
             tips.tooltips = new List<CLoadingTooltipTextAndModel>
             {
