@@ -176,7 +176,7 @@ namespace UnityEngine
             BeforeUpdate = null;
             AfterFrame = null;
             Time.Reset();
-            Random.InitState(12345);
+            Random.InitState(Random.DefaultSeed);
             PhysicsWorld.Reset();
             Input.Reset();
             Resources.Reset();
