@@ -251,7 +251,7 @@ public class BISimpleSelectionInfo : MonoBehaviour
         // Needs an active object named GAMEMANAGER, because GameObject.Find returns null otherwise
         // and GetComponent then throws. The check below only covers a missing CGameManager
         // component.
-        gameManager = ((GameObject)GameObject.Find("GAMEMANAGER")).GetComponent<CGameManager>();
+        gameManager = GameObject.Find("GAMEMANAGER").GetComponent<CGameManager>();
         if (gameManager)
         {
             collection = gameManager.objectsCollection;

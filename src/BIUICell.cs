@@ -80,7 +80,7 @@ public class BIUICell : MonoBehaviour
             else
             {
                 healthBarImage.gameObject.SetActive(true);
-                healthBarImage.rectTransform.localScale = new Vector3((float)cellItem.durabilityCurrent / (float)cellItem.durability, 1, 1);
+                healthBarImage.rectTransform.localScale = new Vector3(cellItem.durabilityCurrent / cellItem.durability, 1, 1);
             }
         }
     }
