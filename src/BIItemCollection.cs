@@ -146,9 +146,9 @@ public class BIItemCollection : MonoBehaviour
     public bool LoadFromJSON()
     {
         // The name is a path under a Resources folder, without extension. If the asset is missing,
-        // file1 is null and the next line throws.
-        TextAsset file1 = Resources.Load(gameDataFileName) as TextAsset;
-        string loaded = file1.ToString();
+        // file is null and the next line throws.
+        TextAsset file = Resources.Load(gameDataFileName) as TextAsset;
+        string loaded = file.ToString();
 
         loadedData = JsonUtility.FromJson<JItemsData>(loaded);
 
@@ -225,8 +225,8 @@ public class BIItemCollection : MonoBehaviour
 	{
        if (jsonFileForUpdate.Length > 2)
        {
-           TextAsset file1 = Resources.Load(jsonFileForUpdate) as TextAsset;
-           string loaded = file1.ToString();
+           TextAsset file = Resources.Load(jsonFileForUpdate) as TextAsset;
+           string loaded = file.ToString();
   
            loadedData = JsonUtility.FromJson<JItemsData>(loaded);
 

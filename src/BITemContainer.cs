@@ -117,15 +117,15 @@ public class BITemContainer : MonoBehaviour
         }
         else
         {
-            int temp = 0;
-            return PutItem(item, ref temp, false);
+            int placement = 0;
+            return PutItem(item, ref placement, false);
         }
     }
 
     public BIItem PutItem(BIItem item, bool noMerge = false)
     {
-        int temp = 0;
-        return PutItem(item, ref temp, noMerge);
+        int placement = 0;
+        return PutItem(item, ref placement, noMerge);
     }
 
     public BIItem PutItem(BIItem item, ref int placementid, bool noMerge = false)
@@ -240,11 +240,11 @@ public class BITemContainer : MonoBehaviour
 
     public BIItem CloneItem(int fromId)
     {
-        BIItem temp = new BIItem();
+        BIItem clone = new BIItem();
 
-        temp.CopyValuesFrom(Content[fromId]);
+        clone.CopyValuesFrom(Content[fromId]);
 
-        return temp;
+        return clone;
     }
 
     public bool TakeItem(BIItem item, int fromId = 0)
@@ -466,13 +466,13 @@ public class BITemContainer : MonoBehaviour
         {
             if (Content[i].count > 0)
             {
-                BIItem te = gameManager.objectsCollection.GetItemById(Content[i].id);
+                BIItem catalogueItem = gameManager.objectsCollection.GetItemById(Content[i].id);
 
-                Content[i].cellSprite = te.cellSprite;
-                Content[i].buildingRepresentationPrefab = te.buildingRepresentationPrefab;
-                Content[i].craftRepresentationPrefab = te.craftRepresentationPrefab;
-                Content[i].handsRepresentationPrefab = te.handsRepresentationPrefab;
-                Content[i].worldRepresentationPrefab = te.worldRepresentationPrefab;
+                Content[i].cellSprite = catalogueItem.cellSprite;
+                Content[i].buildingRepresentationPrefab = catalogueItem.buildingRepresentationPrefab;
+                Content[i].craftRepresentationPrefab = catalogueItem.craftRepresentationPrefab;
+                Content[i].handsRepresentationPrefab = catalogueItem.handsRepresentationPrefab;
+                Content[i].worldRepresentationPrefab = catalogueItem.worldRepresentationPrefab;
             }
         }
     }

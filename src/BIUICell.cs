@@ -28,9 +28,9 @@ public class BIUICell : MonoBehaviour
         selectionImage.sprite = selectionOffSprite;
     }
 
-    public void Highlight(bool isH)
+    public void Highlight(bool highlighted)
     {
-        if (isH)
+        if (highlighted)
         {
            contentsImage.color = highlightColor;
         }

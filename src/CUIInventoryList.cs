@@ -144,11 +144,11 @@ public class CUIInventoryList : MonoBehaviour
             // Items past the end of the pool get no cell and are skipped without notice.
             if (items == null || uiCells == null || uiCells.Count <= i) continue;
             uiCells[i].SetActive(true);
-            CUIInventoryItem tmpItem = uiCells[i].GetComponent<CUIInventoryItem>();
-            tmpItem.SetMainImage(items[i].sprite);
-            tmpItem.item = items[i];
-            tmpItem.itemPosition = i;
-            tmpItem.counterText.text = items[i].itemCount.ToString();
+            CUIInventoryItem cell = uiCells[i].GetComponent<CUIInventoryItem>();
+            cell.SetMainImage(items[i].sprite);
+            cell.item = items[i];
+            cell.itemPosition = i;
+            cell.counterText.text = items[i].itemCount.ToString();
         }
 
         //UPDATING SIZES
@@ -213,13 +213,13 @@ public class CUIInventoryList : MonoBehaviour
     public void Drop()
     {
         Debug.Log("DROP");
-        CInventoryItem tmp_i = inventoryContainer.AddItem(dragItem.draggedItem);
+        CInventoryItem rest = inventoryContainer.AddItem(dragItem.draggedItem);
         Debug.Log("Put " + dragItem.draggedItem.itemName + " : " + dragItem.draggedItem.itemCount);
 
-        if (tmp_i != null && tmp_i.itemCount > 0)
+        if (rest != null && rest.itemCount > 0)
         {
-            dragItem.from.inventoryContainer.AddItem(tmp_i);
-            Debug.Log("Put rest back " + tmp_i.itemName + " : " + tmp_i.itemCount);
+            dragItem.from.inventoryContainer.AddItem(rest);
+            Debug.Log("Put rest back " + rest.itemName + " : " + rest.itemCount);
         }
 
         dragItem.from.inventoryContainer.UpdateUI();
@@ -235,8 +235,8 @@ public class CUIInventoryList : MonoBehaviour
     {
         for (int i = 0; i < cellsCountForBG; i++)
         {
-            CUIInventoryItem tmpcui = uiCells[i].GetComponent<CUIInventoryItem>();
-            tmpcui.Deselect();
+            CUIInventoryItem cell = uiCells[i].GetComponent<CUIInventoryItem>();
+            cell.Deselect();
         }
     }
 
@@ -249,8 +249,8 @@ public class CUIInventoryList : MonoBehaviour
         for (int i = 0; i < cellsCountForBG; i++)
         {
             if (i == id) continue;
-            CUIInventoryItem tmpcui = uiCells[i].GetComponent<CUIInventoryItem>();
-            tmpcui.Deselect();
+            CUIInventoryItem cell = uiCells[i].GetComponent<CUIInventoryItem>();
+            cell.Deselect();
         }
         // Null entries in the linked lists are skipped.
         foreach (var c in inventoryListsForDeselection)
