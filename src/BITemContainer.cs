@@ -140,10 +140,10 @@ public class BITemContainer : MonoBehaviour
             return questItemsContainer.PutItem(item);
         }
 
-        int charactersLength = Content.Length;
+        int slotCount = Content.Length;
 
         //Try to find same items
-        for (int i = 0; i < charactersLength; i++)
+        for (int i = 0; i < slotCount; i++)
         {
             // Stacks are topped up in slot order. For example, with a stack size of 10, a slot
             // holding 7 and 5 incoming, the slot ends at 10 and 2 are left over. A negative
@@ -178,7 +178,7 @@ public class BITemContainer : MonoBehaviour
         if (item.count > 0)
         {
             //Try to place item in empty slots
-            for (int i = 0; i < charactersLength; i++)
+            for (int i = 0; i < slotCount; i++)
             {
                 // The remainder fills empty slots a stack (stackMaxSize) at a time.
                 if (Content[i].id == 0)
@@ -277,8 +277,8 @@ public class BITemContainer : MonoBehaviour
 
         if (count > 0)
         {
-            int charactersLength = Content.Length;
-            for (int i = 0; i < charactersLength; i++)
+            int slotCount = Content.Length;
+            for (int i = 0; i < slotCount; i++)
             {
                 if (Content[i].id == item.id)
                 {
@@ -334,7 +334,7 @@ public class BITemContainer : MonoBehaviour
 
         if (uiContainer != null && uiContainer.SelectionReportObjects != null && uiContainer.SelectionReportObjects.Length > 0)
         {
-            for (int i = 0, charactersLength = uiContainer.SelectionReportObjects.Length; i < charactersLength; i++)
+            for (int i = 0, receiverCount = uiContainer.SelectionReportObjects.Length; i < receiverCount; i++)
             {
                 uiContainer.SelectionReportObjects[i].SendMessage("SelectionChanged", uiContainer, SendMessageOptions.DontRequireReceiver);
             }
@@ -357,8 +357,8 @@ public class BITemContainer : MonoBehaviour
         int foundOnPlasement = 0;
 
 
-        int charactersLength = Content.Length;
-        for (int i = 0; i < charactersLength; i++)
+        int slotCount = Content.Length;
+        for (int i = 0; i < slotCount; i++)
         {
             if (Content[i].id == item.id)
             {
@@ -377,8 +377,8 @@ public class BITemContainer : MonoBehaviour
         int itemcount = 0;
 
 
-        int charactersLength = Content.Length;
-        for (int i = 0; i < charactersLength; i++)
+        int slotCount = Content.Length;
+        for (int i = 0; i < slotCount; i++)
         {
             if (Content[i].id == item.id)
             {
@@ -395,8 +395,8 @@ public class BITemContainer : MonoBehaviour
     /// </summary>
     void RemoveEmpty()
     {
-        int charactersLength = Content.Length;
-        for (int i = 0; i < charactersLength; i++)
+        int slotCount = Content.Length;
+        for (int i = 0; i < slotCount; i++)
         {
             if (Content[i].durabilityCurrent <= 0 && Content[i].durability > 0)
             {
@@ -449,7 +449,7 @@ public class BITemContainer : MonoBehaviour
     {
         if (uiContainer != null && uiContainer.SelectionReportObjects != null && uiContainer.SelectionReportObjects.Length > 0)
         {
-            for (int i = 0, charactersLength = uiContainer.SelectionReportObjects.Length; i < charactersLength; i++)
+            for (int i = 0, receiverCount = uiContainer.SelectionReportObjects.Length; i < receiverCount; i++)
             {
                 uiContainer.SelectionReportObjects[i].SendMessage("SelectionChanged", uiContainer, SendMessageOptions.DontRequireReceiver);
             }

@@ -64,24 +64,24 @@ public class CUIInventoryList : MonoBehaviour
         float y = -8;
 
         RectTransform parentRect = uiPanel.GetComponent<Image>().rectTransform;
-        // Despite the name, this is how many cells fit across one line. Example: 264 of usable
+        // How many cells fit across one line. Example: 264 of usable
         // width, scrollBarWidth 4 and cellsSize 64 give (264 - 4) / 64 = 4.
-        int rowsCount = (int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize);
+        int cellsPerLine = (int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize);
 
         // Stops the division below from dividing by zero when the view is narrower than one cell.
-        if (rowsCount == 0)
+        if (cellsPerLine == 0)
         {
-            rowsCount = 1;
+            cellsPerLine = 1;
         }
         // The division is integer division, done before the value becomes a float. For example, 10
         // cells at 4 per line gives 2, not 2.5.
-        float test = cellsCountForBG / rowsCount;
-        int columnsCount = Mathf.RoundToInt(test);
+        float test = cellsCountForBG / cellsPerLine;
+        int linesCount = Mathf.RoundToInt(test);
 
         // Width is the whole cells that fit times cellsSize. Height is one line more than
-        // columnsCount, plus 16 for the 8 px margins. Example: 10 cells at 4 per line with size 64
+        // linesCount, plus 16 for the 8 px margins. Example: 10 cells at 4 per line with size 64
         // gives 64 * 3 + 16 = 208.
-        parentRect.sizeDelta = new Vector2(((int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize)) * cellsSize, cellsSize * (columnsCount + 1) + 16);
+        parentRect.sizeDelta = new Vector2(((int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize)) * cellsSize, cellsSize * (linesCount + 1) + 16);
         for (int i = 0; i < cellsCount; i++)
         {
             //CREATION AND HIERARCHY
@@ -158,18 +158,18 @@ public class CUIInventoryList : MonoBehaviour
         float y = -8;
 
         RectTransform parentRect = uiPanel.GetComponent<Image>().rectTransform;
-        int rowsCount = (int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize);
+        int cellsPerLine = (int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize);
 
-        if (rowsCount == 0)
+        if (cellsPerLine == 0)
         {
-            rowsCount = 1;
+            cellsPerLine = 1;
         }
         // A part-filled last line counts as a line: 10 cells at 4 per line take 3.
-        float test = (float)cellsCountForBG / rowsCount;
-        int columnsCount = Mathf.CeilToInt(test);
+        float test = (float)cellsCountForBG / cellsPerLine;
+        int linesCount = Mathf.CeilToInt(test);
 
         // Unlike CreateCUI, this height adds no spare line.
-        parentRect.sizeDelta = new Vector2(((int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize)) * cellsSize, cellsSize * columnsCount + 16);
+        parentRect.sizeDelta = new Vector2(((int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize)) * cellsSize, cellsSize * linesCount + 16);
 
 
         // uiCellsBG always has as many entries as uiCells, because CreateCUI fills both in the
