@@ -168,8 +168,7 @@ public class CInventoryContainer : MonoBehaviour
     public CInventoryItem TakeItemFromSlot(int slot)
 	{
 		// Takes the whole stack, which always empties and removes the slot.
-		CInventoryItem itemToReturn = new CInventoryItem(TakeItemFromSlot(slot, inventory[slot].itemCount));
-		return itemToReturn;
+		return new CInventoryItem(TakeItemFromSlot(slot, inventory[slot].itemCount));
 	}
 
 	public CInventoryItem TakeItemFromSlot(int slot, int count)

@@ -75,8 +75,7 @@ public class CUIInventoryList : MonoBehaviour
         }
         // The division is integer division, done before the value becomes a float. For example, 10
         // cells at 4 per line gives 2, not 2.5.
-        float test = cellsCountForBG / cellsPerLine;
-        int linesCount = Mathf.RoundToInt(test);
+        int linesCount = Mathf.RoundToInt(cellsCountForBG / cellsPerLine);
 
         // Width is the whole cells that fit times cellsSize. Height is one line more than
         // linesCount, plus 16 for the 8 px margins. Example: 10 cells at 4 per line with size 64
@@ -165,8 +164,7 @@ public class CUIInventoryList : MonoBehaviour
             cellsPerLine = 1;
         }
         // A part-filled last line counts as a line: 10 cells at 4 per line take 3.
-        float test = (float)cellsCountForBG / cellsPerLine;
-        int linesCount = Mathf.CeilToInt(test);
+        int linesCount = Mathf.CeilToInt((float)cellsCountForBG / cellsPerLine);
 
         // Unlike CreateCUI, this height adds no spare line.
         parentRect.sizeDelta = new Vector2(((int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize)) * cellsSize, cellsSize * linesCount + 16);
