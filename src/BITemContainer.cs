@@ -117,15 +117,15 @@ public class BITemContainer : MonoBehaviour
         }
         else
         {
-            int temp = 0;
-            return PutItem(item, ref temp, false);
+            int placement = 0;
+            return PutItem(item, ref placement, false);
         }
     }
 
     public BIItem PutItem(BIItem item, bool noMerge = false)
     {
-        int temp = 0;
-        return PutItem(item, ref temp, noMerge);
+        int placement = 0;
+        return PutItem(item, ref placement, noMerge);
     }
 
     public BIItem PutItem(BIItem item, ref int placementid, bool noMerge = false)
@@ -140,10 +140,10 @@ public class BITemContainer : MonoBehaviour
             return questItemsContainer.PutItem(item);
         }
 
-        int charactersLength = Content.Length;
+        int slotCount = Content.Length;
 
         //Try to find same items
-        for (int i = 0; i < charactersLength; i++)
+        for (int i = 0; i < slotCount; i++)
         {
             // Stacks are topped up in slot order. For example, with a stack size of 10, a slot
             // holding 7 and 5 incoming, the slot ends at 10 and 2 are left over. A negative
@@ -178,7 +178,7 @@ public class BITemContainer : MonoBehaviour
         if (item.count > 0)
         {
             //Try to place item in empty slots
-            for (int i = 0; i < charactersLength; i++)
+            for (int i = 0; i < slotCount; i++)
             {
                 // The remainder fills empty slots a stack (stackMaxSize) at a time.
                 if (Content[i].id == 0)
@@ -240,11 +240,11 @@ public class BITemContainer : MonoBehaviour
 
     public BIItem CloneItem(int fromId)
     {
-        BIItem temp = new BIItem();
+        BIItem clone = new BIItem();
 
-        temp.CopyValuesFrom(Content[fromId]);
+        clone.CopyValuesFrom(Content[fromId]);
 
-        return temp;
+        return clone;
     }
 
     public bool TakeItem(BIItem item, int fromId = 0)
@@ -277,8 +277,8 @@ public class BITemContainer : MonoBehaviour
 
         if (count > 0)
         {
-            int charactersLength = Content.Length;
-            for (int i = 0; i < charactersLength; i++)
+            int slotCount = Content.Length;
+            for (int i = 0; i < slotCount; i++)
             {
                 if (Content[i].id == item.id)
                 {
@@ -334,7 +334,7 @@ public class BITemContainer : MonoBehaviour
 
         if (uiContainer != null && uiContainer.SelectionReportObjects != null && uiContainer.SelectionReportObjects.Length > 0)
         {
-            for (int i = 0, charactersLength = uiContainer.SelectionReportObjects.Length; i < charactersLength; i++)
+            for (int i = 0, receiverCount = uiContainer.SelectionReportObjects.Length; i < receiverCount; i++)
             {
                 uiContainer.SelectionReportObjects[i].SendMessage("SelectionChanged", uiContainer, SendMessageOptions.DontRequireReceiver);
             }
@@ -357,8 +357,8 @@ public class BITemContainer : MonoBehaviour
         int foundOnPlasement = 0;
 
 
-        int charactersLength = Content.Length;
-        for (int i = 0; i < charactersLength; i++)
+        int slotCount = Content.Length;
+        for (int i = 0; i < slotCount; i++)
         {
             if (Content[i].id == item.id)
             {
@@ -377,8 +377,8 @@ public class BITemContainer : MonoBehaviour
         int itemcount = 0;
 
 
-        int charactersLength = Content.Length;
-        for (int i = 0; i < charactersLength; i++)
+        int slotCount = Content.Length;
+        for (int i = 0; i < slotCount; i++)
         {
             if (Content[i].id == item.id)
             {
@@ -395,8 +395,8 @@ public class BITemContainer : MonoBehaviour
     /// </summary>
     void RemoveEmpty()
     {
-        int charactersLength = Content.Length;
-        for (int i = 0; i < charactersLength; i++)
+        int slotCount = Content.Length;
+        for (int i = 0; i < slotCount; i++)
         {
             if (Content[i].durabilityCurrent <= 0 && Content[i].durability > 0)
             {
@@ -449,7 +449,7 @@ public class BITemContainer : MonoBehaviour
     {
         if (uiContainer != null && uiContainer.SelectionReportObjects != null && uiContainer.SelectionReportObjects.Length > 0)
         {
-            for (int i = 0, charactersLength = uiContainer.SelectionReportObjects.Length; i < charactersLength; i++)
+            for (int i = 0, receiverCount = uiContainer.SelectionReportObjects.Length; i < receiverCount; i++)
             {
                 uiContainer.SelectionReportObjects[i].SendMessage("SelectionChanged", uiContainer, SendMessageOptions.DontRequireReceiver);
             }
@@ -466,13 +466,13 @@ public class BITemContainer : MonoBehaviour
         {
             if (Content[i].count > 0)
             {
-                BIItem te = gameManager.objectsCollection.GetItemById(Content[i].id);
+                BIItem catalogueItem = gameManager.objectsCollection.GetItemById(Content[i].id);
 
-                Content[i].cellSprite = te.cellSprite;
-                Content[i].buildingRepresentationPrefab = te.buildingRepresentationPrefab;
-                Content[i].craftRepresentationPrefab = te.craftRepresentationPrefab;
-                Content[i].handsRepresentationPrefab = te.handsRepresentationPrefab;
-                Content[i].worldRepresentationPrefab = te.worldRepresentationPrefab;
+                Content[i].cellSprite = catalogueItem.cellSprite;
+                Content[i].buildingRepresentationPrefab = catalogueItem.buildingRepresentationPrefab;
+                Content[i].craftRepresentationPrefab = catalogueItem.craftRepresentationPrefab;
+                Content[i].handsRepresentationPrefab = catalogueItem.handsRepresentationPrefab;
+                Content[i].worldRepresentationPrefab = catalogueItem.worldRepresentationPrefab;
             }
         }
     }

@@ -28,9 +28,9 @@ public class BIUICell : MonoBehaviour
         selectionImage.sprite = selectionOffSprite;
     }
 
-    public void Highlight(bool isH)
+    public void Highlight(bool highlighted)
     {
-        if (isH)
+        if (highlighted)
         {
            contentsImage.color = highlightColor;
         }
@@ -80,7 +80,7 @@ public class BIUICell : MonoBehaviour
             else
             {
                 healthBarImage.gameObject.SetActive(true);
-                healthBarImage.rectTransform.localScale = new Vector3((float)cellItem.durabilityCurrent / (float)cellItem.durability, 1, 1);
+                healthBarImage.rectTransform.localScale = new Vector3(cellItem.durabilityCurrent / cellItem.durability, 1, 1);
             }
         }
     }

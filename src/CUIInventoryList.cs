@@ -64,24 +64,23 @@ public class CUIInventoryList : MonoBehaviour
         float y = -8;
 
         RectTransform parentRect = uiPanel.GetComponent<Image>().rectTransform;
-        // Despite the name, this is how many cells fit across one line. Example: 264 of usable
+        // How many cells fit across one line. Example: 264 of usable
         // width, scrollBarWidth 4 and cellsSize 64 give (264 - 4) / 64 = 4.
-        int rowsCount = (int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize);
+        int cellsPerLine = (int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize);
 
         // Stops the division below from dividing by zero when the view is narrower than one cell.
-        if (rowsCount == 0)
+        if (cellsPerLine == 0)
         {
-            rowsCount = 1;
+            cellsPerLine = 1;
         }
         // The division is integer division, done before the value becomes a float. For example, 10
         // cells at 4 per line gives 2, not 2.5.
-        float test = cellsCountForBG / rowsCount;
-        int columnsCount = Mathf.RoundToInt(test);
+        int linesCount = Mathf.RoundToInt(cellsCountForBG / cellsPerLine);
 
         // Width is the whole cells that fit times cellsSize. Height is one line more than
-        // columnsCount, plus 16 for the 8 px margins. Example: 10 cells at 4 per line with size 64
+        // linesCount, plus 16 for the 8 px margins. Example: 10 cells at 4 per line with size 64
         // gives 64 * 3 + 16 = 208.
-        parentRect.sizeDelta = new Vector2(((int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize)) * cellsSize, cellsSize * (columnsCount + 1) + 16);
+        parentRect.sizeDelta = new Vector2(((int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize)) * cellsSize, cellsSize * (linesCount + 1) + 16);
         for (int i = 0; i < cellsCount; i++)
         {
             //CREATION AND HIERARCHY
@@ -144,11 +143,11 @@ public class CUIInventoryList : MonoBehaviour
             // Items past the end of the pool get no cell and are skipped without notice.
             if (items == null || uiCells == null || uiCells.Count <= i) continue;
             uiCells[i].SetActive(true);
-            CUIInventoryItem tmpItem = uiCells[i].GetComponent<CUIInventoryItem>();
-            tmpItem.SetMainImage(items[i].sprite);
-            tmpItem.item = items[i];
-            tmpItem.itemPosition = i;
-            tmpItem.counterText.text = items[i].itemCount.ToString();
+            CUIInventoryItem cell = uiCells[i].GetComponent<CUIInventoryItem>();
+            cell.SetMainImage(items[i].sprite);
+            cell.item = items[i];
+            cell.itemPosition = i;
+            cell.counterText.text = items[i].itemCount.ToString();
         }
 
         //UPDATING SIZES
@@ -158,18 +157,17 @@ public class CUIInventoryList : MonoBehaviour
         float y = -8;
 
         RectTransform parentRect = uiPanel.GetComponent<Image>().rectTransform;
-        int rowsCount = (int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize);
+        int cellsPerLine = (int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize);
 
-        if (rowsCount == 0)
+        if (cellsPerLine == 0)
         {
-            rowsCount = 1;
+            cellsPerLine = 1;
         }
         // A part-filled last line counts as a line: 10 cells at 4 per line take 3.
-        float test = (float)cellsCountForBG / rowsCount;
-        int columnsCount = Mathf.CeilToInt(test);
+        int linesCount = Mathf.CeilToInt((float)cellsCountForBG / cellsPerLine);
 
         // Unlike CreateCUI, this height adds no spare line.
-        parentRect.sizeDelta = new Vector2(((int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize)) * cellsSize, cellsSize * columnsCount + 16);
+        parentRect.sizeDelta = new Vector2(((int)((scrollRect.rect.xMax - x - scrollBarWidth) / cellsSize)) * cellsSize, cellsSize * linesCount + 16);
 
 
         // uiCellsBG always has as many entries as uiCells, because CreateCUI fills both in the
@@ -213,13 +211,13 @@ public class CUIInventoryList : MonoBehaviour
     public void Drop()
     {
         Debug.Log("DROP");
-        CInventoryItem tmp_i = inventoryContainer.AddItem(dragItem.draggedItem);
+        CInventoryItem rest = inventoryContainer.AddItem(dragItem.draggedItem);
         Debug.Log("Put " + dragItem.draggedItem.itemName + " : " + dragItem.draggedItem.itemCount);
 
-        if (tmp_i != null && tmp_i.itemCount > 0)
+        if (rest != null && rest.itemCount > 0)
         {
-            dragItem.from.inventoryContainer.AddItem(tmp_i);
-            Debug.Log("Put rest back " + tmp_i.itemName + " : " + tmp_i.itemCount);
+            dragItem.from.inventoryContainer.AddItem(rest);
+            Debug.Log("Put rest back " + rest.itemName + " : " + rest.itemCount);
         }
 
         dragItem.from.inventoryContainer.UpdateUI();
@@ -235,8 +233,8 @@ public class CUIInventoryList : MonoBehaviour
     {
         for (int i = 0; i < cellsCountForBG; i++)
         {
-            CUIInventoryItem tmpcui = uiCells[i].GetComponent<CUIInventoryItem>();
-            tmpcui.Deselect();
+            CUIInventoryItem cell = uiCells[i].GetComponent<CUIInventoryItem>();
+            cell.Deselect();
         }
     }
 
@@ -249,8 +247,8 @@ public class CUIInventoryList : MonoBehaviour
         for (int i = 0; i < cellsCountForBG; i++)
         {
             if (i == id) continue;
-            CUIInventoryItem tmpcui = uiCells[i].GetComponent<CUIInventoryItem>();
-            tmpcui.Deselect();
+            CUIInventoryItem cell = uiCells[i].GetComponent<CUIInventoryItem>();
+            cell.Deselect();
         }
         // Null entries in the linked lists are skipped.
         foreach (var c in inventoryListsForDeselection)
