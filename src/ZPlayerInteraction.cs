@@ -967,7 +967,7 @@ public class ZPlayerInteraction : MonoBehaviour
 					// world at the player.
 					if (itemFromObject.count > 0) {
 							if (itemFromObject.worldRepresentationPrefab) {
-									GameObject itemToSpawn = (GameObject)GameObject.Instantiate (itemFromObject.worldRepresentationPrefab);
+									GameObject itemToSpawn = GameObject.Instantiate (itemFromObject.worldRepresentationPrefab);
 									itemToSpawn.transform.position = transform.position;
 									CPickableItem itempickable = itemToSpawn.GetComponent<CPickableItem> ();
 									if (itempickable) {
