@@ -604,7 +604,7 @@ public void OpenInventoryContainer()
                 }
                 if (item.handsRepresentationPrefab != null)
                 {
-                    GameObject newHand = Instantiate(item.handsRepresentationPrefab, RHand.transform);
+                    Instantiate(item.handsRepresentationPrefab, RHand.transform);
                     gameManager.playerInteraction.currentWeaponType = item.playerWeaponType;
                     gameManager.playerInteraction.attackLock = false;
                 }

@@ -78,8 +78,7 @@ public class CPlayerMovement : MonoBehaviour
         try
         {
             // Yaw starts from the current rotation so the first turn does not snap.
-            Vector3 rot = transform.localRotation.eulerAngles;
-            rotY = rot.y;
+            rotY = transform.localRotation.eulerAngles.y;
 
             // The ground ray goes down from the pivot for half the collider height plus 0.6.
             distToGround = GetComponent<Collider>().bounds.extents.y;
@@ -203,9 +202,7 @@ public class CPlayerMovement : MonoBehaviour
     /// </summary>
     private void PlayerTurn(float h, float v)
     {
-        float hm = h;
-        float vm = v;
-        rotY += hm * mouseSensitivity * Time.deltaTime;
+        rotY += h * mouseSensitivity * Time.deltaTime;
         // The body faces rotY minus 45 degrees, while PlayerMove rotates input by rotY itself, so
         // the two always differ by 45 degrees.
         Quaternion camRot = Quaternion.Euler(0f, rotY - 45, 0f);

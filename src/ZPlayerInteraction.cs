@@ -115,8 +115,7 @@ public class ZPlayerInteraction : MonoBehaviour
 		try {
 			gameManager = GameObject.Find("GAMEMANAGER").GetComponent<CGameManager>();
 
-		Vector3 e = transform.localRotation.eulerAngles;
-		rotY = e.y;
+		rotY = transform.localRotation.eulerAngles.y;
 
 		playerRigidBody = GetComponent<Rigidbody>();
 		attackLayerMask = LayerMask.GetMask("Attackable");

@@ -53,10 +53,9 @@ public class ZPlayerMovement : MonoBehaviour {
 	// Use this for initialization
     void Awake () {
         try {
-            Vector3 playerRotation = transform.localRotation.eulerAngles;
             // Yaw is captured once here. Movement input is rotated by it, so input directions stay
             // fixed to this starting yaw.
-            this.rotY = playerRotation.y;
+            this.rotY = transform.localRotation.eulerAngles.y;
             playerRigidBody = GetComponent<Rigidbody>();
         }
         catch (System.Exception ex) { }
