@@ -664,16 +664,16 @@ public void OpenInventoryContainer()
     {
         try
         {
-            BIItem z = inventoryQuickbar.GetSelectedItem();
-            if (z == null || z.count == 0)
+            BIItem item = inventoryQuickbar.GetSelectedItem();
+            if (item == null || item.count == 0)
             {
-                z = inventoryQuickbarTool.GetSelectedItem();
-                if (z == null || z.count == 0)
+                item = inventoryQuickbarTool.GetSelectedItem();
+                if (item == null || item.count == 0)
                 {
                     return new BIItem();
                 }
             }
-            return z;
+            return item;
         }
         catch(System.Exception)
         {

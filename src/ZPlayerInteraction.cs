@@ -204,9 +204,9 @@ public class ZPlayerInteraction : MonoBehaviour
 		
 		//little player position hacking
 		if (this.transform.position.y < -2) {
-			Vector3 v = this.transform.position;
-			v.y = 2;
-			this.transform.position = v;
+			Vector3 position = this.transform.position;
+			position.y = 2;
+			this.transform.position = position;
 		}
 
 		if (movementType == CPlayerMovementType.croach) {
