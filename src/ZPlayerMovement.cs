@@ -244,7 +244,7 @@ public class ZPlayerMovement : MonoBehaviour {
                 // The model turns toward the aim only while in an "idle"-tagged state.
                 if (animationController.GetCurrentAnimatorStateInfo(0).IsTag("idle"))
                 {
-                    graphicModel.transform.transform.LookAt(transform.position + new Vector3(-attackDir2D.x, 0, attackDir2D.y));
+                    graphicModel.transform.LookAt(transform.position + new Vector3(-attackDir2D.x, 0, attackDir2D.y));
                     graphicModel.transform.RotateAround(graphicModel.transform.position, Vector3.up, 135.0f);
                 }
                 AttackArrowObject.gameObject.SetActive(true);
