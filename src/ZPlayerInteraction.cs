@@ -115,8 +115,7 @@ public class ZPlayerInteraction : MonoBehaviour
 		try {
 			gameManager = GameObject.Find("GAMEMANAGER").GetComponent<CGameManager>();
 
-		Vector3 e = transform.localRotation.eulerAngles;
-		rotY = e.y;
+		rotY = transform.localRotation.eulerAngles.y;
 
 		playerRigidBody = GetComponent<Rigidbody>();
 		attackLayerMask = LayerMask.GetMask("Attackable");
@@ -205,9 +204,9 @@ public class ZPlayerInteraction : MonoBehaviour
 		
 		//little player position hacking
 		if (this.transform.position.y < -2) {
-			Vector3 v = this.transform.position;
-			v.y = 2;
-			this.transform.position = v;
+			Vector3 position = this.transform.position;
+			position.y = 2;
+			this.transform.position = position;
 		}
 
 		if (movementType == CPlayerMovementType.croach) {
@@ -967,7 +966,7 @@ public class ZPlayerInteraction : MonoBehaviour
 					// world at the player.
 					if (itemFromObject.count > 0) {
 							if (itemFromObject.worldRepresentationPrefab) {
-									GameObject itemToSpawn = (GameObject)GameObject.Instantiate (itemFromObject.worldRepresentationPrefab);
+									GameObject itemToSpawn = GameObject.Instantiate (itemFromObject.worldRepresentationPrefab);
 									itemToSpawn.transform.position = transform.position;
 									CPickableItem itempickable = itemToSpawn.GetComponent<CPickableItem> ();
 									if (itempickable) {
