@@ -46,8 +46,8 @@ public class CMainMenu : MonoBehaviour
             Instance = this;
             DontDestroyOnLoad(transform.gameObject);
 			// Volume defaults to 100 and graphics level to 2 when nothing is stored yet.
-			sliderVolume.value = (float)PlayerPrefs.GetInt ("Volume", 100);
-			sliderGraphics.value = (float)PlayerPrefs.GetInt ("Graphics", 2);
+			sliderVolume.value = PlayerPrefs.GetInt ("Volume", 100);
+			sliderGraphics.value = PlayerPrefs.GetInt ("Graphics", 2);
 			baseResolution = Screen.currentResolution;
 
 			toonFilter.isOn = false;

@@ -65,10 +65,10 @@ public class CMapDrawer : MonoBehaviour
 
         // The UI rect is scale (5) times the world size, but the texture is one pixel per cell.
         // Point filtering keeps each cell a sharp 5x5 block.
-        rectUI.sizeDelta = new Vector2((float)(gameManager.world.worldSize * scale), (float)(gameManager.world.worldSize * scale));
+        rectUI.sizeDelta = new Vector2(gameManager.world.worldSize * scale, gameManager.world.worldSize * scale);
         if (texture)
             Destroy(texture);
-        texture = new Texture2D(Mathf.RoundToInt((float)gameManager.world.worldSize), Mathf.RoundToInt((float)gameManager.world.worldSize), TextureFormat.RGB24, false);
+        texture = new Texture2D(Mathf.RoundToInt(gameManager.world.worldSize), Mathf.RoundToInt(gameManager.world.worldSize), TextureFormat.RGB24, false);
         image.material.mainTexture = texture;
 
         for (int x = 0; x < texture.width; x++)

@@ -89,7 +89,7 @@ public class MapGenerator : MonoBehaviour {
             List<MapCell> tmpRow = new List<MapCell>();
             for (int y = 0; y < mapSize; y++)
             {
-                float color = GetColorOfCoords((float)x / (float)mapSize, (float)y / (float)mapSize);
+                float color = GetColorOfCoords(x / mapSize, y / mapSize);
                 MapCell tmpCell = new MapCell(color);
                 tmpRow.Add(tmpCell);
             }
@@ -107,7 +107,7 @@ public class MapGenerator : MonoBehaviour {
         {
             for (int y = 0; y < mapSize; y++)
             {
-                float color = GetColorOfCoords((float)x / (float)mapSize, (float)y / (float)mapSize);
+                float color = GetColorOfCoords(x / mapSize, y / mapSize);
                 if (cellMap[x][y].cellType != 0)
                     cellMap[x][y].cellType = color;
             }

@@ -53,7 +53,7 @@ public class MapObjectsPlacer : MonoBehaviour {
                 // surfaces[3]. Any other value places no tile.
                 if (mapArray[x][y].cellType == 0.25)
                 {
-                    GameObject surface1 = Instantiate(surfaces[0]) as GameObject;
+                    GameObject surface1 = Instantiate(surfaces[0]);
                     // Grid to world: cell (3,5) with cellGap 10 lands at x 30, z 50. The prefab's
                     // own height is kept.
                     surface1.transform.position = new Vector3(x * (cellGap), surface1.transform.position.y, y * (cellGap));
@@ -61,19 +61,19 @@ public class MapObjectsPlacer : MonoBehaviour {
                 }
                 if (mapArray[x][y].cellType == 0.5)
                 {
-                    GameObject surface2 = Instantiate(surfaces[1]) as GameObject;
+                    GameObject surface2 = Instantiate(surfaces[1]);
                     surface2.transform.position = new Vector3(x * (cellGap), surface2.transform.position.y, y * (cellGap));
                     continue;
                 }
                 if (mapArray[x][y].cellType == 0.75)
                 {
-                    GameObject surface3 = Instantiate(surfaces[2]) as GameObject;
+                    GameObject surface3 = Instantiate(surfaces[2]);
                     surface3.transform.position = new Vector3(x * (cellGap), surface3.transform.position.y, y * (cellGap));
                     continue;
                 }
                 if (mapArray[x][y].cellType == 1)
                 {
-                    GameObject surface4 = Instantiate(surfaces[3]) as GameObject;
+                    GameObject surface4 = Instantiate(surfaces[3]);
                     surface4.transform.position = new Vector3(x * (cellGap), surface4.transform.position.y, y * (cellGap));
                     continue;
                 }
@@ -113,7 +113,7 @@ public class MapObjectsPlacer : MonoBehaviour {
                         // means a rarer spawn.
                         if (mapArray[x][y].cellType == obj.cellSpawnType && Random.Range(0, obj.spawnChance) == 0)
                         {
-                            GameObject surface1 = (GameObject)Instantiate(obj.gameObject);
+                            GameObject surface1 = Instantiate(obj.gameObject);
                             surface1.transform.position = new Vector3(x * (cellGap), surface1.transform.position.y, y * (cellGap));
 
                             // Grows the prefab's own scale by 0 to 0.3 on all axes, so objects
@@ -146,7 +146,7 @@ public class MapObjectsPlacer : MonoBehaviour {
                     {
                         if (mapArray[x][y].cellType == obj.cellSpawnType && Random.Range(0, obj.spawnChance) == 0)
                         {
-                            GameObject surface1 = (GameObject)Instantiate(obj.gameObject);
+                            GameObject surface1 = Instantiate(obj.gameObject);
                             surface1.transform.position = new Vector3(x * (cellGap), surface1.transform.position.y, y * (cellGap));
 
                             float tmpScaleFactor = Random.Range(0f, 0.3f);
