@@ -125,8 +125,8 @@ public class CDayNightCycle : MonoBehaviour
         FMODEventInstance_music_main.setParameterValue("EnemyCount", spottedEnemies);
         // gameManager stays null when no GAMEMANAGER object exists, and later uses of it assume it
         // was found.
-        GameObject tempGameObject = GameObject.Find("GAMEMANAGER");
-        if (tempGameObject)
+        GameObject gameManagerObject = GameObject.Find("GAMEMANAGER");
+        if (gameManagerObject)
         {
             gameManager = GameObject.Find("GAMEMANAGER").GetComponent<CGameManager>();
         }

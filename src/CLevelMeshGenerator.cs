@@ -20,14 +20,14 @@ public class CLevelMeshGenerator : MonoBehaviour
 		List<List<MapCell>> cellMap = new List<List<MapCell>>();
 		for(int i = 0; i < cellCount; i++)
 		{
-			List<MapCell> temp = new List<MapCell>();
+			List<MapCell> column = new List<MapCell>();
 			for(int j = 0; j < cellCount; j++)
 			{
 				// Cell type is 0 (empty) or 1 (ground); Random.Range with ints excludes 2.
 				MapCell cell = new MapCell(Random.Range(0, 2));
-				temp.Add(cell);
+				column.Add(cell);
 			}
-			cellMap.Add(temp);
+			cellMap.Add(column);
 		}
 
 		for(int i = 0; i < cellCount; i++)

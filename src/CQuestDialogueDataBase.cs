@@ -777,12 +777,12 @@ public class CQuestDialogueDataBase : MonoBehaviour
                 else
                 if (parts[0].Equals("showObject"))
                 {
-                    int objectToDisableId = 0;
-                    if (int.TryParse(parts[1], out objectToDisableId))
+                    int objectToEnableId = 0;
+                    if (int.TryParse(parts[1], out objectToEnableId))
                     {
                         foreach (CQuestDialogueInteractiveObject item in questObjects)
                         {
-                            if (item.objectID == objectToDisableId)
+                            if (item.objectID == objectToEnableId)
                             {
                                 if (item.worldObject)
                                     item.worldObject.SetActive(true);

@@ -134,7 +134,7 @@ public class MapGenerator : MonoBehaviour {
         VoronoiCells2D voroGen = new VoronoiCells2D(seedGlobal, Pseudo);
         voroGen.Period = 0;
         voroGen.Frequency = islandFrequency;
-        int tmpValue = biomesMax;
+        int savedBiomesMax = biomesMax;
         // Mathf.RoundToInt rounds halves to even, so 3 becomes 4 (from 4.5) and 5 becomes 8 (from
         // 7.5).
         biomesMax = Mathf.RoundToInt(biomesMax*1.5f); //Уменьшение количества различных биомов при расчете воды
@@ -164,7 +164,7 @@ public class MapGenerator : MonoBehaviour {
         }
 
         // Must be restored before the second BiomesCreation, or land would use the wider range.
-        biomesMax = tmpValue;
+        biomesMax = savedBiomesMax;
 
         BiomesCreation(25);
         currentGen = voroGen.Translate(0, 0, 0);
@@ -282,15 +282,15 @@ public class MapGenerator : MonoBehaviour {
     /// </summary>
     void RecolorByCorner()
     {
-        float tmpValue = 0f;
+        float allowedColor = 0f;
         for (int x = 0; x < 150 && x < mapSize; x += 15)
         {
             for (int y = 0; y < 150 && y < mapSize; y += 15)
             {
-                tmpValue = GetAllowedColor(cellMap[x][y].cellType, colorsAllowedAtLT);
+                allowedColor = GetAllowedColor(cellMap[x][y].cellType, colorsAllowedAtLT);
 
-                if ((cellMap[x][y].cellType != tmpValue) && (tmpValue != 0f) && (cellMap[x][y].cellType != 0f))
-                    RecolorAt(x, y, cellMap[x][y].cellType, tmpValue);
+                if ((cellMap[x][y].cellType != allowedColor) && (allowedColor != 0f) && (cellMap[x][y].cellType != 0f))
+                    RecolorAt(x, y, cellMap[x][y].cellType, allowedColor);
             }
         }
 
@@ -298,10 +298,10 @@ public class MapGenerator : MonoBehaviour {
         {
             for (int y = 0; y < 150; y += 15)
             {
-                tmpValue = GetAllowedColor(cellMap[x][y].cellType, colorsAllowedAtRT);
+                allowedColor = GetAllowedColor(cellMap[x][y].cellType, colorsAllowedAtRT);
 
-                if ((cellMap[x][y].cellType != tmpValue) && (tmpValue != 0f) && (cellMap[x][y].cellType != 0f))
-                    RecolorAt(x, y, cellMap[x][y].cellType, tmpValue);
+                if ((cellMap[x][y].cellType != allowedColor) && (allowedColor != 0f) && (cellMap[x][y].cellType != 0f))
+                    RecolorAt(x, y, cellMap[x][y].cellType, allowedColor);
             }
         }
     }
@@ -312,15 +312,15 @@ public class MapGenerator : MonoBehaviour {
     /// </summary>
     float GetAllowedColor(float colorAlready, List<float> colorsList)
     {
-        bool flag = false;
-        flag = false; 
+        bool isAllowed = false;
+        isAllowed = false; 
         foreach(float c in colorsList)
         {
             if (c == colorAlready)
-                flag = true;
+                isAllowed = true;
         }
 
-        if (!flag)
+        if (!isAllowed)
             return colorsList[UnityEngine.Random.Range(0, colorsList.Count)];
         
         return colorAlready;

@@ -113,13 +113,13 @@ public class MapObjectsPlacer : MonoBehaviour {
                         // means a rarer spawn.
                         if (mapArray[x][y].cellType == obj.cellSpawnType && Random.Range(0, obj.spawnChance) == 0)
                         {
-                            GameObject surface1 = Instantiate(obj.gameObject);
-                            surface1.transform.position = new Vector3(x * (cellGap), surface1.transform.position.y, y * (cellGap));
+                            GameObject spawnedObject = Instantiate(obj.gameObject);
+                            spawnedObject.transform.position = new Vector3(x * (cellGap), spawnedObject.transform.position.y, y * (cellGap));
 
                             // Grows the prefab's own scale by 0 to 0.3 on all axes, so objects
                             // never shrink.
                             float tmpScaleFactor = Random.Range(0f, 0.3f);
-                            surface1.transform.localScale += new Vector3(tmpScaleFactor, tmpScaleFactor, tmpScaleFactor);
+                            spawnedObject.transform.localScale += new Vector3(tmpScaleFactor, tmpScaleFactor, tmpScaleFactor);
 
                             alreadySpawned = true;
                         }
@@ -146,11 +146,11 @@ public class MapObjectsPlacer : MonoBehaviour {
                     {
                         if (mapArray[x][y].cellType == obj.cellSpawnType && Random.Range(0, obj.spawnChance) == 0)
                         {
-                            GameObject surface1 = Instantiate(obj.gameObject);
-                            surface1.transform.position = new Vector3(x * (cellGap), surface1.transform.position.y, y * (cellGap));
+                            GameObject spawnedObject = Instantiate(obj.gameObject);
+                            spawnedObject.transform.position = new Vector3(x * (cellGap), spawnedObject.transform.position.y, y * (cellGap));
 
                             float tmpScaleFactor = Random.Range(0f, 0.3f);
-                            surface1.transform.localScale += new Vector3(tmpScaleFactor, tmpScaleFactor, tmpScaleFactor);
+                            spawnedObject.transform.localScale += new Vector3(tmpScaleFactor, tmpScaleFactor, tmpScaleFactor);
 
                             alreadySpawned = true;
                         }
