@@ -24,8 +24,7 @@ public class CLevelMeshGenerator : MonoBehaviour
 			for(int j = 0; j < cellCount; j++)
 			{
 				// Cell type is 0 (empty) or 1 (ground); Random.Range with ints excludes 2.
-				MapCell cell = new MapCell(Random.Range(0, 2));
-				column.Add(cell);
+				column.Add(new MapCell(Random.Range(0, 2)));
 			}
 			cellMap.Add(column);
 		}

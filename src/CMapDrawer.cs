@@ -83,10 +83,7 @@ public class CMapDrawer : MonoBehaviour
                 color.b += UnityEngine.Random.Range(0f, 0.05f);
                 if (gameManager.world.cells[x][y].discovered || !needToBeDiscovered)
                 {
-                    float cellColor = gameManager.world.cellColorsMap[x][y].cellType;
-
-
-                    color = GetColor(cellColor);
+                    color = GetColor(gameManager.world.cellColorsMap[x][y].cellType);
 
                     try
                     {

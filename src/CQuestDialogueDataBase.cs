@@ -577,8 +577,7 @@ public class CQuestDialogueDataBase : MonoBehaviour
                         // story unchanged.
                         try
                         {
-                            int to = int.Parse(parts[1]);
-                            curentStoryIndex = to;
+                            curentStoryIndex = int.Parse(parts[1]);
                             LoadDialogue(curentStoryIndex);
 
                             worldObject.parameters.intVarible01 = curentStoryIndex;

@@ -90,8 +90,7 @@ public class MapGenerator : MonoBehaviour {
             for (int y = 0; y < mapSize; y++)
             {
                 float color = GetColorOfCoords(x / mapSize, y / mapSize);
-                MapCell tmpCell = new MapCell(color);
-                tmpRow.Add(tmpCell);
+                tmpRow.Add(new MapCell(color));
             }
             cellMap.Add(tmpRow);
         }
@@ -313,7 +312,6 @@ public class MapGenerator : MonoBehaviour {
     float GetAllowedColor(float colorAlready, List<float> colorsList)
     {
         bool isAllowed = false;
-        isAllowed = false; 
         foreach(float c in colorsList)
         {
             if (c == colorAlready)
