@@ -577,8 +577,7 @@ public class CQuestDialogueDataBase : MonoBehaviour
                         // story unchanged.
                         try
                         {
-                            int to = int.Parse(parts[1]);
-                            curentStoryIndex = to;
+                            curentStoryIndex = int.Parse(parts[1]);
                             LoadDialogue(curentStoryIndex);
 
                             worldObject.parameters.intVarible01 = curentStoryIndex;
@@ -777,12 +776,12 @@ public class CQuestDialogueDataBase : MonoBehaviour
                 else
                 if (parts[0].Equals("showObject"))
                 {
-                    int objectToDisableId = 0;
-                    if (int.TryParse(parts[1], out objectToDisableId))
+                    int objectToEnableId = 0;
+                    if (int.TryParse(parts[1], out objectToEnableId))
                     {
                         foreach (CQuestDialogueInteractiveObject item in questObjects)
                         {
-                            if (item.objectID == objectToDisableId)
+                            if (item.objectID == objectToEnableId)
                             {
                                 if (item.worldObject)
                                     item.worldObject.SetActive(true);
