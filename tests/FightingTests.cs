@@ -242,8 +242,6 @@ namespace Tests
             Assert.InRange(Stats.parameters.foodCurrent, food + 14, food + 15);
             Assert.InRange(Stats.parameters.waterCurrent, water + 4.5f, water + 5);
             Assert.Contains("CellCounter \"1\"", Commands.Run("show GridBackpack/0"));
-            // No check of the errors: the backpack's use reports SelectionChanged to the item info
-            // panel, which has no receiver for it.
         }
 
         [Fact]
